@@ -1,0 +1,16 @@
+namespace BrariFen.Mobile.Client.Core.Configuration
+{
+  /// <summary>
+  /// Reads app configuration values and version identifiers.
+  /// </summary>
+  public interface IPropertyReader
+  {
+    string GetProperty(string strVal);
+
+    string GetAppId();
+
+    string GetAppVersion();
+
+    string GetBundleVersion();
+  }
+}

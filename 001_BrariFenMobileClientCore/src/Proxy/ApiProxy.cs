@@ -1,0 +1,86 @@
+using BrariFen.Mobile.Client.Core.Configuration;
+using BrariFen.Mobile.Client.Core.Dto;
+using BrariFen.Mobile.Client.Core.ViewModels.Main;
+using MvvmCross.Logging;
+using RestSharp;
+using RestSharp.Authenticators;
+using System;
+using System.Threading.Tasks;
+using Xamarin.Essentials;
+
+namespace BrariFen.Mobile.Client.Core.Proxy
+{
+    /// <summary>
+    /// Calls the server endpoints configured under "BaseUrl". Each anonymous object's property
+    /// names become the request fields.
+    /// </summary>
+    public class ApiProxy : BaseProxy
+    {
+        public ApiProxy(
+                   IMvxLog log,
+                   IPropertyReader propertyReader,
+                   IAuthenticator authenticator,
+                   IHeaderProvider headerProviders,
+                   IRestClientFactory restClientFactory,
+                   ICallFilter callFilter)
+                   : base(log, propertyReader, "api", authenticator, headerProviders, restClientFactory, callFilter, "BaseUrl")
+        {
+        }
+        public async Task<AppStartResult> Start(string appver, string token, string lang, System.Threading.CancellationToken cancellationToken = default)
+        {
+            return await CallAsync<AppStartResult>(new { appver, token, lang });
+        }
+
+        public async Task<SignInResult> SignIn(string username, string password, LoginMethod method)
+        {
+            var res = await CallAsync<SignInResult>(new { username, password, method });
+            return res;
+        }
+
+        public async Task<SignInResult> Verify(string username, string password)
+        {
+            var res = await CallAsync<SignInResult>(new { username, password });
+            return res;
+        }
+
+        public async Task<SignInResult> SendAuthenticateCode(string code)
+        {
+            var res = await CallAsync<SignInResult>(new { code });
+            return res;
+        }
+
+        public async Task<ResendTwoFactorCodeResult> ResendTwoFactorCode(string username, string password)
+        {
+            var res = await CallAsync<ResendTwoFactorCodeResult>(new { username, password });
+            return res;
+        }
+
+        public async Task<PlayerAuditResult> PlayerAudit(string token, AuditCode code, string message = null)
+        {
+            // Sends the platform, OS version, maker and model as one string for the audit record.
+            string deviceInfo = $"{DeviceInfo.Platform} {DeviceInfo.VersionString}, {DeviceInfo.Manufacturer} {DeviceInfo.Model}";
+        
+            var res = await CallAsync<PlayerAuditResult>(new PlayerAuditRequest { PlayerToken = token, Code = code, Message = message, DeviceInfo = deviceInfo});
+            return res;
+        }
+
+        public async Task<GetFeedResult> GetFeed()
+        {
+            // Sends no request body.
+            var res = await CallAsync<GetFeedResult>();
+            return res;
+        }
+
+        public async Task<SignOutResult> SignOut(string token)
+        {
+            var res = await CallAsync<SignOutResult>(new SignOutRequest { PlayerToken = token });
+            return res;
+        }
+
+        public async Task<SignInResult> ReSignIn(string token)
+        {
+            var res = await CallAsync<SignInResult>(new { token });
+            return res;
+        }
+    }
+}

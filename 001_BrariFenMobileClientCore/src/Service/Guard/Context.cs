@@ -1,0 +1,12 @@
+namespace BrariFen.Mobile.Client.Core.Service.Guard
+{
+    /// <summary>
+    /// Data handed to a guard strategy on each pass.
+    /// </summary>
+    public class Context
+    {
+        public string SecureId { get; set; }
+        public string Token { get; set; }
+        public int Interval { get; set; }
+    }
+}

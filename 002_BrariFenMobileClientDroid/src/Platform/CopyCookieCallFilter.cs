@@ -1,0 +1,129 @@
+using Android.Webkit;
+using BrariFen.Mobile.Client.Core.Proxy;
+using Newtonsoft.Json;
+using RestSharp;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Net;
+using System.Reflection;
+using System.Threading.Tasks;
+
+namespace BrariFen.Mobile.Client.Droid.Platform
+{
+    /// <summary>
+    /// Cookie filter sing android webkit
+    /// </summary>
+    public class CopyCookieCallFilter : ICallFilter
+    {
+        /// <summary>
+        /// This is the same process-wide cookie store the embedded WebView reads, so cookies set
+        /// here reach the browser.
+        /// </summary>
+        protected CookieManager _cookieManager = CookieManager.Instance;
+
+        public async Task AfterRequest(IRestResponse restResponse, IRestRequest restRequest)
+        {
+            //sync cookies
+            CopyCookies(restResponse, restResponse.ResponseUri);
+        }
+
+        public async Task BeforeRequest(IRestRequest restRequest)
+        {
+        }
+
+        public bool ShouldRetry<T>(IRestResponse<T> response, IRestRequest request)
+        {
+            return false;
+        }
+
+        //CopyCookies 
+        private void CopyCookies(IRestResponse result, Uri uri)
+        {
+            if (uri != null)
+            {
+                var hostgroup = uri.Host.Split('.');
+                var host = uri.Host;
+                // Cookies are stored for the last two host labels, e.g. "api.example.com" becomes
+                // "example.com"; a single-label host is kept whole.
+                if (hostgroup.Length >= 2)
+                {
+                    host = hostgroup[hostgroup.Length - 2] + "." + hostgroup[hostgroup.Length - 1];
+                }
+
+                foreach (var parm in result.Headers)
+                {
+                    if (parm.Name.ToLower() == "set-cookie")
+                    {
+                        // A header value holding several cookies is split on commas; an Expires
+                        // date also contains a comma and would be split as well.
+                        foreach (var cc in parm.Value.ToString().Split(",", StringSplitOptions.None))
+                        {
+                            _cookieManager.SetCookie(host, cc);
+                        }
+                    }
+                }
+                if (!string.IsNullOrEmpty(host))
+                {
+                    // The channel marker is set on every response, with a leading-dot domain so it
+                    // covers all subdomains.
+                    _cookieManager.SetCookie(host, CookieHelper.ChannelCookieName + "=1;Domain=." + host);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets all cookies.
+        /// from https://stackoverflow.com/questions/28535359/get-all-cookies-from-one-cookiecontainer
+        /// </summary>
+        /// <returns>The cookies.</returns>
+        /// <param name="cookieContainer">Cookie container.</param>
+        private IEnumerable<Cookie> GetAllCookies(CookieContainer cookieContainer)
+        {
+            // Reads private fields of CookieContainer by reflection; if a runtime names them
+            // differently, GetField returns null and this throws.
+            var domains = (Hashtable)cookieContainer.GetType()
+                .GetField("m_domainTable", BindingFlags.NonPublic | BindingFlags.Instance)
+                .GetValue(cookieContainer);
+            IList<Cookie> cookies2 = new List<Cookie>();
+
+            // Enumeration throws InvalidOperationException if the container changes meanwhile; the
+            // pass is retried three times, one second apart.
+            var policy = Polly.Policy
+                .Handle<System.InvalidOperationException>()
+                .WaitAndRetry(new[] {
+                     TimeSpan.FromSeconds(1),
+                     TimeSpan.FromSeconds(1),
+                     TimeSpan.FromSeconds(1)
+                 });
+
+            return policy.Execute<IList<Cookie>>(() =>
+            {
+                foreach (DictionaryEntry domainEntry in domains)
+                {
+                    var pathList = (SortedList)domainEntry.Value.GetType()
+                        .GetField("m_list",
+                            BindingFlags.NonPublic | BindingFlags.Instance)
+                        .GetValue(domainEntry.Value);
+
+                    foreach (DictionaryEntry pathEntry in pathList)
+                    {
+                        var cookies = (CookieCollection)pathEntry.Value;
+
+                        foreach (Cookie cookie in cookies)
+                        {
+                            cookies2.Add(cookie);
+                        }
+                    }
+                }
+
+                return cookies2;
+            });
+        }
+
+        public void Reset()
+        {
+            _cookieManager.RemoveAllCookie();
+        }
+    }
+}
