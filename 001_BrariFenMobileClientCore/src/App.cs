@@ -1,5 +1,6 @@
 using MvvmCross;
 using MvvmCross.IoC;
+using MvvmCross.Logging;
 using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
 using System.Threading.Tasks;

@@ -1,4 +1,3 @@
-using BrariFen.Mobile.Client.Core.Curl;
 using Newtonsoft.Json.Linq;
 using RestSharp;
 using System;

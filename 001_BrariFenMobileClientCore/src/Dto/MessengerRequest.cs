@@ -6,7 +6,7 @@ namespace BrariFen.Mobile.Client.Core.Dto
     /// <summary>
     /// SQLite row for one tracking report. Id is assigned by the database on insert.
     /// </summary>
-    public class MessengerRequest
+    public partial class MessengerRequest
     {
         [PrimaryKey,AutoIncrement]
         public int Id { get; set; }

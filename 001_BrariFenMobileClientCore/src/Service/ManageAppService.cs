@@ -72,7 +72,7 @@ namespace BrariFen.Mobile.Client.Core.Service
             // A stored token under this login method is never reused across app starts. The player
             // is signed out locally before the start call, so the token sent to the server below
             // is null.
-            if (AppSession.Data.LoginMethod == LoginMethod.BrariFenLogin)
+            if (AppSession.Data.LoginMethod == LoginMethod.Requirelogin)
             {
                 if (!string.IsNullOrEmpty(AppSession.Data.Token))
                 {

@@ -1,5 +1,4 @@
 using BrariFen.Mobile.Client.Core.Dto;
-using BrariFen.Mobile.Client.Core.Exceptions;
 using MvvmCross;
 using MvvmCross.Commands;
 using MvvmCross.Localization;
@@ -7,7 +6,6 @@ using MvvmCross.Logging;
 using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
 using MvvmCross.Views;
-using MvvmCross.ViewsResult;
 using System;
 using System.Threading.Tasks;
 

@@ -2,7 +2,6 @@ using BrariFen.Mobile.Client.Core.Configuration;
 using BrariFen.Mobile.Client.Core.Dto;
 using BrariFen.Mobile.Client.Core.Proxy;
 using BrariFen.Mobile.Client.Core.Resources;
-using BrariFen.Mobile.Client.Core.Utilities;
 using MvvmCross;
 using MvvmCross.Exceptions;
 using MvvmCross.Localization;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using BrariFen.Mobile.Client.Core.Service;
-using BrariFen.Mobile.Client.Core.ViewModels.Base;
 using MvvmCross;
 using MvvmCross.Base;
 using MvvmCross.Commands;

@@ -2,7 +2,6 @@ using System;
 using BrariFen.Mobile.Client.Core.Dto;
 using BrariFen.Mobile.Client.Core.Proxy;
 using BrariFen.Mobile.Client.Core.Service;
-using BrariFen.Mobile.Client.Core.ViewModels.Navigation;
 using MvvmCross.Base;
 using MvvmCross.Commands;
 using MvvmCross.Logging;
@@ -18,10 +17,8 @@ using System.Threading.Tasks;
 using Cheesebaron.MvxPlugins.Settings;
 using System.Collections.Generic;
 using System.Linq;
-using BrariFen.Mobile.Client.Core.Framework;
 using IDispatcher = MvvmCross.Base.IMvxMainThreadAsyncDispatcher;
 using System.Timers;
-using BrariFen.Mobile.Client.Core.ViewModels.Base;
 using MvvmCross.Views;
 
 namespace BrariFen.Mobile.Client.Core.ViewModels.Main

@@ -77,7 +77,7 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Settings
                 lni.Data = fsi.Data;
                 res.Notifications.Items.Add(lni);
             }
-            i<LiveGetNotificationResponse> resevent = new i<LiveGetNotificationResponse>(res);
+            Event<LiveGetNotificationResponse> resevent = new Event<LiveGetNotificationResponse>(res);
             var ser = Newtonsoft.Json.JsonConvert.SerializeObject(resevent);
             // The serialized object is placed straight into the script and becomes the CustomEvent
             // init object.
@@ -99,7 +99,7 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Settings
                     // The tag, data and TTL values are passed only when subscribing.
                     if (arg.Selected) await _settingService.Subscribe(arg.TagValue, AppSession.SecureId, arg.Key1, arg.Key2, arg.Data, arg.TTL);
                     else await _settingService.Unsubscribe(arg.TagValue, AppSession.SecureId);
-                    i<LiveSetNotificationResponse> resobj = new i<LiveSetNotificationResponse>(LiveSetNotificationResponse.Ok(ctx));
+                    Event<LiveSetNotificationResponse> resobj = new Event<LiveSetNotificationResponse>(LiveSetNotificationResponse.Ok(ctx));
                     var ser = Newtonsoft.Json.JsonConvert.SerializeObject(resobj);
                     var skript = "var event = new CustomEvent('easitmapp.xamarin.setNotificationResponse', " + ser + "); window.dispatchEvent(event);";
                     WebViewAdapter.CallJavaScript(skript);
