@@ -14,7 +14,7 @@ namespace BrariFen.Mobile.Client.Droid {
 			}
 		}
 		
-		public class Drawable {
+		public partial class Drawable {
 			// aapt resource value: 0x7f080006
 			public const int abc_ab_share_pack_mtrl_alpha = 2131230726;
 			
@@ -959,7 +959,7 @@ namespace BrariFen.Mobile.Client.Droid {
 			}
 		}
 		
-		public class Font {
+		public partial class Font {
 			// aapt resource value: 0x7f090000
 			public const int awesome = 2131296256;
 			

@@ -114,7 +114,6 @@ namespace MvvmCross.UI
 
     public interface IMvxNativeVisibility
     {
-        object ToNative(bool visible);
         object ToNative(MvxVisibility visibility);
     }
 }
@@ -170,5 +169,16 @@ namespace MvvmCross.Views
     public interface IMvxView
     {
         MvvmCross.ViewModels.IMvxViewModel ViewModel { get; set; }
+    }
+}
+
+namespace MvvmCross.Core
+{
+    public class MvxSettings
+    {
+    }
+
+    public class MvxStringToTypeParser
+    {
     }
 }

@@ -268,12 +268,14 @@ namespace BrariFen.Mobile.Client.Core.Service
         }
 
         /// <summary>
-        /// Returns a new profile when the stored JSON deserialises to null. Returns null after
-        /// logging when reading fails.
+        /// Returns a new profile when nothing is stored yet or the stored JSON deserialises to null.
+        /// Returns null after logging when reading fails.
         /// </summary>
         public UserProfile Load(string userid)
         {
             var jsondata = Settings.GetValue<string>(string.Format("_{0}_", userid), null);
+            if (jsondata == null)
+                return new UserProfile(userid);
             try
             {
                 var s = JsonConvert.DeserializeObject<UserProfile>(jsondata);

@@ -94,11 +94,11 @@ namespace BrariFen.Mobile.Client.Droid.Control
                         _ = Task.Factory.StartNew(async () =>
                             {
                                 var res = await ns.Check();
-                                if (res.Status == NetworkServiceStatus.NotConnected)
+                                if (res.Status == NetworkServiceStatus.Offline)
                                 {
                                     messenger.Publish(new NetworkStatusMessage(this, res.Status));
                                 }
-                                else if (res.Status == NetworkServiceStatus.ContentNotAvailable)
+                                else if (res.Status == NetworkServiceStatus.Outage)
                                 {
                                     messenger.Publish(new NetworkStatusMessage(this, res.Status, res.Url));
                                 }
@@ -109,7 +109,7 @@ namespace BrariFen.Mobile.Client.Droid.Control
                 {
                     var isGet = "GET".Equals(request.Method, StringComparison.OrdinalIgnoreCase);
                     if (request.IsForMainFrame && isGet)
-                        messenger.Publish(new NetworkStatusMessage(this, NetworkServiceStatus.NotConnected));
+                        messenger.Publish(new NetworkStatusMessage(this, NetworkServiceStatus.Offline));
                 }
 
             }
@@ -129,16 +129,16 @@ namespace BrariFen.Mobile.Client.Droid.Control
                     {
                         var res = await ns.Check();
 
-                        if (res.Status == NetworkServiceStatus.ConnectedWithoutInternet)
+                        if (res.Status == NetworkServiceStatus.Error)
                         {
-                            messenger.Publish(new NetworkStatusMessage(this, NetworkServiceStatus.InvalidResponse));
+                            messenger.Publish(new NetworkStatusMessage(this, NetworkServiceStatus.Error));
 
                         }
-                        else if (res.Status == NetworkServiceStatus.NotConnected)
+                        else if (res.Status == NetworkServiceStatus.Offline)
                         {
                             messenger.Publish(new NetworkStatusMessage(this, res.Status));
                         }
-                        else if (res.Status == NetworkServiceStatus.ContentNotAvailable)
+                        else if (res.Status == NetworkServiceStatus.Outage)
                         {
                             messenger.Publish(new NetworkStatusMessage(this, res.Status, res.Url));
                         }
@@ -304,11 +304,11 @@ namespace BrariFen.Mobile.Client.Droid.Control
             {
                 var interceptRes = Mvx.IoCProvider.Resolve<IRequestInterceptor>().ShouldIntercept(newUrl);
 
-                if (interceptRes.Action == ShouldInterceptResult.ResultAction.Ignore)
+                if (interceptRes.Action == ShouldInterceptResult.ResultAction.Continue)
                 {
                     return base.ShouldOverrideUrlLoading(view, newUrl);
                 }
-                else if (interceptRes.Action == ShouldInterceptResult.ResultAction.RewriteOnly)
+                else if (interceptRes.Action == ShouldInterceptResult.ResultAction.Handled)
                 {
                     return true;
                 }

@@ -1,6 +1,7 @@
 using Android.Webkit;
 using BrariFen.Mobile.Client.Core.Proxy;
 using Newtonsoft.Json;
+using Polly;
 using RestSharp;
 using System;
 using System.Collections;

@@ -10,7 +10,6 @@ using MvvmCross.Platforms.Android;
 using BrariFen.Mobile.Client.Droid.Control;
 using BrariFen.Mobile.Client.Droid.Views;
 using BrariFen.Mobile.Client.Core.Dto;
-using BrariFen.Mobile.Client.Core.ViewModels.Live;
 using Android.Util;
 using MvvmCross.Base;
 using Android.App;

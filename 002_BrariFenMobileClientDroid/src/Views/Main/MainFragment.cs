@@ -85,8 +85,8 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
             });
 
             this.ViewModel.WebViewAdapter = _webViewAdapter;
-            _webViewAdapter.AttachEventListener<EventData>(HandleJsCall);
-            _webViewAdapter.AttachEventListener<LiveNotification>(HandleJsGetNotif, HandleJsSetNotif);
+            _webViewAdapter.AttachEventListener(HandleJsCall);
+            _webViewAdapter.AttachEventListener(HandleJsGetNotif, HandleJsSetNotif);
             _jsInterface = new NativeBridge(_webViewAdapter);
             _webView.AddJavascriptInterface(_jsInterface, "JSInterface");
             _webView.PageFinished += _webView_PageFinished;
@@ -117,14 +117,14 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
 
             _token = ViewModel.MessageInteraction.WeakSubscribe((object obj, EventArgs args) =>
             {
-                if (ViewModel.ReloadViewInteractType == ReloadViewInteractType.ButtonActivated)
+                if (ViewModel.ReloadViewInteractType == ReloadViewInteractType.StartReloadProgerss)
                 {
                     MainThread.BeginInvokeOnMainThread(() =>
                     {
                         new ProgressButtonReload(btnReload).ButtonActivated();
                     });
                 }
-                else if (ViewModel.ReloadViewInteractType == ReloadViewInteractType.ButtonFinished)
+                else if (ViewModel.ReloadViewInteractType == ReloadViewInteractType.StopReloadProgress)
                 {
                     MainThread.BeginInvokeOnMainThread(() =>
                     {
@@ -168,8 +168,8 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
                 var debugPlayerData = JsonConvert.DeserializeObject<PlayerInfoWrapper>(obj.JsonData);
                 var playerData = ((JToken)obj.Data).ToObject<PlayerInfoWrapper>();
 
-                System.Diagnostics.Debug.WriteLine($"From debug {debugPlayerData?.playerData?.PlayerData?.PlayerName}");
-                System.Diagnostics.Debug.WriteLine($"From app {playerData?.playerData?.PlayerData?.PlayerName}");
+                System.Diagnostics.Debug.WriteLine($"From debug {debugPlayerData?.playerData?.NickName}");
+                System.Diagnostics.Debug.WriteLine($"From app {playerData?.playerData?.NickName}");
 
 
 
@@ -316,7 +316,7 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
         public override void OnResume()
         {
             base.OnResume();
-            _webViewAdapter.AttachEventListener<EventData>(HandleJsCall);
+            _webViewAdapter.AttachEventListener(HandleJsCall);
         }
         public override void OnPause()
         {
@@ -369,14 +369,14 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
 
         private void OnReloadInteraction(object obj, EventArgs args)
         {
-            if (ViewModel.ReloadViewInteractType == ReloadViewInteractType.ButtonActivated)
+            if (ViewModel.ReloadViewInteractType == ReloadViewInteractType.StartReloadProgerss)
             {
                 MainThread.BeginInvokeOnMainThread(() =>
                 {
                     new ProgressButtonReload(btnReload).ButtonActivated();
                 });
             }
-            else if (ViewModel.ReloadViewInteractType == ReloadViewInteractType.ButtonFinished)
+            else if (ViewModel.ReloadViewInteractType == ReloadViewInteractType.StopReloadProgress)
             {
                 MainThread.BeginInvokeOnMainThread(() =>
                 {

@@ -1,0 +1,175 @@
+using System;
+using System.Linq;
+using Android.App;
+using Android.Content;
+using Android.Content.PM;
+using Android.OS;
+using Android.Views;
+using Android.Webkit;
+using Android.Widget;
+using AndroidX.Core.View;
+using AndroidX.DrawerLayout.Widget;
+using BrariFen.Mobile.Client.Core;
+using BrariFen.Mobile.Client.Core.Proxy;
+using BrariFen.Mobile.Client.Core.ViewModels.Main;
+using BrariFen.Mobile.Client.Droid.Control;
+using BrariFen.Mobile.Client.Droid.Views.Helpers;
+using MvvmCross;
+using MvvmCross.Commands;
+using MvvmCross.Localization;
+using MvvmCross.Plugin.Messenger;
+using MvvmCross.WeakSubscription;
+using Newtonsoft.Json;
+
+namespace BrariFen.Mobile.Client.Droid.Views.Main
+{
+    /// <summary>
+    /// The main screen: the page (MainFragment) between the menu drawer and the user panel, under
+    /// the toolbar. A notification's tap brings it up with the extra "tn".
+    /// </summary>
+    [Activity(MainLauncher = true, LaunchMode = LaunchMode.SingleTop, Theme = "@style/DaldarexTheme", ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize)]
+    public class MainContainerActivity : BaseActivity<MainContainerViewModel>, IDrawerActivity
+    {
+        private const int FileChooserRequest = 112;
+        private IDisposable _sdialogToken, _rightDrawerToken, _subscribeToken, _errorToken;
+        private MvxSubscriptionToken _errorMessageToken, _backgroundToken, _newVersionToken;
+
+        protected override int ActivityLayoutId => Resource.Layout.MainContainerLayout;
+
+        public DrawerLayout DrawerLayout { get; private set; }
+
+        public IValueCallback FilePathCallback { get; set; }
+
+        public WebChromeClient.FileChooserParams FileChooserParams { get; set; }
+
+        private IMvxLanguageBinder TextSource => new MvxLanguageBinder("", "");
+
+        protected override void OnCreate(Bundle bundle)
+        {
+            ToolbarId = Resource.Id.toolbar;
+            base.OnCreate(bundle);
+            DrawerLayout = FindViewById<DrawerLayout>(Resource.Id.drawer_layout);
+            FindViewById<View>(Resource.Id.toolbar_menu).Click += (s, e) => DrawerLayout.OpenDrawer(GravityCompat.Start);
+
+            _sdialogToken = ViewModel.SDialogInteract.WeakSubscribe((s, e) => ShowAlert(new Alert(TextSource.GetText("Msg_Warning"), TextSource.GetText(e.Value),
+                TextSource.GetText("Alert_OK"), TextSource.GetText("Alert_Cancel"), new MvxCommand(() => ViewModel.SignOutCommand.Execute()))));
+            _rightDrawerToken = ViewModel.RightDrawerInteract.WeakSubscribe((s, e) => DrawerLayout.OpenDrawer(GravityCompat.End));
+            _subscribeToken = ViewModel.SubscribeInteract.WeakSubscribe((s, e) => ShowAlert(new Alert(TextSource.GetText("Alert_SystemMsg"), TextSource.GetText("Msg_NotSettings"),
+                TextSource.GetText("Msg_BtnSettings"), TextSource.GetText("Msg_BtnNextTime"), new MvxCommand(() => ViewModel.GoToSettingsCommand.Execute()),
+                new MvxCommand(() => Core.Service.AppSession.SubscribeLater = true))));
+            _errorToken = ViewModel.ErrorInteract.WeakSubscribe((s, e) => ShowAlert(new Alert(TextSource.GetText("Msg_Ooops"), e.Value)));
+
+            var messenger = Mvx.IoCProvider.Resolve<IMvxMessenger>();
+            _errorMessageToken = messenger.SubscribeOnMainThread<ErrorMessage>(m => ShowAlert(new Alert(TextSource.GetText("Msg_Ooops"), m.Message)));
+            _backgroundToken = messenger.SubscribeOnMainThread<BackgroundActivityMessage>(m => FindViewById<View>(Resource.Id.background_progress).Visibility = m.IsActive ? ViewStates.Visible : ViewStates.Gone);
+            _newVersionToken = messenger.SubscribeOnMainThread<NewVersionMessage>(OnNewVersion);
+
+            ReadNotification(Intent);
+            ViewModel.ShowMenuCommand.Execute();
+            ViewModel.ShowUserPanel.Execute();
+        }
+
+        protected override void OnNewIntent(Intent intent)
+        {
+            base.OnNewIntent(intent);
+            ReadNotification(intent);
+        }
+
+        /// <summary>
+        /// A notification's message (the extra "tn") is opened when the view appears.
+        /// </summary>
+        private void ReadNotification(Intent intent)
+        {
+            var tn = intent?.GetStringExtra("tn");
+            if (!string.IsNullOrEmpty(tn))
+                ViewModel.Prepare(JsonConvert.DeserializeObject<MainContainerViewModelNavParam>(tn));
+        }
+
+        private void OnNewVersion(NewVersionMessage message)
+        {
+            var ok = new MvxCommand(() => DownloadNewVersion(message.Url));
+            if (message.IsMandatoryUpdate)
+                ShowAlert(new AlertMandatoryUpgrade(TextSource.GetText("Msg_Update"), message.ReleaseNotes, ok));
+            else
+                ShowAlert(new Alert(TextSource.GetText("Msg_Update"), message.ReleaseNotes, TextSource.GetText("Msg_Update"), TextSource.GetText("Msg_SkipUpdate"), ok));
+        }
+
+        /// <summary>
+        /// Downloads the new version with its progress shown, then hands the file to the installer.
+        /// </summary>
+        private void DownloadNewVersion(string url)
+        {
+            var id = Guid.NewGuid();
+            var path = System.IO.Path.Combine(CacheDir.AbsolutePath, System.IO.Path.GetFileName(new Uri(url).LocalPath));
+            var downloadHelper = Mvx.IoCProvider.Resolve<IDownloadHelper>();
+            var progress = new DownloadProgress(() => downloadHelper.CancelTask(id));
+            ShowAlert(progress);
+            downloadHelper.CreateDownloadTask(id, url, path,
+                () => RunOnUiThread(() => { progress.Dismiss(); Install(path); }),
+                ex => RunOnUiThread(() => { progress.Dismiss(); ShowAlert(new Alert(TextSource.GetText("Msg_Ooops"), TextSource.GetText("Error_Download", url))); }),
+                percent => RunOnUiThread(() => progress.Progress = percent),
+                () => RunOnUiThread(() => progress.Dismiss()));
+        }
+
+        private void Install(string path)
+        {
+            Mvx.IoCProvider.Resolve<IMvxMessenger>().Publish(new VersionDownloadedMessage(path, this));
+            var intent = new Intent(Intent.ActionView);
+            intent.SetDataAndType(Android.Net.Uri.FromFile(new Java.IO.File(path)), "application/vnd.android.package-archive");
+            intent.SetFlags(ActivityFlags.NewTask | ActivityFlags.GrantReadUriPermission);
+            StartActivity(intent);
+        }
+
+        private void ShowAlert(AndroidX.Fragment.App.DialogFragment alert)
+        {
+            alert.Show(SupportFragmentManager, "alert");
+        }
+
+        public void CloseDrawers()
+        {
+            DrawerLayout.CloseDrawers();
+        }
+
+        public void HideSoftKeyboard()
+        {
+            CurrentFocus?.ClearFocus();
+        }
+
+        /// <summary>
+        /// Back closes an open drawer, then walks back the page's history, then leaves.
+        /// </summary>
+        public override void OnBackPressed()
+        {
+            if (DrawerLayout.IsDrawerOpen(GravityCompat.Start) || DrawerLayout.IsDrawerOpen(GravityCompat.End))
+            {
+                CloseDrawers();
+                return;
+            }
+            var main = SupportFragmentManager.Fragments.OfType<MainFragment>().LastOrDefault();
+            if (main != null && main.CheckIfCanGoBack())
+            {
+                main.GoBack();
+                return;
+            }
+            base.OnBackPressed();
+        }
+
+        /// <summary>
+        /// The page asked for a file: the chooser's answer goes back through FilePathCallback.
+        /// </summary>
+        public void ShowFileChooser(bool camera)
+        {
+            StartActivityForResult(Intent.CreateChooser(FileChooserParams.CreateIntent(), TextSource.GetText("Msg_FileChooser")), FileChooserRequest);
+        }
+
+        protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)
+        {
+            base.OnActivityResult(requestCode, resultCode, data);
+            if (requestCode == FileChooserRequest && FilePathCallback != null)
+            {
+                FilePathCallback.OnReceiveValue(WebChromeClient.FileChooserParams.ParseResult((int)resultCode, data));
+                FilePathCallback = null;
+            }
+        }
+    }
+}
