@@ -17,8 +17,10 @@ namespace BrariFen.Mobile.Client.Tests
         public void SetupRunsToItsEndWithTheShippedManifest()
         {
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Path.GetTempPath(), "brarifen-tests", Guid.NewGuid().ToString("N")));
+            Android.Content.PM.PackageManager.ManifestPath = null;
             MvxAndroidSetupSingleton.Reset();
             AppSession.Data = new AppSessionData();
+            AppSession.ApiStarted = false;
 
             new MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer).OnCreate();
 

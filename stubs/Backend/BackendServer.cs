@@ -382,7 +382,8 @@ namespace Backend
                 case "POST outage": Running = bool.Parse(q["running"] ?? "true"); return Json(new { Running });
                 case "POST messenger": MessengerDown = bool.Parse(q["down"] ?? "true"); return Json(new { MessengerDown });
                 case "POST codelifetime": CodeLifetimeSecs = int.Parse(q["secs"]); return Json(new { CodeLifetimeSecs });
-                default: return Text(404, "Admin calls: GET deliveries|audits|sessions|state, POST outage?running=, messenger?down=, codelifetime?secs=");
+                case "POST version": _data["app"]["currentVersion"] = q["current"]; return Json(new { current = q["current"] });
+                default: return Text(404, "Admin calls: GET deliveries|audits|sessions|state, POST outage?running=, messenger?down=, codelifetime?secs=, version?current=");
             }
         }
 

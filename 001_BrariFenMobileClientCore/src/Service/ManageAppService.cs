@@ -306,7 +306,6 @@ namespace BrariFen.Mobile.Client.Core.Service
             // The sign-on time starts at the moment of local sign-in. UpdatePlayerInfo later
             // corrects it from the server.
             AppSession.Data.SignOnTime = DateTime.Now;
-            _appGuard.ScheduleCheck(3);
 
 
             // Subscriptions are resolved before the profile is saved, so the saved profile
@@ -318,6 +317,8 @@ namespace BrariFen.Mobile.Client.Core.Service
             // Authentication is flagged only after the profile is saved. Listeners to the sign-in
             // message then see a complete session.
             AppSession.IsAuthenticated = res.IsSuccesfull;
+            // The guard starts once the player counts as signed in, or its first check finds no one.
+            _appGuard.ScheduleCheck(3);
             _messenger.Publish(new UserSignInMessage(this, "todo"));
         }
 
