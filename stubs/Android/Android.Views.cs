@@ -109,7 +109,7 @@ public class View : Java.Lang.Object
     {
         Context = context ?? Application.Context;
         if (attrs == null) return;
-        if (Attr.Get(attrs, "id") is string id) Id = Attr.Id(id);
+        if (Attr.Raw(attrs, "id") is string id) Id = Attr.Id(id);
         _visibility = Attr.Get(attrs, "visibility") switch { "gone" => ViewStates.Gone, "invisible" => ViewStates.Invisible, _ => ViewStates.Visible };
         _enabled = Attr.Bool(attrs, "enabled", true);
         Alpha = Attr.Float(attrs, "alpha", 1f);

@@ -194,8 +194,9 @@ namespace AndroidHost
             switch (command)
             {
                 case "screen": return _loop.Invoke(Screen);
-                case "tap": return OnView(arg, view => { for (var v = view; v != null && !v.PerformClick(); v = v.Parent as View) { } });
-                case "longtap": return OnView(arg, view => { for (var v = view; v != null && !v.PerformLongClick(); v = v.Parent as View) { } });
+                case "tap": return OnView(Join(arg, rest), view => { for (var v = view; v != null && !v.PerformClick(); v = v.Parent as View) { } });
+                case "longtap": return OnView(Join(arg, rest), view => { for (var v = view; v != null && !v.PerformLongClick(); v = v.Parent as View) { } });
+                case "tapoutside": return OnView(arg, view => { foreach (var action in new[] { MotionEventActions.Down, MotionEventActions.PointerUp, MotionEventActions.Up }) view.DispatchTouchEvent(MotionEvent.Obtain(0, 0, action, -1, -1, 0)); });
                 case "type": return OnView(arg, view => ((TextView)view).Text = rest ?? "");
                 case "ime": return OnView(arg, view => ((TextView)view).OnEditorAction(Android.Views.InputMethods.ImeAction.Done));
                 case "back": return Act(() => { var dialog = Dialog.OpenDialogs.LastOrDefault(); if (dialog != null) dialog.OnBackPressed(); else _stack.Last().OnBackPressed(); });
@@ -211,6 +212,8 @@ namespace AndroidHost
                 default: return $"unknown command: {command}\n";
             }
         }
+
+        static string Join(string arg, string rest) => rest == null ? arg : arg + " " + rest;
 
         string Act(Action action)
         {
@@ -229,8 +232,12 @@ namespace AndroidHost
             return roots;
         }
 
-        /// <summary>The view with that id name, topmost first.</summary>
-        View FindView(string idName) => Roots().Reverse().SelectMany(Visible).FirstOrDefault(v => IdName(v) == idName);
+        /// <summary>The view with that id name, else the one showing that text, topmost first.</summary>
+        View FindView(string idName)
+        {
+            var views = Roots().Reverse().SelectMany(Visible).ToList();
+            return views.FirstOrDefault(v => IdName(v) == idName) ?? views.FirstOrDefault(v => v is TextView text && text.Text == idName);
+        }
 
         IEnumerable<WebView> WebViews() => _stack.Count == 0 ? new WebView[0] : Visible(_stack.Last().Window.DecorView).OfType<WebView>();
 

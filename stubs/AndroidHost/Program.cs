@@ -1,7 +1,7 @@
 // AndroidHost (stand-in for the phone): starts the app and reads commands from standard input.
-// Commands: screen, tap ID, longtap ID, type ID TEXT, ime ID, back, rotate, js NAME JSON, link URL,
+// Commands: screen, tap ID, longtap ID, tapoutside ID, type ID TEXT, ime ID, back, rotate, js NAME JSON, link URL,
 // push JSON, opennotification N, finger ok|fail, broadcast ACTION, restart, wait MS, quit.
-// What the app logs goes to standard error; what the screen shows goes to standard output.
+// ID is a view's id name, or for tap and longtap the text it shows. What the app logs goes to standard error; what the screen shows goes to standard output.
 using System;
 
 namespace AndroidHost

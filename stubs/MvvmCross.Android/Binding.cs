@@ -50,6 +50,8 @@ namespace MvvmCross.Binding
             DataContext = source;
         }
 
+        public IMvxTargetBinding TargetBinding => _target;
+
         public object DataContext
         {
             get => _source;
@@ -96,15 +98,23 @@ namespace MvvmCross.Binding
                 UpdateTarget();
         }
 
+        /// <summary>A binding that fails is logged and left, as MvvmCross does.</summary>
         public void UpdateTarget()
         {
             if (_target.Target == null)
                 return;
-            var value = ReadSource();
-            if (_converter != null)
-                value = _converter.Convert(value, _target.TargetType, _converterParameter, CultureInfo.CurrentUICulture);
             _updatingTarget = true;
-            try { _target.SetValue(value); }
+            try
+            {
+                var value = ReadSource();
+                if (_converter != null)
+                    value = _converter.Convert(value, _target.TargetType, _converterParameter, CultureInfo.CurrentUICulture);
+                _target.SetValue(value);
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine($"mvx Warn: binding {_path} on {_target.Target?.GetType().Name} failed: {(ex.InnerException ?? ex).Message}");
+            }
             finally { _updatingTarget = false; }
         }
 
@@ -138,7 +148,7 @@ namespace MvvmCross.Binding
             {
                 var pieces = part.Split(',').Select(p => p.Trim()).ToList();
                 var head = pieces[0].Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
-                string converterName = null, parameter = null, mode = null;
+                string converterName = null, parameter = null, mode = null, commandParameter = null;
                 foreach (var option in pieces.Skip(1))
                 {
                     var kv = option.Split(new[] { '=' }, 2);
@@ -148,10 +158,14 @@ namespace MvvmCross.Binding
                         case "Converter": converterName = value; break;
                         case "ConverterParameter": parameter = value; break;
                         case "Mode": mode = value; break;
+                        case "CommandParameter": commandParameter = value; break;
                     }
                 }
-                yield return Create(view, head[0], head.Length > 1 ? head[1] : "", dataContext, converterName, parameter,
+                var binding = Create(view, head[0], head.Length > 1 ? head[1] : "", dataContext, converterName, parameter,
                     mode == null ? MvxBindingMode.Default : (MvxBindingMode)Enum.Parse(typeof(MvxBindingMode), mode));
+                if (binding.TargetBinding is MvxEventCommandTargetBinding command)
+                    command.CommandParameter = commandParameter;
+                yield return binding;
             }
         }
 
@@ -263,10 +277,12 @@ namespace MvvmCross.Binding.Bindings.Target
 
         public override Type TargetType => typeof(ICommand);
 
+        public object CommandParameter { get; set; }
+
         void OnEvent()
         {
-            if (_command != null && _command.CanExecute(null))
-                _command.Execute(null);
+            if (_command != null && _command.CanExecute(CommandParameter))
+                _command.Execute(CommandParameter);
         }
 
         protected override void SetValueImpl(object target, object value) => _command = value as ICommand;
@@ -383,13 +399,13 @@ namespace MvvmCross.Binding.Bindings.Target.Construction
             {
                 case "Text" when target is TextView text: return new MvxTextTargetBinding(text);
                 case "Checked" when target is CompoundButton button: return new MvxCheckedTargetBinding(button);
-                case "Visible" when target is View view: return new MvxVisibleTargetBinding(view, false);
-                case "Hidden" when target is View view: return new MvxVisibleTargetBinding(view, true);
             }
             var type = target.GetType();
             var property = type.GetProperty(targetName);
             if (property != null && property.CanWrite)
                 return new MvxPropertyInfoTargetBinding(target, property);
+            if (target is View view && (targetName == "Visible" || targetName == "Hidden"))
+                return new MvxVisibleTargetBinding(view, targetName == "Hidden");
             var eventInfo = type.GetEvent(targetName);
             if (eventInfo != null)
                 return new MvxEventCommandTargetBinding(target, eventInfo);

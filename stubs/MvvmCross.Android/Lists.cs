@@ -19,7 +19,7 @@ namespace MvvmCross.Platforms.Android.Binding.Views
     public class MvxExpandableListAdapter : BaseExpandableListAdapter
     {
         IEnumerable _itemsSource;
-        readonly List<IMvxAndroidBindingContext> _itemContexts = new List<IMvxAndroidBindingContext>();
+        readonly Dictionary<string, IMvxAndroidBindingContext> _rowContexts = new Dictionary<string, IMvxAndroidBindingContext>();
 
         public MvxExpandableListAdapter(Context context) : this(context, null) { }
 
@@ -75,19 +75,20 @@ namespace MvvmCross.Platforms.Android.Binding.Views
 
         public override bool IsChildSelectable(int groupPosition, int childPosition) => true;
 
-        /// <summary>A row inflated from its template and bound to its item.</summary>
-        protected virtual View GetBindableView(object dataContext, int templateId, ViewGroup parent)
+        /// <summary>A row inflated from its template and bound to its item; the row's earlier bindings end.</summary>
+        protected virtual View GetBindableView(string row, object dataContext, int templateId, ViewGroup parent)
         {
-            var context = new MvxAndroidBindingContext(Context, dataContext);
-            _itemContexts.Add(context);
+            if (_rowContexts.TryGetValue(row, out var old))
+                old.ClearAllBindings();
+            var context = _rowContexts[row] = new MvxAndroidBindingContext(Context, dataContext);
             return context.BindingInflate(templateId, parent, false);
         }
 
         public override View GetGroupView(int groupPosition, bool isExpanded, View convertView, ViewGroup parent)
-            => GetBindableView(GetRawGroup(groupPosition), GroupTemplateId, parent);
+            => GetBindableView(groupPosition.ToString(), GetRawGroup(groupPosition), GroupTemplateId, parent);
 
         public override View GetChildView(int groupPosition, int childPosition, bool isLastChild, View convertView, ViewGroup parent)
-            => GetBindableView(GetRawItem(groupPosition, childPosition), ItemTemplateId, parent);
+            => GetBindableView(groupPosition + "/" + childPosition, GetRawItem(groupPosition, childPosition), ItemTemplateId, parent);
     }
 
     /// <summary>An expandable list whose rows come from ItemsSource through its adapter.</summary>
@@ -123,9 +124,11 @@ namespace MvvmCross.Platforms.Android.Binding.Views
             base.SetAdapter(adapter);
         }
 
+        /// <summary>A group with children opens or closes; one without runs GroupClick.</summary>
         protected override bool OnGroupClicked(int groupPosition)
         {
-            Run(GroupClick, ExpandableListAdapter.GetRawGroup(groupPosition));
+            if (ExpandableListAdapter.GetChildrenCount(groupPosition) == 0)
+                Run(GroupClick, ExpandableListAdapter.GetRawGroup(groupPosition));
             return base.OnGroupClicked(groupPosition);
         }
 

@@ -3,6 +3,7 @@ using BrariFen.Mobile.Client.Core.Service;
 using MvvmCross.Logging;
 using MvvmCross.Navigation;
 using MvvmCross.Plugin.Messenger;
+using System.Threading.Tasks;
 
 namespace BrariFen.Mobile.Client.Core.ViewModels.Menu
 {
@@ -11,12 +12,34 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Menu
     /// </summary>
     public class UserViewModel : MenuViewModel
     {
+        readonly IManageAppService _manageAppService;
+        readonly IMvxLog _log;
+        readonly MvxSubscriptionToken _appStartedToken;
         bool _isFragmentVisible;
 
         public UserViewModel(IMvxNavigationService navigationService, IManageAppService manageUserService, IMvxMessenger messenger, IMvxLog log,
             IPropertyReader propertyReader, IPhoneApi phoneApi, IMailApi mailApi, ILogService logservice)
             : base(navigationService, manageUserService, messenger, log, propertyReader, phoneApi, mailApi, logservice)
         {
+            _manageAppService = manageUserService;
+            _log = log;
+            _appStartedToken = messenger.Subscribe<AppStartedMessage>(m => RefreshUserMenu());
+        }
+
+        /// <summary>
+        /// The panel lists the player menu of the start result.
+        /// </summary>
+        public override async Task Initialize()
+        {
+            await base.Initialize();
+            RefreshUserMenu();
+        }
+
+        void RefreshUserMenu()
+        {
+            var menu = _manageAppService.GetUserMenu();
+            if (menu != null)
+                Menu = MenuHelper.CreateMenu(menu, _log);
         }
 
         public bool IsFragmentVisible

@@ -11,7 +11,9 @@ using AndroidX.Core.View;
 using AndroidX.DrawerLayout.Widget;
 using BrariFen.Mobile.Client.Core;
 using BrariFen.Mobile.Client.Core.Proxy;
+using BrariFen.Mobile.Client.Core.Service;
 using BrariFen.Mobile.Client.Core.ViewModels.Main;
+using BrariFen.Mobile.Client.Core.ViewModels.Menu;
 using BrariFen.Mobile.Client.Droid.Control;
 using BrariFen.Mobile.Client.Droid.Views.Helpers;
 using MvvmCross;
@@ -31,8 +33,8 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
     public class MainContainerActivity : BaseActivity<MainContainerViewModel>, IDrawerActivity
     {
         private const int FileChooserRequest = 112;
-        private IDisposable _sdialogToken, _rightDrawerToken, _subscribeToken, _errorToken;
-        private MvxSubscriptionToken _errorMessageToken, _backgroundToken, _newVersionToken;
+        private IDisposable _sdialogToken, _rightDrawerToken, _subscribeToken, _errorToken, _menuButtonsToken, _propertyToken;
+        private MvxSubscriptionToken _errorMessageToken, _backgroundToken, _newVersionToken, _accountVisibilityToken;
 
         protected override int ActivityLayoutId => Resource.Layout.MainContainerLayout;
 
@@ -50,10 +52,15 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
             base.OnCreate(bundle);
             DrawerLayout = FindViewById<DrawerLayout>(Resource.Id.drawer_layout);
             FindViewById<View>(Resource.Id.toolbar_menu).Click += (s, e) => DrawerLayout.OpenDrawer(GravityCompat.Start);
+            var userPanelToggle = new EndDrawerToggle(this, DrawerLayout, Toolbar, Resource.String.open_user_panel, Resource.String.close_user_panel);
+            DrawerLayout.AddDrawerListener(userPanelToggle);
+            userPanelToggle.SyncState();
 
             _sdialogToken = ViewModel.SDialogInteract.WeakSubscribe((s, e) => ShowAlert(new Alert(TextSource.GetText("Msg_Warning"), TextSource.GetText(e.Value),
                 TextSource.GetText("Alert_OK"), TextSource.GetText("Alert_Cancel"), new MvxCommand(() => ViewModel.SignOutCommand.Execute()))));
-            _rightDrawerToken = ViewModel.RightDrawerInteract.WeakSubscribe((s, e) => DrawerLayout.OpenDrawer(GravityCompat.End));
+            _rightDrawerToken = ViewModel.RightDrawerInteract.WeakSubscribe((s, e) => OpenUserPanel());
+            _menuButtonsToken = ViewModel.RefreshMenuButtons.WeakSubscribe((s, e) => RunOnUiThread(RefreshMenuButtons));
+            _propertyToken = ViewModel.WeakSubscribe((s, e) => RunOnUiThread(RefreshMenuButtons));
             _subscribeToken = ViewModel.SubscribeInteract.WeakSubscribe((s, e) => ShowAlert(new Alert(TextSource.GetText("Alert_SystemMsg"), TextSource.GetText("Msg_NotSettings"),
                 TextSource.GetText("Msg_BtnSettings"), TextSource.GetText("Msg_BtnNextTime"), new MvxCommand(() => ViewModel.GoToSettingsCommand.Execute()),
                 new MvxCommand(() => Core.Service.AppSession.SubscribeLater = true))));
@@ -63,6 +70,7 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
             _errorMessageToken = messenger.SubscribeOnMainThread<ErrorMessage>(m => ShowAlert(new Alert(TextSource.GetText("Msg_Ooops"), m.Message)));
             _backgroundToken = messenger.SubscribeOnMainThread<BackgroundActivityMessage>(m => FindViewById<View>(Resource.Id.background_progress).Visibility = m.IsActive ? ViewStates.Visible : ViewStates.Gone);
             _newVersionToken = messenger.SubscribeOnMainThread<NewVersionMessage>(OnNewVersion);
+            _accountVisibilityToken = messenger.SubscribeOnMainThread<ToggleAccountVisibilityMessage>(m => RefreshMenuButtons());
 
             ReadNotification(Intent);
             ViewModel.ShowMenuCommand.Execute();
@@ -73,6 +81,44 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
         {
             base.OnNewIntent(intent);
             ReadNotification(intent);
+        }
+
+        /// <summary>
+        /// The toolbar's header buttons for the sign-in state: the player's button shows the balance
+        /// and opens sign-in or the user panel, the messages button shows the count.
+        /// </summary>
+        private void RefreshMenuButtons()
+        {
+            var header = FindViewById<LinearLayout>(Resource.Id.header_menu);
+            header.RemoveAllViews();
+            foreach (var item in MenuHelper.Filter(ViewModel.HeaderMenu, ViewModel.IsAuthenticated))
+            {
+                var button = new BadgeToolbarButton(this) { Text = item.Title, Icon = ImagePathConverter.EncodeIcon(item.Icon ?? string.Empty) };
+                button.Id = Resources.GetIdentifier(item.Icon, "id", PackageName);
+                if (item.MenuActionType == MenuActionType.Messages)
+                {
+                    button.Count = ViewModel.NotificationCount;
+                    button.Visible = ViewModel.IsNotificationAvailable;
+                }
+                if ("header_player_icon".Equals(item.Icon))
+                {
+                    button.Currency = ViewModel.UserButtonCurrency;
+                    button.Value = ViewModel.UserButton;
+                    button.IsValueHidden = !Core.Service.AppSession.IsAccountVisible;
+                    button.Click += (s, e) => ViewModel.UserCommand.Execute(item);
+                }
+                else
+                    button.Click += (s, e) => ViewModel.HeaderMenuCommand.Execute(item);
+                header.AddView(button);
+            }
+        }
+
+        private void OpenUserPanel()
+        {
+            var userPanel = SupportFragmentManager.Fragments.OfType<Menu.UserFragment>().FirstOrDefault();
+            if (userPanel != null)
+                userPanel.ViewModel.IsFragmentVisible = true;
+            DrawerLayout.OpenDrawer(GravityCompat.End);
         }
 
         /// <summary>
