@@ -105,8 +105,13 @@ namespace AndroidHost
                 Event("intent: " + Describe(intent));
                 return;
             }
-            var top = _stack.LastOrDefault();
             var singleTop = type.GetCustomAttribute<ActivityAttribute>()?.LaunchMode == Android.Content.PM.LaunchMode.SingleTop || intent.Flags.HasFlag(ActivityFlags.SingleTop);
+            // ClearTop: the activities over an existing one of that class go away.
+            var existing = _stack.LastOrDefault(a => a.GetType() == type);
+            if (intent.Flags.HasFlag(ActivityFlags.ClearTop) && existing != null)
+                foreach (var above in _stack.Skip(_stack.IndexOf(existing) + (singleTop ? 1 : 0)).Reverse().ToList())
+                    Destroy(above);
+            var top = _stack.LastOrDefault();
             if (top != null && top.GetType() == type && singleTop)
             {
                 top.PerformPause();

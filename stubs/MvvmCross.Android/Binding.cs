@@ -465,14 +465,22 @@ namespace MvvmCross.WeakSubscription
             source.PropertyChanged += handler;
             return new MvxNotifyPropertyChangedEventSubscription(() => source.PropertyChanged -= handler);
         }
+    }
+}
 
-        public static IDisposable WeakSubscribe(this MvvmCross.ViewModels.IMvxInteraction source, EventHandler eventHandler)
+namespace MvvmCross.ViewModels
+{
+    using MvvmCross.WeakSubscription;
+
+    public static class MvxInteractionSubscriptionExtensions
+    {
+        public static IDisposable WeakSubscribe(this IMvxInteraction source, EventHandler eventHandler)
         {
             source.Requested += eventHandler;
             return new MvxNotifyPropertyChangedEventSubscription(() => source.Requested -= eventHandler);
         }
 
-        public static IDisposable WeakSubscribe<T>(this MvvmCross.ViewModels.IMvxInteraction<T> source, EventHandler<MvvmCross.Base.MvxValueEventArgs<T>> eventHandler)
+        public static IDisposable WeakSubscribe<T>(this IMvxInteraction<T> source, EventHandler<MvvmCross.Base.MvxValueEventArgs<T>> eventHandler)
         {
             source.Requested += eventHandler;
             return new MvxNotifyPropertyChangedEventSubscription(() => source.Requested -= eventHandler);

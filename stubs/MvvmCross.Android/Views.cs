@@ -319,10 +319,13 @@ namespace MvvmCross.Platforms.Android.Presenters
                 ShowFragment((AppCompatActivity)host, viewType, viewModel, attribute);
                 return Task.FromResult(true);
             }
+            // The host activity is brought back (or started) and shows the fragment once it is up.
             lock (_pendingFragments)
                 _pendingFragments.Add(new KeyValuePair<Type, IMvxViewModel>(viewType, viewModel));
-            var hostViewModel = Mvx.IoCProvider.Resolve<IMvxViewModelLoader>().LoadViewModel(attribute.ActivityHostViewModelType, null, null);
-            ShowActivity(ViewTypeFor(attribute.ActivityHostViewModelType), hostViewModel);
+            var context = (Context)host ?? global::Android.App.Application.Context;
+            var intent = new Intent(context, ViewTypeFor(attribute.ActivityHostViewModelType));
+            intent.AddFlags(ActivityFlags.ClearTop | ActivityFlags.SingleTop);
+            context.StartActivity(intent);
             return Task.FromResult(true);
         }
 

@@ -8,7 +8,6 @@ using Android.Widget;
 using Android.OS;
 using Android.Text;
 using Android.Content.PM;
-using BrariFen.Mobile.Client.Core.ViewData;
 using MvvmCross.ViewModels;
 using MvvmCross;
 using BrariFen.Mobile.Client.Core.ViewModels.Main;
@@ -98,7 +97,7 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
                 // LoginViewInteractType, which is read when the message arrives.
                 _token = this.ViewModel.MessageInteraction.WeakSubscribe((obj, args) =>
                 {
-                    if (this.ViewModel.LoginViewInteractType == LoginViewInteractType.ShowLoginResult)
+                    if (this.ViewModel.LoginViewInteractType == LoginViewInteractType.LoginError)
                     {
                         // Two separate UI posts reset both the login and send-code progress
                         // buttons, because a result can end either the password step or the code
@@ -116,22 +115,26 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
                         var alert = new Alert("", ViewModel.Message, true, false);
                         alert.Show(SupportFragmentManager, "alert");
                     }
-                    else if (this.ViewModel.LoginViewInteractType == LoginViewInteractType.Loading)
+                    else if (this.ViewModel.LoginViewInteractType == LoginViewInteractType.StartLoginProgerss)
                     {
                         Xamarin.Essentials.MainThread.BeginInvokeOnMainThread(() =>
                         {
                             new ProgressButton(this.btnLogin).ButtonActivated();
                         });
                     }
-                    else if (this.ViewModel.LoginViewInteractType == LoginViewInteractType.FinishedLogin)
+                    else if (this.ViewModel.LoginViewInteractType == LoginViewInteractType.StopLoginProgerss)
                     {
                         Xamarin.Essentials.MainThread.BeginInvokeOnMainThread(() =>
                         {
                             new ProgressButton(this.btnLogin).ButtonFinished(ViewModel.LoginViewInteractType);
                         });
+                        Xamarin.Essentials.MainThread.BeginInvokeOnMainThread(() =>
+                        {
+                            new ProgressButtonTwoFactor(this.btnSendCode).ButtonFinished();
+                        });
 
                     }
-                    else if (this.ViewModel.LoginViewInteractType == LoginViewInteractType.MultiPlayerToken || this.ViewModel.LoginViewInteractType == LoginViewInteractType.SecondFactorAuthenticationToken)
+                    else if (this.ViewModel.LoginViewInteractType == LoginViewInteractType.WaitForTwoFactorCode)
                     {
                         Xamarin.Essentials.MainThread.BeginInvokeOnMainThread(() =>
                         {
@@ -141,7 +144,7 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
                         });
 
                     }
-                    else if (this.ViewModel.LoginViewInteractType == LoginViewInteractType.Exception)
+                    else if (this.ViewModel.LoginViewInteractType == LoginViewInteractType.BackToLogin)
                     {
                         Xamarin.Essentials.MainThread.BeginInvokeOnMainThread(() =>
                         {
@@ -149,21 +152,29 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
                             SwitchLayouts(Layouts.Login);
                         });
                     }
-                    else if (this.ViewModel.LoginViewInteractType == LoginViewInteractType.StartVerifySMS)
+                    else if (this.ViewModel.LoginViewInteractType == LoginViewInteractType.StartSendCodeProgerss)
                     {
                         Xamarin.Essentials.MainThread.BeginInvokeOnMainThread(() =>
                         {
                             new ProgressButtonTwoFactor(this.btnSendCode).ButtonActivated();
                         });
                     }
-                    else if (this.ViewModel.LoginViewInteractType == LoginViewInteractType.EndVerifySMS)
+                    else if (this.ViewModel.LoginViewInteractType == LoginViewInteractType.StopSendCodeProgerss)
                     {
                         Xamarin.Essentials.MainThread.BeginInvokeOnMainThread(() =>
                         {
                             new ProgressButtonTwoFactor(this.btnSendCode).ButtonFinished();
                         });
                     }
-                    else if (this.ViewModel.LoginViewInteractType == LoginViewInteractType.TimerExpired)
+                    else if (this.ViewModel.LoginViewInteractType == LoginViewInteractType.ResendTwoFactorCode)
+                    {
+                        Xamarin.Essentials.MainThread.BeginInvokeOnMainThread(() =>
+                        {
+                            new Alert("", ViewModel.Message, true, false).Show(SupportFragmentManager, "alert");
+                            SwitchLayouts(Layouts.TwoFactor);
+                        });
+                    }
+                    else if (this.ViewModel.LoginViewInteractType == LoginViewInteractType.TwoFactorCodeExpired)
                     {
                         Xamarin.Essentials.MainThread.BeginInvokeOnMainThread(() =>
                         {
@@ -203,7 +214,7 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
         /// </summary>
         async Task ShowBiometrics()
         {
-            if (AppSession.Data.LoginMethod == LoginMethod.Biometric)
+            if (AppSession.Data.LoginMethod == LoginMethod.Biometriclogin)
             {
                 TextInputLayout editUsernameLayout = FindViewById<TextInputLayout>(Resource.Id.editUsernameLayout);
                 TextView textUsername = FindViewById<TextView>(Resource.Id.textUsername);
@@ -437,7 +448,7 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
             _editUsername.Enabled = false;
             _editPassword.Enabled = false;
             _progressBar.Visibility = ViewStates.Visible;
-            if (AppSession.Data.LoginMethod == LoginMethod.Biometric)
+            if (AppSession.Data.LoginMethod == LoginMethod.Biometriclogin)
             {
                 btnFingerprint.Visibility = ViewStates.Gone;
             }
@@ -453,9 +464,9 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
             _editUsername.Enabled = true;
             _editPassword.Enabled = true;
             _progressBar.Visibility = ViewStates.Gone;
-            if (AppSession.Data.LoginMethod == LoginMethod.Biometric)
+            if (AppSession.Data.LoginMethod == LoginMethod.Biometriclogin)
             {
-                if (interactType != LoginViewInteractType.FinishedLogin && interactType != LoginViewInteractType.MultiPlayerToken)
+                if (interactType != LoginViewInteractType.StopLoginProgerss && interactType != LoginViewInteractType.WaitForTwoFactorCode)
                 {
                     btnFingerprint.Visibility = ViewStates.Visible;
                 }

@@ -20,6 +20,7 @@ using MvvmCross;
 using MvvmCross.Commands;
 using MvvmCross.Localization;
 using MvvmCross.Plugin.Messenger;
+using MvvmCross.ViewModels;
 using MvvmCross.WeakSubscription;
 using Newtonsoft.Json;
 
@@ -61,7 +62,7 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
             _rightDrawerToken = ViewModel.RightDrawerInteract.WeakSubscribe((s, e) => OpenUserPanel());
             _menuButtonsToken = ViewModel.RefreshMenuButtons.WeakSubscribe((s, e) => RunOnUiThread(RefreshMenuButtons));
             _propertyToken = ViewModel.WeakSubscribe((s, e) => RunOnUiThread(RefreshMenuButtons));
-            _subscribeToken = ViewModel.SubscribeInteract.WeakSubscribe((s, e) => ShowAlert(new Alert(TextSource.GetText("Alert_SystemMsg"), TextSource.GetText("Msg_NotSettings"),
+            _subscribeToken = ViewModel.SubscribeInteract.WeakSubscribe((s, e) => ShowAlert("subscribe", new Alert(TextSource.GetText("Alert_SystemMsg"), TextSource.GetText("Msg_NotSettings"),
                 TextSource.GetText("Msg_BtnSettings"), TextSource.GetText("Msg_BtnNextTime"), new MvxCommand(() => ViewModel.GoToSettingsCommand.Execute()),
                 new MvxCommand(() => Core.Service.AppSession.SubscribeLater = true))));
             _errorToken = ViewModel.ErrorInteract.WeakSubscribe((s, e) => ShowAlert(new Alert(TextSource.GetText("Msg_Ooops"), e.Value)));
@@ -169,6 +170,15 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
         private void ShowAlert(AndroidX.Fragment.App.DialogFragment alert)
         {
             alert.Show(SupportFragmentManager, "alert");
+        }
+
+        /// <summary>
+        /// A prompt that is asked again while it shows is not shown twice.
+        /// </summary>
+        private void ShowAlert(string tag, AndroidX.Fragment.App.DialogFragment alert)
+        {
+            if (SupportFragmentManager.FindFragmentByTag(tag) == null)
+                alert.Show(SupportFragmentManager, tag);
         }
 
         public void CloseDrawers()
