@@ -58,7 +58,7 @@ namespace BrariFen.Mobile.Client.Droid
                 selectorIntent.SetData(Android.Net.Uri.Parse("url"));
 
                 Intent emailIntent = new Intent(Intent.ActionSend);
-                emailIntent.PutExtra(Intent.ExtraEmail, new string[] { currenturl.ToLowerInvariant().Replace("mailto://", "") });
+                emailIntent.PutExtra(Intent.ExtraEmail, new string[] { requesturl.Substring("mailto:".Length).Split('?')[0] });
                 emailIntent.AddFlags(ActivityFlags.GrantReadUriPermission);
                 emailIntent.AddFlags(ActivityFlags.GrantWriteUriPermission);
                 emailIntent.Selector = selectorIntent;

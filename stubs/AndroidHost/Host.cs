@@ -163,9 +163,25 @@ namespace AndroidHost
             activity.PerformResume();
         }
 
+        readonly Dictionary<WebView, int> _scriptsSeen = new Dictionary<WebView, int>();
+
+        /// <summary>The scripts the app sent to the page since the last command.</summary>
+        void ReportScripts()
+        {
+            foreach (var web in WebViews())
+            {
+                string[] scripts;
+                lock (web.Scripts) scripts = web.Scripts.ToArray();
+                _scriptsSeen.TryGetValue(web, out var seen);
+                foreach (var script in scripts.Skip(seen))
+                    Event("page script: " + (script.Length > 300 ? script.Substring(0, 300) + "..." : script));
+                _scriptsSeen[web] = scripts.Length;
+            }
+        }
+
         static string Describe(Intent intent)
         {
-            var extras = intent.Extras?.KeySet().Select(k => $"{k}={Format(intent.Extras.Get(k))}");
+            var extras = intent.Extras?.KeySet().Select(k => $"{k}={Format(intent.Extras.GetStringArray(k) ?? (object)intent.Extras.Get(k))}");
             return intent + (extras != null && extras.Any() ? " extras: " + string.Join(", ", extras) : "");
         }
 
@@ -186,6 +202,7 @@ namespace AndroidHost
             {
                 output = "error: " + (ex is TargetInvocationException tie ? tie.InnerException : ex).Message;
             }
+            _loop.Invoke(() => { ReportScripts(); return true; });
             lock (_events)
             {
                 output = _events + output;

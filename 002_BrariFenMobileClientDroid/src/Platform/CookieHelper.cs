@@ -41,7 +41,8 @@ namespace BrariFen.Mobile.Client.Droid.Platform
                 return slices[slices.Length - 2] + "." + slices[slices.Length - 1];
             }
 
-            return url;
+            // A host without a parent domain (such as localhost) is its own domain.
+            return new Uri(url).Host;
         }
 
         /// <summary>
@@ -69,7 +70,9 @@ namespace BrariFen.Mobile.Client.Droid.Platform
                     if (colonParts.Length != 2) break;
                     var colonname = colonParts[0]?.Trim();
                     var colonval = colonParts[1]?.Trim();
-                    var scookie_domain = "." + GetDomain(url);
+                    var domain = GetDomain(url);
+                    // A domain cookie needs a dotted domain; a single-label host gets a host cookie.
+                    var scookie_domain = domain.Contains(".") ? "." + domain : domain;
                     if (string.IsNullOrWhiteSpace(colonname)) break;
                     httpCookieContainer.Add(new Cookie(colonname, colonval, null, scookie_domain));
                     return;

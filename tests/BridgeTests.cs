@@ -1,0 +1,54 @@
+using BrariFen.Mobile.Client.Core.Service;
+using Firebase.Messaging;
+using Xunit;
+
+namespace BrariFen.Mobile.Client.Tests
+{
+    public class BridgeTests
+    {
+        [Fact]
+        public void PageSignInIsTakenOver()
+        {
+            using var app = new AppHarness();
+            app.Until("header_player_icon");
+            app.Run("link " + app.Backend.BaseUrl + "account/signin?username=alice&password=alice-pass1");
+
+            app.Run("js setPlayerData {\"playerData\":{\"secureId\":\"10001\",\"nickname\":\"Alice\",\"loggedTimeSec\":60,\"primaryAccount\":{\"title\":\"Main\",\"value\":99.5,\"currency\":\"CZK\"}}}");
+
+            Assert.Contains("label TextView \"99.50 CZK\"", app.Until("99.50 CZK"));
+            Assert.True(AppSession.IsAuthenticated);
+            Assert.Equal("10001", AppSession.SecureId);
+            Assert.NotNull(AppSession.Data.SignOnTime);
+        }
+
+        [Fact]
+        public void NotificationSubscriptionsAnswerThePage()
+        {
+            using var app = DrawerTests.SignedIn();
+
+            var set = app.Run("js setNotifications {\"ctx\":\"c7\",\"key1\":\"sport\",\"tagValue\":\"wins-10001\",\"selected\":true,\"data\":\"x\"}");
+            Assert.Contains("nortaria.xamarin.setNotificationResponse', {\"detail\":{\"ctx\":\"c7\"", set);
+            Assert.Contains("wins-10001", FirebaseMessaging.Topics);
+
+            var get = app.Run("js getNotifications {\"ctx\":\"c8\",\"key1\":\"sport\"}");
+            Assert.Contains("{\"detail\":{\"ctx\":\"c8\",\"returnValue\":{\"values\":[{\"tagValue\":\"wins-10001\",\"data\":\"x\"}]}}}", get);
+
+            app.Run("js setNotifications {\"ctx\":\"c9\",\"key1\":\"sport\",\"tagValue\":\"wins-10001\",\"selected\":false}");
+            Assert.DoesNotContain("wins-10001", FirebaseMessaging.Topics);
+        }
+
+        [Fact]
+        public void LinksGoWhereTheyBelong()
+        {
+            using var app = new AppHarness();
+            app.Until("header_player_icon");
+
+            Assert.Contains("act=android.intent.action.VIEW dat=https://external.example/page", app.Run("link https://external.example/page"));
+            Assert.Contains("act=android.intent.action.DIAL dat=tel:+420123", app.Run("link tel:+420123"));
+            Assert.Contains("android.intent.extra.EMAIL=john@example.com", app.Run("link mailto:john@example.com"));
+            Assert.Contains("dat=smsto:123", app.Run("link sms:123?body=hi"));
+            Assert.Contains("url=" + app.Backend.BaseUrl + "pdfviewer?url=" + app.Backend.BaseUrl + "docs/terms.pdf", app.Run("link " + app.Backend.BaseUrl + "docs/terms.pdf") + app.Run("screen"));
+            Assert.Contains("url=" + app.Backend.BaseUrl + "casino", app.Run("link " + app.Backend.BaseUrl + "casino") + app.Run("screen"));
+        }
+    }
+}
