@@ -33,7 +33,14 @@ namespace AndroidHost
             }
         }
 
-        public override void Post(SendOrPostCallback d, object state) => _queue.Add(() => d(state));
+        /// <summary>Work posted once the process has ended is dropped, as it is on a phone.</summary>
+        void Add(Action action)
+        {
+            try { _queue.Add(action); }
+            catch (InvalidOperationException) { }
+        }
+
+        public override void Post(SendOrPostCallback d, object state) => Add(() => d(state));
 
         public override void Send(SendOrPostCallback d, object state) => Invoke(() => { d(state); return true; });
 
@@ -41,7 +48,7 @@ namespace AndroidHost
         public void Run(Action action)
         {
             if (IsMainThread) action();
-            else _queue.Add(action);
+            else Add(action);
         }
 
         public T Invoke<T>(Func<T> func)
@@ -49,7 +56,7 @@ namespace AndroidHost
             if (IsMainThread)
                 return func();
             var result = new TaskCompletionSource<T>();
-            _queue.Add(() => { try { result.SetResult(func()); } catch (Exception ex) { result.SetException(ex); } });
+            Add(() => { try { result.SetResult(func()); } catch (Exception ex) { result.SetException(ex); } });
             return result.Task.GetAwaiter().GetResult();
         }
 

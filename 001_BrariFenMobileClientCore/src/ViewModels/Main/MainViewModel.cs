@@ -436,8 +436,9 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
             }
             else if(obj.Status == NetworkServiceStatus.Outage)
             {
-                // Throws if Url is null or relative, for example before any page was loaded.
-                Uri p = new Uri(Url);
+                // Before any page was loaded there is no current page: the view moves to the
+                // reported address.
+                Uri p = string.IsNullOrEmpty(Url) ? null : new Uri(Url);
                 Uri t = string.IsNullOrEmpty(obj.Url) ? null : new Uri(obj.Url);
 
                 // If the outage concerns the page being shown, or no address was given, the reload
