@@ -33,7 +33,8 @@ namespace Android.Content
         public virtual Resources Resources => Resources.App;
         public virtual Resources.Theme Theme => Resources.Theme.Default;
         public virtual Context ApplicationContext => Application.Context;
-        public Java.IO.File CacheDir => new Java.IO.File(System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData, System.Environment.SpecialFolderOption.Create), "cache"));
+        // As on Android, the cache folder is made when it is asked for.
+        public Java.IO.File CacheDir => new Java.IO.File(System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData, System.Environment.SpecialFolderOption.Create), "cache")).FullName);
         public string GetString(int resId) => Resources.GetString(resId);
 
         public virtual Java.Lang.Object GetSystemService(string name) => name switch

@@ -30,6 +30,7 @@ namespace AndroidHost
         readonly List<Activity> _stack = new List<Activity>();
         readonly StringBuilder _events = new StringBuilder();
         readonly Assembly _app;
+        bool _processRunning;
 
         public Host(Assembly app)
         {
@@ -50,13 +51,19 @@ namespace AndroidHost
         {
             _loop.Invoke(() =>
             {
-                NewProcess();
-                var application = (Application)Activator.CreateInstance(_app.GetTypes().Single(t => t.GetCustomAttribute<ApplicationAttribute>() != null), IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
-                application.OnCreate();
+                StartProcess();
                 StartActivity(Application.Context.PackageManager.GetLaunchIntentForPackage(Application.Context.PackageName));
                 return true;
             });
             _loop.Settle();
+        }
+
+        void StartProcess()
+        {
+            NewProcess();
+            var application = (Application)Activator.CreateInstance(_app.GetTypes().Single(t => t.GetCustomAttribute<ApplicationAttribute>() != null), IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
+            application.OnCreate();
+            _processRunning = true;
         }
 
         /// <summary>What a process holds in memory starts over; files stay.</summary>
@@ -92,6 +99,7 @@ namespace AndroidHost
             {
                 foreach (var activity in _stack.AsEnumerable().Reverse().ToList())
                     Destroy(activity);
+                _processRunning = false;
                 return true;
             });
         }
@@ -316,10 +324,14 @@ namespace AndroidHost
             return "";
         }
 
+        /// <summary>As on Android, a broadcast for a receiver of an app with no process running starts its process first.</summary>
         void Broadcast(string action)
         {
+            var receivers = _app.GetTypes().Where(t => typeof(BroadcastReceiver).IsAssignableFrom(t) && t.GetCustomAttributes<IntentFilterAttribute>().Any(f => f.Actions.Contains(action))).ToList();
+            if (receivers.Count > 0 && !_processRunning)
+                StartProcess();
             var intent = new Intent(action);
-            foreach (var type in _app.GetTypes().Where(t => typeof(BroadcastReceiver).IsAssignableFrom(t) && t.GetCustomAttributes<IntentFilterAttribute>().Any(f => f.Actions.Contains(action))))
+            foreach (var type in receivers)
                 ((BroadcastReceiver)Activator.CreateInstance(type)).OnReceive(Application.Context, intent);
         }
 

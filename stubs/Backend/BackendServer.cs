@@ -42,7 +42,7 @@ namespace Backend
     {
         sealed class Session { public JObject Player; public string Token; public DateTime Started; }
         sealed class Pending { public JObject Player; public string Code; public DateTime Expires; public int Checks; }
-        sealed class Reply { public int Status = 200; public string Type = "application/json"; public byte[] Body; public string Cookie; }
+        sealed class Reply { public int Status = 200; public string Type = "application/json"; public byte[] Body; public string Cookie; public int SendMs; }
 
         static readonly string[] AuditCodes = { "EnableBiometrics", "DisableBiometrics" };
         readonly object _lock = new object();
@@ -152,7 +152,13 @@ namespace Backend
                 res.ContentType = r.Type;
                 if (r.Cookie != null) res.AppendHeader("Set-Cookie", r.Cookie + "; Path=/; HttpOnly");
                 res.ContentLength64 = r.Body.Length;
-                if (req.HttpMethod != "HEAD") await res.OutputStream.WriteAsync(r.Body, 0, r.Body.Length);
+                // A body with SendMs goes out in pieces spread over that time, as over a slow network.
+                var piece = r.SendMs > 0 ? 8192 : Math.Max(1, r.Body.Length);
+                for (int at = 0; req.HttpMethod != "HEAD" && at < r.Body.Length; at += piece)
+                {
+                    if (at > 0) await Task.Delay(r.SendMs * piece / r.Body.Length);
+                    await res.OutputStream.WriteAsync(r.Body, at, Math.Min(piece, r.Body.Length - at));
+                }
                 res.Close();
             }
             catch (Exception) { try { res.Abort(); } catch (Exception) { } }
@@ -367,7 +373,7 @@ namespace Backend
                 return Text(404, "No such file: " + name);
             var bytes = new byte[(long)app["updateSize"]];
             for (int i = 0; i < bytes.Length; i++) bytes[i] = (byte)((i * 31 + i / 256) & 0xFF);
-            return new Reply { Type = "application/vnd.android.package-archive", Body = bytes };
+            return new Reply { Type = "application/vnd.android.package-archive", Body = bytes, SendMs = (int?)app["updateSendMs"] ?? 0 };
         }
 
         Reply Admin(string what, HttpListenerRequest req, bool post)

@@ -83,6 +83,9 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Menu
                 case MenuActionType.AppSettings:
                     await navigationService.Navigate<AppSettingsViewModel>();
                     break;
+                case MenuActionType.Diagnostic:
+                    await navigationService.Navigate<DebugViewModel>();
+                    break;
             }
         }
     }

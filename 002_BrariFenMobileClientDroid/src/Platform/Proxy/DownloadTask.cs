@@ -94,7 +94,8 @@ namespace BrariFen.Mobile.Client.Droid.Platform.Proxy
                 // filesize becomes -1 when the header cannot be converted.
                 GetFileSize(Url);
 
-                await Client.DownloadFileTaskAsync(Url, DownloadPath);
+                // The download's own end, failed or cancelled too, is reported by DownloadFileCompleted alone.
+                Client.DownloadFileAsync(new Uri(Url), DownloadPath);
             }
             catch (Exception ex)
             {
