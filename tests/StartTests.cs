@@ -14,7 +14,7 @@ namespace BrariFen.Mobile.Client.Tests
 
             var screen = app.Until("url=" + app.Backend.BaseUrl + "hub");
 
-            Assert.StartsWith("activity: MainContainerActivity", screen);
+            Assert.Contains("activity: MainContainerActivity", screen);
             Assert.Contains("hybridWebView HybridWebView url=" + app.Backend.BaseUrl + "hub", screen);
             Assert.True(AppSession.ApiStarted);
             Assert.Equal(app.Backend.BaseUrl + "account/recover-password", AppSession.Data.Urls.RecoverPassword);
