@@ -1,0 +1,70 @@
+using BrariFen.Mobile.Client.Core.Service;
+using BrariFen.Mobile.Client.Core.ViewModels.Main;
+using Xunit;
+
+namespace BrariFen.Mobile.Client.Tests
+{
+    public class RestartTests
+    {
+        static AppHarness SignedIn(string user, string password)
+        {
+            var app = new AppHarness();
+            app.Until("header_player_icon");
+            app.RunUntil("tap header_player_icon", "activity: LoginActivity");
+            app.Run("type editUsername " + user);
+            app.Run("type editPassword " + password);
+            app.RunUntil("tap btnLogin", "alert_cancel");
+            app.Run("tap alert_cancel");
+            return app;
+        }
+
+        [Fact]
+        public void GuardPromptsToSignOutWhenTheLoginTimeIsOver()
+        {
+            using var app = SignedIn("carol", "carol-pass3");
+
+            Assert.Contains("alert_msg TextView \"Automatic logout\"", app.Until("Automatic logout", 20000));
+            app.RunUntil("tap alert_ok", "Register");
+
+            Assert.False(AppSession.IsAuthenticated);
+        }
+
+        [Fact]
+        public void PermanentLoginOutlastsARestart()
+        {
+            using var app = SignedIn("alice", "alice-pass1");
+
+            var screen = app.Run("restart") + app.Until("My account");
+
+            Assert.Contains("label TextView \"My account\"", screen);
+            Assert.True(AppSession.IsAuthenticated);
+            Assert.Equal("10001", AppSession.SecureId);
+        }
+
+        [Fact]
+        public void RequireLoginSignsOutOnRestart()
+        {
+            using var app = SignedIn("alice", "alice-pass1");
+            app.Resolve<IManageAppService>().SetLoginMethod(LoginMethod.Requirelogin);
+
+            var screen = app.Run("restart") + app.Until("Register");
+
+            Assert.Contains("label TextView \"Sign in\"", screen);
+            Assert.False(AppSession.IsAuthenticated);
+            Assert.Null(AppSession.Data.Token);
+        }
+
+        [Fact]
+        public void RotationRestoresTheSessionFromTheBundle()
+        {
+            using var app = SignedIn("alice", "alice-pass1");
+            var before = AppSession.Data;
+
+            app.Run("rotate");
+
+            Assert.NotSame(before, AppSession.Data);
+            Assert.Equal("Alice", AppSession.Data.NickName);
+            Assert.Contains("activity: MainContainerActivity", app.Until("My account"));
+        }
+    }
+}
