@@ -234,7 +234,7 @@ namespace AndroidHost
                 case "js": return Js(arg, rest);
                 case "link": return Act(() => WebViews().Last().FollowLink(arg));
                 case "push": return Push(arg + (rest != null ? " " + rest : ""));
-                case "opennotification": return Act(() => NotificationManager.Notifications[int.Parse(arg) - 1].Notification.ContentIntent.Send());
+                case "opennotification": return Act(() => NotificationManager.Notifications.Single(n => n.Id == int.Parse(arg)).Notification.ContentIntent.Send());
                 case "finger": Plugin.Fingerprint.DeviceFingerprint.Touch(arg == "ok"); _loop.Settle(); return "";
                 case "broadcast": return Act(() => Broadcast(arg));
                 case "restart": Stop(); Start(); return "";
@@ -315,7 +315,15 @@ namespace AndroidHost
                         text.AppendLine($"  {id ?? "-"} {view.GetType().Name}{line}");
                 }
             }
-            return text.Length > 0 ? text.ToString() : "activity: (none)\n";
+            if (text.Length == 0)
+                text.AppendLine("activity: (none)");
+            lock (NotificationManager.Notifications)
+                foreach (var (id, notification) in NotificationManager.Notifications)
+                    text.AppendLine($"notification {id}: {notification}");
+            lock (Firebase.Messaging.FirebaseMessaging.Topics)
+                if (Firebase.Messaging.FirebaseMessaging.Topics.Count > 0)
+                    text.AppendLine("topics: " + string.Join(", ", Firebase.Messaging.FirebaseMessaging.Topics.OrderBy(t => t)));
+            return text.ToString();
         }
 
         /// <summary>The page raises a bridge event: the registered JavaScript interface is called on the page's thread.</summary>

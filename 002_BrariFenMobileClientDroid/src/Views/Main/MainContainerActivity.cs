@@ -73,6 +73,7 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
             _newVersionToken = messenger.SubscribeOnMainThread<NewVersionMessage>(OnNewVersion);
             _accountVisibilityToken = messenger.SubscribeOnMainThread<ToggleAccountVisibilityMessage>(m => RefreshMenuButtons());
 
+            CreateNotificationChannel();
             ReadNotification(Intent);
             ViewModel.ShowMenuCommand.Execute();
             ViewModel.ShowUserPanel.Execute();
@@ -120,6 +121,17 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
             if (userPanel != null)
                 userPanel.ViewModel.IsFragmentVisible = true;
             DrawerLayout.OpenDrawer(GravityCompat.End);
+        }
+
+        /// <summary>
+        /// The channel the push messages are shown on (Android 8 and later).
+        /// </summary>
+        private void CreateNotificationChannel()
+        {
+            if (Build.VERSION.SdkInt < BuildVersionCodes.O)
+                return;
+            var channel = new NotificationChannel(Constants.CHANNEL_ID, GetString(Resource.String.app_name), NotificationImportance.Default);
+            ((NotificationManager)GetSystemService(NotificationService)).CreateNotificationChannel(channel);
         }
 
         /// <summary>

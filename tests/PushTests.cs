@@ -1,0 +1,57 @@
+using System.Linq;
+using Android.App;
+using BrariFen.Mobile.Client.Core.Data;
+using Firebase.Messaging;
+using Xunit;
+
+namespace BrariFen.Mobile.Client.Tests
+{
+    public class PushTests
+    {
+        const string Message = "{\"Subject\":\"Casino night\",\"Body\":\"Tonight only\",\"MessageUrl\":\"{0}casino\",\"MessengerRequestId\":\"{1}\",\"MessageType\":\"{2}\"}";
+
+        static string Push(AppHarness app, string requestId, string type = "info") =>
+            app.Run("push " + Message.Replace("{0}", app.Backend.BaseUrl).Replace("{1}", requestId).Replace("{2}", type));
+
+        [Fact]
+        public void MessageIsShownReportedAndOpened()
+        {
+            using var app = DrawerTests.SignedIn();
+            Assert.Contains("player-10001", FirebaseMessaging.Topics);
+
+            Push(app, "req-7");
+
+            var shown = NotificationManager.Notifications.Last();
+            Assert.Equal("Casino night - Tonight only", shown.Notification.ToString());
+            Assert.True(AppHarness.WaitFor(() => app.Backend.Deliveries.Any(d => d.RequestId == "req-7")));
+            Assert.Equal("10001", app.Backend.Deliveries.Single(d => d.RequestId == "req-7").SecureId);
+            Assert.Contains("url=" + app.Backend.BaseUrl + "casino", app.RunUntil("opennotification " + shown.Id, "casino"));
+        }
+
+        [Fact]
+        public void MarketingWithoutConsentShowsNothing()
+        {
+            using var app = new AppHarness();
+            app.Until("header_player_icon");
+            var before = NotificationManager.Notifications.Count;
+
+            Push(app, "req-8", "marketing");
+
+            Assert.Equal(before, NotificationManager.Notifications.Count);
+            Assert.Empty(app.Backend.Deliveries);
+        }
+
+        [Fact]
+        public void DeliveryIsQueuedWhileTheMessengerIsDown()
+        {
+            using var app = new AppHarness();
+            app.Until("header_player_icon");
+            app.Backend.MessengerDown = true;
+
+            Push(app, "req-9");
+
+            Assert.True(AppHarness.WaitFor(() => app.Resolve<IMessengerDatabase>().GetRequestsAsync().Result.Any(r => r.RequestId == "req-9")));
+            Assert.Empty(app.Backend.Deliveries);
+        }
+    }
+}
