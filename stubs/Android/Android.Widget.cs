@@ -111,6 +111,12 @@ public class CompoundButton : Button
     }
 }
 
+public class Switch : CompoundButton
+{
+    public Switch(Context c) : base(c) { }
+    public Switch(Context c, IAttributeSet a) : base(c, a) { }
+}
+
 public class RadioButton : CompoundButton
 {
     public RadioButton(Context c) : base(c) { }

@@ -1,12 +1,14 @@
+using System.Collections;
 using System.Collections.Generic;
 using MvvmCross.ViewModels;
 
 namespace BrariFen.Mobile.Client.Core.ViewModels.Settings
 {
     /// <summary>
-    /// A notification setting: a group with its items, or an item with its topic, checked when subscribed.
+    /// A notification setting: a group with its items (what it enumerates), or an item with its
+    /// topic, checked when subscribed.
     /// </summary>
-    public class SettingsItemViewModel : MvxNotifyPropertyChanged
+    public class SettingsItemViewModel : MvxNotifyPropertyChanged, IEnumerable<SettingsItemViewModel>
     {
         bool _isChecked;
 
@@ -35,5 +37,9 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Settings
         {
             IsChecked = true;
         }
+
+        public IEnumerator<SettingsItemViewModel> GetEnumerator() => Childs.GetEnumerator();
+
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 }

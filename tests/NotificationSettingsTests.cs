@@ -1,0 +1,51 @@
+using BrariFen.Mobile.Client.Core.Service;
+using Firebase.Messaging;
+using Xunit;
+
+namespace BrariFen.Mobile.Client.Tests
+{
+    public class NotificationSettingsTests
+    {
+        static AppHarness SettingsScreen()
+        {
+            var app = new AppHarness();
+            app.Until("header_player_icon");
+            app.RunUntil("tap header_player_icon", "activity: LoginActivity");
+            app.Run("type editUsername alice");
+            app.Run("type editPassword alice-pass1");
+            app.RunUntil("tap btnLogin", "alert_ok");
+            app.RunUntil("tap alert_ok", "activity: SettingsActivity");
+            return app;
+        }
+
+        [Fact]
+        public void SwitchingAnItemSubscribesItsTopic()
+        {
+            using var app = SettingsScreen();
+
+            var screen = app.Run("tap Results") + app.Run("screen");
+            Assert.Contains("settings_item_title TextView \"My wins\"", screen);
+            Assert.DoesNotContain("\"System\"", screen);
+
+            Assert.Contains("settings_item_switch Switch [x]", app.Run("tap settings_item_switch") + app.Run("screen"));
+            Assert.Contains("wins", FirebaseMessaging.Topics);
+            Assert.Contains(app.Resolve<IUserProfileService>().GetAll("10001"), s => s.Topic == "wins");
+
+            app.Run("tap settings_item_switch");
+            Assert.DoesNotContain("wins", FirebaseMessaging.Topics);
+        }
+
+        [Fact]
+        public void ItemPageAnswersTheSettingsEvents()
+        {
+            using var app = SettingsScreen();
+            app.Run("tap Results");
+
+            Assert.Contains("url=" + app.Backend.BaseUrl + "settings/notifications/wins", app.RunUntil("tap My wins", "LocalSettingsActivity"));
+
+            Assert.Contains("easitmapp.xamarin.setNotificationResponse', {\"detail\":{\"ctx\":\"s1\"", app.Run("js setNotifications {\"ctx\":\"s1\",\"key1\":\"res\",\"tagValue\":\"draws\",\"selected\":true}"));
+            Assert.Contains("easitmapp.xamarin.getNotificationsResponse', p);", app.Run("js getNotifications {\"ctx\":\"s2\",\"key1\":\"res\"}"));
+            Assert.Contains("draws", FirebaseMessaging.Topics);
+        }
+    }
+}
