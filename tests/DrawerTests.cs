@@ -90,6 +90,7 @@ namespace BrariFen.Mobile.Client.Tests
             var screen = app.Until("badge TextView \"3\"");
             Assert.Contains("label TextView \"300.50 CZK\"", screen);
             Assert.Contains("header_message_icon BadgeToolbarButton", screen);
+            Assert.Contains("nortaria.xamarin.toggleNotification", app.Run("tap header_message_icon"));
         }
     }
 }

@@ -33,6 +33,19 @@ namespace BrariFen.Mobile.Client.Tests
         }
 
         [Fact]
+        public void PageThatFailsToLoadShowsTheOfflineLayout()
+        {
+            using var app = new AppHarness();
+            app.Until("url=" + app.Backend.BaseUrl + "hub");
+            app.Run("tap toolbar_menu");
+            app.Backend.Stop();
+
+            app.Run("tap Casino");
+
+            Assert.Contains("offlineLayout", app.Until("offlineLayout"));
+        }
+
+        [Fact]
         public void OutageShowsTheOutagePage()
         {
             using var app = new AppHarness(start: false);
