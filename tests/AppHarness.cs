@@ -29,6 +29,21 @@ namespace BrariFen.Mobile.Client.Tests
                 Host.Start();
         }
 
+        /// <summary>Started and signed in on the login screen; the subscribe prompt that follows
+        /// is answered "next time" unless the caller answers it.</summary>
+        public static AppHarness SignedIn(string user = "alice", string password = "alice-pass1", bool answerPrompt = true)
+        {
+            var app = new AppHarness();
+            app.Until("header_player_icon");
+            app.RunUntil("tap header_player_icon", "activity: LoginActivity");
+            app.Run("type editUsername " + user);
+            app.Run("type editPassword " + password);
+            app.RunUntil("tap btnLogin", "alert_cancel");
+            if (answerPrompt)
+                app.Run("tap alert_cancel");
+            return app;
+        }
+
         public BackendServer Backend { get; }
         public Host Host { get; }
 

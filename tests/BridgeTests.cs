@@ -24,7 +24,7 @@ namespace BrariFen.Mobile.Client.Tests
         [Fact]
         public void NotificationSubscriptionsAnswerThePage()
         {
-            using var app = DrawerTests.SignedIn();
+            using var app = AppHarness.SignedIn();
 
             var set = app.Run("js setNotifications {\"ctx\":\"c7\",\"key1\":\"sport\",\"tagValue\":\"wins-10001\",\"selected\":true,\"data\":\"x\"}");
             Assert.Contains("nortaria.xamarin.setNotificationResponse', {\"detail\":{\"ctx\":\"c7\"", set);

@@ -9,19 +9,6 @@ namespace BrariFen.Mobile.Client.Tests
     {
         const string Accounts = "{\"primaryAccount\":{\"title\":\"Main account\",\"value\":300.5,\"currency\":\"CZK\"},\"accounts\":[{\"account\":{\"title\":\"Main account\",\"value\":300.5,\"currency\":\"CZK\"},\"subAccounts\":[{\"title\":\"Bonus money\",\"value\":20,\"currency\":\"CZK\"}]}]}";
 
-        /// <summary>Signed in on the login screen, the subscribe prompt answered "next time".</summary>
-        internal static AppHarness SignedIn()
-        {
-            var app = new AppHarness();
-            app.Until("header_player_icon");
-            app.RunUntil("tap header_player_icon", "activity: LoginActivity");
-            app.Run("type editUsername alice");
-            app.Run("type editPassword alice-pass1");
-            app.RunUntil("tap btnLogin", "alert_cancel");
-            app.Run("tap alert_cancel");
-            return app;
-        }
-
         [Fact]
         public void MenuDrawerSignedOut()
         {
@@ -50,7 +37,7 @@ namespace BrariFen.Mobile.Client.Tests
         [Fact]
         public void SignOutFromTheUserPanel()
         {
-            using var app = SignedIn();
+            using var app = AppHarness.SignedIn();
             app.RunUntil("tap header_player_icon", "user_nav_view");
 
             var screen = app.RunUntil("tap Sign out", "Register");
@@ -64,7 +51,7 @@ namespace BrariFen.Mobile.Client.Tests
         [Fact]
         public void UserPanelShowsTheAccounts()
         {
-            using var app = SignedIn();
+            using var app = AppHarness.SignedIn();
             app.Run("js setPlayerAccounts " + Accounts);
             app.RunUntil("tap header_player_icon", "user_nav_view");
 
@@ -82,7 +69,7 @@ namespace BrariFen.Mobile.Client.Tests
         [Fact]
         public void ToolbarShowsBalanceAndMessages()
         {
-            using var app = SignedIn();
+            using var app = AppHarness.SignedIn();
 
             app.Run("js setPlayerAccounts " + Accounts);
             app.Run("js setNotificatios {\"notificationCount\":3,\"isNotificationAvailable\":true}");

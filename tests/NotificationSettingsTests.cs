@@ -8,12 +8,7 @@ namespace BrariFen.Mobile.Client.Tests
     {
         static AppHarness SettingsScreen()
         {
-            var app = new AppHarness();
-            app.Until("header_player_icon");
-            app.RunUntil("tap header_player_icon", "activity: LoginActivity");
-            app.Run("type editUsername alice");
-            app.Run("type editPassword alice-pass1");
-            app.RunUntil("tap btnLogin", "alert_ok");
+            var app = AppHarness.SignedIn(answerPrompt: false);
             app.RunUntil("tap alert_ok", "activity: SettingsActivity");
             return app;
         }

@@ -16,7 +16,7 @@ namespace BrariFen.Mobile.Client.Tests
         [Fact]
         public void MessageIsShownReportedAndOpened()
         {
-            using var app = DrawerTests.SignedIn();
+            using var app = AppHarness.SignedIn();
             Assert.Contains("player-10001", FirebaseMessaging.Topics);
 
             Push(app, "req-7");

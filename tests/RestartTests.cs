@@ -6,22 +6,10 @@ namespace BrariFen.Mobile.Client.Tests
 {
     public class RestartTests
     {
-        static AppHarness SignedIn(string user, string password)
-        {
-            var app = new AppHarness();
-            app.Until("header_player_icon");
-            app.RunUntil("tap header_player_icon", "activity: LoginActivity");
-            app.Run("type editUsername " + user);
-            app.Run("type editPassword " + password);
-            app.RunUntil("tap btnLogin", "alert_cancel");
-            app.Run("tap alert_cancel");
-            return app;
-        }
-
         [Fact]
         public void GuardPromptsToSignOutWhenTheLoginTimeIsOver()
         {
-            using var app = SignedIn("carol", "carol-pass3");
+            using var app = AppHarness.SignedIn("carol", "carol-pass3");
 
             Assert.Contains("alert_msg TextView \"Automatic logout\"", app.Until("Automatic logout", 20000));
             app.RunUntil("tap alert_ok", "Register");
@@ -32,7 +20,7 @@ namespace BrariFen.Mobile.Client.Tests
         [Fact]
         public void PermanentLoginOutlastsARestart()
         {
-            using var app = SignedIn("alice", "alice-pass1");
+            using var app = AppHarness.SignedIn("alice", "alice-pass1");
 
             var screen = app.Run("restart") + app.Until("My account");
 
@@ -44,7 +32,7 @@ namespace BrariFen.Mobile.Client.Tests
         [Fact]
         public void RequireLoginSignsOutOnRestart()
         {
-            using var app = SignedIn("alice", "alice-pass1");
+            using var app = AppHarness.SignedIn("alice", "alice-pass1");
             app.Resolve<IManageAppService>().SetLoginMethod(LoginMethod.Requirelogin);
 
             var screen = app.Run("restart") + app.Until("Register");
@@ -57,7 +45,7 @@ namespace BrariFen.Mobile.Client.Tests
         [Fact]
         public void RotationRestoresTheSessionFromTheBundle()
         {
-            using var app = SignedIn("alice", "alice-pass1");
+            using var app = AppHarness.SignedIn("alice", "alice-pass1");
             var before = AppSession.Data;
 
             app.Run("rotate");

@@ -61,7 +61,7 @@ namespace BrariFen.Mobile.Client.Tests
         {
             using var app = new AppHarness(start: false);
 
-            var screen = app.RunUntil("broadcast android.intent.action.MY_PACKAGE_REPLACED", "hybridWebView");
+            var screen = app.RunUntil("broadcast android.intent.action.MY_PACKAGE_REPLACED", "url=" + app.Backend.BaseUrl + "hub");
 
             Assert.Contains("activity: MainContainerActivity", screen);
             Assert.Contains("url=" + app.Backend.BaseUrl + "hub", screen);
