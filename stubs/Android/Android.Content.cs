@@ -424,7 +424,7 @@ namespace Android.Content.Res
                 {
                     var v = (int)f.GetValue(null);
                     d[f.Name] = v;
-                    names.TryAdd(v, (kind, f.Name));
+                    if (kind != "styleable") names.TryAdd(v, (kind, f.Name));
                 }
             }
             foreach (var kv in MadeUp)

@@ -48,15 +48,20 @@ namespace AndroidHost
         /// <summary>A new app process: the application object, then the launcher activity.</summary>
         public void Start()
         {
-            _loop.Invoke(() =>
-            {
-                NewProcess();
-                var application = (Application)Activator.CreateInstance(_app.GetTypes().Single(t => t.GetCustomAttribute<ApplicationAttribute>() != null), IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
-                application.OnCreate();
-                StartActivity(Application.Context.PackageManager.GetLaunchIntentForPackage(Application.Context.PackageName));
-                return true;
-            });
+            _loop.Invoke(() => { Launch(null); return true; });
             _loop.Settle();
+        }
+
+        /// <summary>Starts the process, then the launcher activity, or the intent of the alarm it was started for.</summary>
+        void Launch(PendingIntent alarm)
+        {
+            NewProcess();
+            var application = (Application)Activator.CreateInstance(_app.GetTypes().Single(t => t.GetCustomAttribute<ApplicationAttribute>() != null), IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
+            application.OnCreate();
+            if (alarm != null)
+                alarm.Send();
+            else
+                StartActivity(Application.Context.PackageManager.GetLaunchIntentForPackage(Application.Context.PackageName));
         }
 
         /// <summary>What a process holds in memory starts over; files stay.</summary>
@@ -67,7 +72,20 @@ namespace AndroidHost
             Application.StartActivityHandler = intent => _loop.Post(_ => StartActivity(intent), null);
             Application.FinishActivityHandler = activity => _loop.Post(_ => Destroy(activity), null);
             Application.MainThreadRunner = _loop.Run;
-            Java.Lang.JavaSystem.ExitHandler = code => Event("process exited: " + code);
+            Java.Lang.JavaSystem.ExitHandler = code =>
+            {
+                Event("process exited: " + code);
+                Stop();
+                // An alarm set before the exit starts its intent in a new process, as a phone's alarm service does.
+                PendingIntent alarm;
+                lock (AlarmManager.Alarms)
+                {
+                    alarm = AlarmManager.Alarms.LastOrDefault().Operation;
+                    AlarmManager.Alarms.Clear();
+                }
+                if (alarm != null)
+                    _loop.Post(_ => Launch(alarm), null);
+            };
             foreach (var dialog in Dialog.OpenDialogs)
                 dialog.Hide();
             MvxAndroidSetupSingleton.Reset();

@@ -33,7 +33,7 @@ namespace AndroidHost
             }
         }
 
-        public override void Post(SendOrPostCallback d, object state) => _queue.Add(() => d(state));
+        public override void Post(SendOrPostCallback d, object state) => Add(() => d(state));
 
         public override void Send(SendOrPostCallback d, object state) => Invoke(() => { d(state); return true; });
 
@@ -41,7 +41,14 @@ namespace AndroidHost
         public void Run(Action action)
         {
             if (IsMainThread) action();
-            else _queue.Add(action);
+            else Add(action);
+        }
+
+        /// <summary>Work posted by a thread the app left running after the loop ended is dropped, as with a process that is gone.</summary>
+        void Add(Action action)
+        {
+            try { _queue.Add(action); }
+            catch (InvalidOperationException) { }
         }
 
         public T Invoke<T>(Func<T> func)

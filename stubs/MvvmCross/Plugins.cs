@@ -35,13 +35,16 @@ namespace Cheesebaron.MvxPlugins.Settings
 
     public class FileSettings : ISettings
     {
-        readonly string _path;
+        readonly string _fileName;
         readonly object _lock = new object();
 
         public FileSettings(string fileName)
         {
-            _path = AppFiles.PathOf(fileName + ".json");
+            _fileName = fileName;
         }
+
+        // Looked up on each use: the app's data folder of the install that runs now.
+        string _path => AppFiles.PathOf(_fileName + ".json");
 
         Dictionary<string, string> Read() => File.Exists(_path)
             ? JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(_path)) ?? new Dictionary<string, string>()

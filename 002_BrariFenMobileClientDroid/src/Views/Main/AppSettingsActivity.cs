@@ -149,7 +149,7 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
         {
             if (Service.AppSession.Data.EnableBiometrics)
             {
-                if (Service.AppSession.Data.LoginMethod == LoginMethod.FingerAndPass)
+                if (Service.AppSession.Data.LoginMethod == LoginMethod.Biometriclogin)
                 {
                     _biometricsSafeDescripion.Visibility = ViewStates.Visible;
                 }
@@ -171,14 +171,14 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
                 {
                     LayoutParameters = new ViewGroup.MarginLayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent),
                     Id = View.GenerateViewId(),
-                    Text = transalte.GetText(LoginMethod.Permanent.ToString()),
-                    Tag = LoginMethod.Permanent.ToString(),
+                    Text = transalte.GetText(LoginMethod.Permanentlogin.ToString()),
+                    Tag = LoginMethod.Permanentlogin.ToString(),
                     TextSize = (float)16.0
                 };
                 (rb.LayoutParameters as ViewGroup.MarginLayoutParams).TopMargin = 0;
                 rb.ButtonDrawable.SetColorFilter(Android.Graphics.Color.White, Android.Graphics.PorterDuff.Mode.SrcIn);
                 rb.SetTextColor(Android.Graphics.Color.White);
-                rb.Checked = Service.AppSession.Data.LoginMethod == LoginMethod.Permanent;
+                rb.Checked = Service.AppSession.Data.LoginMethod == LoginMethod.Permanentlogin;
                 rb.Click += RbLogin_Click;
 
                 _loginMethodGroup.AddView(rb);
@@ -187,14 +187,14 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
                 {
                     LayoutParameters = new ViewGroup.MarginLayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent),
                     Id = View.GenerateViewId(),
-                    Text = transalte.GetText(LoginMethod.RequireLogin.ToString()),
-                    Tag = LoginMethod.RequireLogin.ToString(),
+                    Text = transalte.GetText(LoginMethod.Requirelogin.ToString()),
+                    Tag = LoginMethod.Requirelogin.ToString(),
                     TextSize = (float)16.0
                 };
                 (rb.LayoutParameters as ViewGroup.MarginLayoutParams).TopMargin = 0;
                 rb.ButtonDrawable.SetColorFilter(Android.Graphics.Color.White, Android.Graphics.PorterDuff.Mode.SrcIn);
                 rb.SetTextColor(Android.Graphics.Color.White);
-                rb.Checked = Service.AppSession.Data.LoginMethod == LoginMethod.RequireLogin;
+                rb.Checked = Service.AppSession.Data.LoginMethod == LoginMethod.Requirelogin;
                 rb.Click += RbLogin_Click;
 
                 _loginMethodGroup.AddView(rb);
@@ -204,14 +204,14 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
                 {
                     LayoutParameters = new ViewGroup.MarginLayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent),
                     Id = View.GenerateViewId(),
-                    Text = transalte.GetText(LoginMethod.FingerAndPass.ToString()),
-                    Tag = LoginMethod.FingerAndPass.ToString(),
+                    Text = transalte.GetText(LoginMethod.Biometriclogin.ToString()),
+                    Tag = LoginMethod.Biometriclogin.ToString(),
                     TextSize = (float)16.0
                 };
                 (rb.LayoutParameters as ViewGroup.MarginLayoutParams).TopMargin = 0;
                 rb.ButtonDrawable.SetColorFilter(Android.Graphics.Color.White, Android.Graphics.PorterDuff.Mode.SrcIn);
                 rb.SetTextColor(Android.Graphics.Color.White);
-                rb.Checked = Service.AppSession.Data.LoginMethod == LoginMethod.FingerAndPass;
+                rb.Checked = Service.AppSession.Data.LoginMethod == LoginMethod.Biometriclogin;
                 rb.Click += RbLogin_Click;
 
                 _loginMethodGroup.AddView(rb);
@@ -286,15 +286,15 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
         {
             var res = Mvx.IoCProvider.Resolve<IMvxTextProvider>();
 
-            if (((AppCompatRadioButton)sender).Tag.ToString() == LoginMethod.Permanent.ToString() )
+            if (((AppCompatRadioButton)sender).Tag.ToString() == LoginMethod.Permanentlogin.ToString() )
             {
-                await SetLoginMethodInternal(res, LoginMethod.Permanent);
+                await SetLoginMethodInternal(res, LoginMethod.Permanentlogin);
             }
-            else if (((AppCompatRadioButton)sender).Tag.ToString() == LoginMethod.RequireLogin.ToString())
+            else if (((AppCompatRadioButton)sender).Tag.ToString() == LoginMethod.Requirelogin.ToString())
             {
-                await SetLoginMethodInternal(res, LoginMethod.RequireLogin);
+                await SetLoginMethodInternal(res, LoginMethod.Requirelogin);
             }
-            else if (((AppCompatRadioButton)sender).Tag.ToString() == LoginMethod.FingerAndPass.ToString())
+            else if (((AppCompatRadioButton)sender).Tag.ToString() == LoginMethod.Biometriclogin.ToString())
             {
                 _biometricsSafeDescripion.Visibility = ViewStates.Visible;
 
@@ -323,7 +323,7 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
                     {
                         Task.Run(async () =>
                         {
-                            await ViewModel.ChooseLoginMethodCommand.ExecuteAsync(new Tuple<LoginMethod, string, string, bool>(LoginMethod.FingerAndPass, vm.UserName, vm.Password, false));
+                            await ViewModel.ChooseLoginMethodCommand.ExecuteAsync(new Tuple<LoginMethod, string, string, bool>(LoginMethod.Biometriclogin, vm.UserName, vm.Password, false));
                         });
                     }),
                     new MvxCommand<AlertViewModel>((AlertViewModel vm) =>
@@ -362,7 +362,7 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
 
             _biometricsSafeDescripion.Visibility = ViewStates.Gone;
 
-            if (verifyLoginMethod && Service.AppSession.Data.LoginMethod == LoginMethod.FingerAndPass)
+            if (verifyLoginMethod && Service.AppSession.Data.LoginMethod == LoginMethod.Biometriclogin)
             {
                 new AlertFingerPrintLogin(
                     new MvxCommand<AlertViewModel>(vm =>
@@ -375,11 +375,11 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
 
                             if (ViewModel.LoginMethodSetUpResult)
                             {
-                                DisplayAlert(res.GetText("Alert_SystemMsg"), res.GetText(loginMethod == LoginMethod.Permanent ? "AppSettings_AuthorizePermanentAccept" : "AppSettings_AuthorizeRequireloginAccept"));
+                                DisplayAlert(res.GetText("Alert_SystemMsg"), res.GetText(loginMethod == LoginMethod.Permanentlogin ? "AppSettings_AuthorizePermanentAccept" : "AppSettings_AuthorizeRequireloginAccept"));
                             }
                             else
                             {
-                                DisplayAlert(res.GetText("Alert_SystemMsg"), res.GetText(loginMethod == LoginMethod.Permanent ? "AppSettings_TurnOnPermanentLogin" : "AppSettings_TurnOnRequireLogin"));
+                                DisplayAlert(res.GetText("Alert_SystemMsg"), res.GetText(loginMethod == LoginMethod.Permanentlogin ? "AppSettings_TurnOnPermanentLogin" : "AppSettings_TurnOnRequireLogin"));
                             }
 
                             //refresh user setting
@@ -393,7 +393,7 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
                     {
                         Task.Run(() =>
                         {
-                            DisplayAlert(res.GetText("Alert_SystemMsg"), res.GetText(loginMethod == LoginMethod.Permanent ? "AppSettings_TurnOnPermanentLogin" : "AppSettings_TurnOnRequireLogin"));
+                            DisplayAlert(res.GetText("Alert_SystemMsg"), res.GetText(loginMethod == LoginMethod.Permanentlogin ? "AppSettings_TurnOnPermanentLogin" : "AppSettings_TurnOnRequireLogin"));
 
                             MainThread.BeginInvokeOnMainThread(() =>
                             {
