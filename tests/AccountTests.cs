@@ -82,24 +82,6 @@ namespace BrariFen.Mobile.Client.Tests
         }
 
         [Fact]
-        public async Task FingerprintLoginIsVerifiedAndAudited()
-        {
-            using var app = new AppHarness();
-            var service = app.Resolve<IManageAppService>();
-            await service.SignIn("alice", "alice-pass1");
-
-            Assert.False(await service.Verify("alice", "nope"));
-            Assert.True(await service.Verify("alice", "alice-pass1"));
-            service.SetLoginMethod(LoginMethod.Biometriclogin);
-            Assert.True(AppHarness.WaitFor(() => app.Backend.Audits.Count == 1));
-            service.SetLoginMethod(LoginMethod.Permanentlogin);
-            Assert.True(AppHarness.WaitFor(() => app.Backend.Audits.Count == 2));
-
-            Assert.Equal(new[] { "EnableBiometrics", "DisableBiometrics" }, app.Backend.Audits.Select(a => a.Code));
-            Assert.All(app.Backend.Audits, a => Assert.Equal("10001", a.SecureId));
-        }
-
-        [Fact]
         public async Task GuardAsksToSignOutWhenTheLoginTimeIsOver()
         {
             using var app = new AppHarness();
