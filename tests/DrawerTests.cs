@@ -72,6 +72,8 @@ namespace BrariFen.Mobile.Client.Tests
             using var app = AppHarness.SignedIn();
 
             app.Run("js setPlayerAccounts " + Accounts);
+            Assert.Contains("value_sm TextView \"300.50\"", app.Run("tap toolbar_menu") + app.Run("screen"));
+            app.Run("back");
             app.Run("js setNotificatios {\"notificationCount\":3,\"isNotificationAvailable\":true}");
 
             var screen = app.Until("badge TextView \"3\"");

@@ -490,6 +490,8 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Menu
                 RefreshAccount();
 
                 RaisePropertyChanged(() => Accounts);
+                RaisePropertyChanged(() => Value);
+                RaisePropertyChanged(() => Currency);
             }
             catch (Exception e)
             {
