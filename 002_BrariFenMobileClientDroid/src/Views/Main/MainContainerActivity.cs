@@ -30,7 +30,7 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
     /// The main screen: the page (MainFragment) between the menu drawer and the user panel, under
     /// the toolbar. A notification's tap brings it up with the extra "tn".
     /// </summary>
-    [Activity(MainLauncher = true, LaunchMode = LaunchMode.SingleTop, Theme = "@style/DaldarexTheme", ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize)]
+    [Activity(MainLauncher = true, LaunchMode = LaunchMode.SingleTop, Theme = "@style/DaldarexTheme")]
     public class MainContainerActivity : BaseActivity<MainContainerViewModel>, IDrawerActivity
     {
         private const int FileChooserRequest = 112;
