@@ -35,6 +35,9 @@ namespace MvvmCross.Commands
     {
         public event EventHandler CanExecuteChanged;
         public void RaiseCanExecuteChanged() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
+
+        /// <summary>A command parameter as the command's type; null or another type gives the default.</summary>
+        protected static T Cast<T>(object parameter) => parameter is T value ? value : default;
     }
 
     public class MvxCommand : MvxCommandBase, IMvxCommand
@@ -55,7 +58,6 @@ namespace MvvmCross.Commands
 
     public class MvxCommand<T> : MvxCommandBase, IMvxCommand, IMvxCommand<T>
     {
-        static TValue Cast<TValue>(object parameter) => parameter is TValue value ? value : default;
 
         readonly Action<T> _execute;
         readonly Func<T, bool> _canExecute;
@@ -112,8 +114,6 @@ namespace MvvmCross.Commands
         public void Cancel() => _cts?.Cancel();
 
         /// <summary>An ICommand call has no one to await it: failures are written out, not lost.</summary>
-        protected static T Cast<T>(object parameter) => parameter is T value ? value : default;
-
         protected static async void Forget(Task task)
         {
             try { await task; }
