@@ -21,7 +21,7 @@ namespace BrariFen.Mobile.Client.Tests
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Path.GetTempPath(), "brarifen-tests", Guid.NewGuid().ToString("N")));
             Backend = new BackendServer(null, 0) { Log = null };
             Backend.Start();
-            var manifest = Path.Combine(Path.GetTempPath(), "brarifen-tests", Guid.NewGuid().ToString("N") + ".xml");
+            var manifest = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "brarifen-tests")).FullName, Guid.NewGuid().ToString("N") + ".xml");
             File.WriteAllText(manifest, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Properties", "AndroidManifest.xml")).Replace("http://localhost:5080/", Backend.BaseUrl));
             PackageManager.ManifestPath = manifest;
             Host = new Host(typeof(MainApplication).Assembly);
