@@ -49,6 +49,20 @@ namespace BrariFen.Mobile.Client.Tests
         }
 
         [Fact]
+        public void SignOutWithTheServerDownShowsTheError()
+        {
+            using var app = AppHarness.SignedIn();
+            app.Backend.Stop();
+
+            app.RunUntil("tap toolbar_menu", "nav_expandableListView");
+            Assert.Contains("alert_title TextView \"Ooops\"", app.RunUntil("tap Sign out", "alert_title"));
+            app.Run("tap alert_ok");
+            app.RunUntil("tap header_player_icon", "user_nav_view");
+            Assert.Contains("alert_title TextView \"Ooops\"", app.RunUntil("tap Sign out", "alert_title"));
+            Assert.True(AppSession.IsAuthenticated);
+        }
+
+        [Fact]
         public void UserPanelShowsTheAccounts()
         {
             using var app = AppHarness.SignedIn();

@@ -34,7 +34,7 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
     public class MainContainerActivity : BaseActivity<MainContainerViewModel>, IDrawerActivity
     {
         private const int FileChooserRequest = 112;
-        private IDisposable _sdialogToken, _rightDrawerToken, _subscribeToken, _errorToken, _menuButtonsToken, _propertyToken;
+        private IDisposable _sdialogToken, _rightDrawerToken, _subscribeToken, _menuButtonsToken, _propertyToken;
         private MvxSubscriptionToken _errorMessageToken, _backgroundToken, _newVersionToken, _accountVisibilityToken;
 
         protected override int ActivityLayoutId => Resource.Layout.MainContainerLayout;
@@ -65,7 +65,6 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
             _subscribeToken = ViewModel.SubscribeInteract.WeakSubscribe((s, e) => ShowAlert("subscribe", new Alert(TextSource.GetText("Alert_SystemMsg"), TextSource.GetText("Msg_NotSettings"),
                 TextSource.GetText("Msg_BtnSettings"), TextSource.GetText("Msg_BtnNextTime"), new MvxCommand(() => ViewModel.GoToSettingsCommand.Execute()),
                 new MvxCommand(() => Core.Service.AppSession.SubscribeLater = true))));
-            _errorToken = ViewModel.ErrorInteract.WeakSubscribe((s, e) => ShowAlert(new Alert(TextSource.GetText("Msg_Ooops"), e.Value)));
 
             var messenger = Mvx.IoCProvider.Resolve<IMvxMessenger>();
             _errorMessageToken = messenger.SubscribeOnMainThread<ErrorMessage>(m => ShowAlert(new Alert(TextSource.GetText("Msg_Ooops"), m.Message)));
