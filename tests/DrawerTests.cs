@@ -49,6 +49,15 @@ namespace BrariFen.Mobile.Client.Tests
         }
 
         [Fact]
+        public void UserPanelMenuOpensSettings()
+        {
+            using var app = AppHarness.SignedIn();
+            app.RunUntil("tap header_player_icon", "user_nav_view");
+
+            Assert.Contains("activity: SettingsActivity", app.RunUntil("tap mainMenu_settings", "activity: SettingsActivity"));
+        }
+
+        [Fact]
         public void SignOutWithTheServerDownShowsTheError()
         {
             using var app = AppHarness.SignedIn();

@@ -18,6 +18,7 @@ namespace BrariFen.Mobile.Client.Tests
         public void WrongPasswordShowsTheServersMessageThenTheRightOneSignsIn()
         {
             using var app = OpenLogin();
+            Assert.DoesNotContain("btnFingerprint", app.Run("screen"));
             app.Run("type editUsername alice");
             app.Run("type editPassword wrong");
             Assert.Contains("alert_msg TextView \"Wrong user name or password.\"", app.RunUntil("tap btnLogin", "alert_msg"));

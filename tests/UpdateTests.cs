@@ -57,6 +57,18 @@ namespace BrariFen.Mobile.Client.Tests
         }
 
         [Fact]
+        public void CancelledMandatoryUpdateAsksAgain()
+        {
+            using var app = new AppHarness(start: false);
+            new HttpClient().PostAsync(app.Backend.BaseUrl + "_backend/version?current=1.1.0&minimum=1.1.0", new StringContent("")).Result.EnsureSuccessStatusCode();
+            app.Host.Start();
+            app.RunUntil("screen", "msgBox_btnOK");
+            app.RunUntil("tap msgBox_btnOK", "download_cancel");
+
+            Assert.Contains("dialog: AlertMandatoryUpgrade", app.RunUntil("tap download_cancel", "msgBox_btnOK"));
+        }
+
+        [Fact]
         public void PackageReplacedBringsUpTheMainScreen()
         {
             using var app = new AppHarness(start: false);

@@ -388,8 +388,11 @@ namespace Backend
                 case "POST outage": Running = bool.Parse(q["running"] ?? "true"); return Json(new { Running });
                 case "POST messenger": MessengerDown = bool.Parse(q["down"] ?? "true"); return Json(new { MessengerDown });
                 case "POST codelifetime": CodeLifetimeSecs = int.Parse(q["secs"]); return Json(new { CodeLifetimeSecs });
-                case "POST version": _data["app"]["currentVersion"] = q["current"]; return Json(new { current = q["current"] });
-                default: return Text(404, "Admin calls: GET deliveries|audits|sessions|state, POST outage?running=, messenger?down=, codelifetime?secs=, version?current=");
+                case "POST version":
+                    _data["app"]["currentVersion"] = q["current"];
+                    _data["app"]["minimumVersion"] = q["minimum"] ?? (string)_data["app"]["minimumVersion"];
+                    return Json(new { current = q["current"], minimum = _data["app"]["minimumVersion"] });
+                default: return Text(404, "Admin calls: GET deliveries|audits|sessions|state, POST outage?running=, messenger?down=, codelifetime?secs=, version?current=&minimum=");
             }
         }
 

@@ -145,7 +145,7 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
 
         private void OnNewVersion(NewVersionMessage message)
         {
-            var ok = new MvxCommand(() => DownloadNewVersion(message.Url));
+            var ok = new MvxCommand(() => DownloadNewVersion(message));
             if (message.IsMandatoryUpdate)
                 ShowAlert(new AlertMandatoryUpgrade(TextSource.GetText("Msg_Update"), message.ReleaseNotes, ok));
             else
@@ -154,9 +154,11 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
 
         /// <summary>
         /// Downloads the new version with its progress shown, then hands the file to the installer.
+        /// A mandatory update that is cancelled or fails is asked for again.
         /// </summary>
-        private void DownloadNewVersion(string url)
+        private void DownloadNewVersion(NewVersionMessage message)
         {
+            var url = message.Url;
             var id = Guid.NewGuid();
             var path = System.IO.Path.Combine(CacheDir.AbsolutePath, System.IO.Path.GetFileName(new Uri(url).LocalPath));
             var downloadHelper = Mvx.IoCProvider.Resolve<IDownloadHelper>();
@@ -164,9 +166,15 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
             ShowAlert(progress);
             downloadHelper.CreateDownloadTask(id, url, path,
                 () => RunOnUiThread(() => { progress.Dismiss(); Install(path); }),
-                ex => RunOnUiThread(() => { progress.Dismiss(); ShowAlert(new Alert(TextSource.GetText("Msg_Ooops"), TextSource.GetText("Error_Download", url))); }),
+                ex => RunOnUiThread(() => { progress.Dismiss(); AskAgainIfMandatory(message); ShowAlert(new Alert(TextSource.GetText("Msg_Ooops"), TextSource.GetText("Error_Download", url))); }),
                 percent => RunOnUiThread(() => progress.Progress = percent),
-                () => RunOnUiThread(() => progress.Dismiss()));
+                () => RunOnUiThread(() => { progress.Dismiss(); AskAgainIfMandatory(message); }));
+        }
+
+        private void AskAgainIfMandatory(NewVersionMessage message)
+        {
+            if (message.IsMandatoryUpdate)
+                OnNewVersion(message);
         }
 
         private void Install(string path)

@@ -80,6 +80,7 @@ namespace BrariFen.Mobile.Client.Droid.Views.Menu {
             view.SetOnTouchListener(this);
 
             _navigationView = (NavigationView)view;
+            _navigationView.SetNavigationItemSelectedListener(this);
 
             _drawerHeaderFrame = view.FindViewById<FrameLayout>(Resource.Id.drawer_header_frame);
 
