@@ -26,6 +26,7 @@ namespace BrariFen.Mobile.Client.Tests
             Assert.True(AppHarness.WaitFor(() => app.Backend.Deliveries.Any(d => d.RequestId == "req-7")));
             Assert.Equal("10001", app.Backend.Deliveries.Single(d => d.RequestId == "req-7").SecureId);
             Assert.Contains("url=" + app.Backend.BaseUrl + "casino", app.RunUntil("opennotification " + shown.Id, "casino"));
+            Assert.True(AppHarness.WaitFor(() => app.Backend.Deliveries.Any(d => d.RequestId == "req-7" && d.Kind == "PushRead")));
         }
 
         [Fact]
@@ -42,7 +43,7 @@ namespace BrariFen.Mobile.Client.Tests
         }
 
         [Fact]
-        public void DeliveryIsQueuedWhileTheMessengerIsDown()
+        public void DeliveryIsQueuedWhileTheMessengerIsDownAndSentAtTheNextStart()
         {
             using var app = new AppHarness();
             app.Until("header_player_icon");
@@ -52,6 +53,16 @@ namespace BrariFen.Mobile.Client.Tests
 
             Assert.True(AppHarness.WaitFor(() => app.Resolve<IMessengerDatabase>().GetRequestsAsync().Result.Any(r => r.RequestId == "req-9")));
             Assert.Empty(app.Backend.Deliveries);
+
+            app.Run("restart");
+            app.Until("url=" + app.Backend.BaseUrl + "hub");
+            app.Run("wait 1000");
+            Assert.Single(app.Resolve<IMessengerDatabase>().GetRequestsAsync().Result);
+
+            app.Backend.MessengerDown = false;
+            app.Run("restart");
+            Assert.True(AppHarness.WaitFor(() => app.Backend.Deliveries.Any(d => d.RequestId == "req-9" && d.Kind == "PushDelivered")));
+            Assert.True(AppHarness.WaitFor(() => app.Resolve<IMessengerDatabase>().GetRequestsAsync().Result.Count == 0));
         }
     }
 }

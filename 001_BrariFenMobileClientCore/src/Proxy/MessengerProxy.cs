@@ -127,5 +127,28 @@ namespace BrariFen.Mobile.Client.Core.Proxy
             return Task.CompletedTask;
         }
 
+        /// <summary>
+        /// Sends the stored reports again, each by its tracking type, without storing them anew.
+        /// One that went through is deleted; one that fails again stays stored.
+        /// </summary>
+        public async Task SendStoredRequestsAsync()
+        {
+            try
+            {
+                foreach (var req in await _database.GetRequestsAsync())
+                {
+                    var res = req.TrackingType == TrackType.PushRead
+                        ? await MobilePushRead(req.RequestId, req.isAnonymous, false)
+                        : await MobilePushDelivered(req.RequestId, req.isAnonymous, false);
+                    if (res != Task.CompletedTask)
+                        await _database.DeleteRequestAsync(req);
+                }
+            }
+            catch (Exception ex)
+            {
+                _log.Error(ex);
+            }
+        }
+
     }
 }

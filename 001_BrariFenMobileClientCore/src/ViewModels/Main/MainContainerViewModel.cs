@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using BrariFen.Mobile.Client.Core.Configuration;
 using BrariFen.Mobile.Client.Core.Dto;
+using BrariFen.Mobile.Client.Core.Proxy;
 using BrariFen.Mobile.Client.Core.Service;
 using BrariFen.Mobile.Client.Core.ViewModels.Menu;
 using Cheesebaron.MvxPlugins.Settings;
@@ -39,6 +40,7 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
         private IUserProfileService _userProfileService;
         private INotificationService _notificationService;
         private ILogService _logservice;
+        private MessengerProxy _messengerProxy;
         private MvxSubscriptionToken _singoutRequested;
         /// <summary>
         /// Static so a notification URL set in Prepare survives until ViewAppeared, which consumes
@@ -68,7 +70,8 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
             IUserProfileService up,
             INotificationService ns,
             ILogService logService,
-            IPropertyReader reader
+            IPropertyReader reader,
+            MessengerProxy messengerProxy
         )
         {
             _navigationService = navigationService;
@@ -95,6 +98,7 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
             _userProfileService = up;
             _notificationService = ns;
             _logservice = logService;
+            _messengerProxy = messengerProxy;
         }
 
         /// <summary>
@@ -360,6 +364,8 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
                 // Set before publishing so handlers of AppStartedMessage see the API as started.
                 AppSession.ApiStarted = true;
                 _messenger.Publish(new AppStartedMessage(this, res));
+                // Not awaited; the reports stored while the messenger failed are sent again.
+                _messengerProxy.SendStoredRequestsAsync();
                 if (res.PlayerInfo != null && res.PlayerInfo.IsSignedIn)
                 {
                     _messenger.Publish(new UserSignInMessage(this, res.PlayerInfo.Token));
@@ -397,6 +403,8 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
                 _notif = true;
                 _url = parameter.Url;
                 _log.Info("Url> " + _url);
+                // Opening the notification reports its message read; not awaited.
+                _messengerProxy.MobilePushRead(parameter.RequestId, parameter.IsAnonymous, true);
             }
         }
 
