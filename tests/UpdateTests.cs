@@ -78,5 +78,18 @@ namespace BrariFen.Mobile.Client.Tests
             Assert.Contains("activity: MainContainerActivity", screen);
             Assert.Contains("url=" + app.Backend.BaseUrl + "hub", screen);
         }
+
+        [Fact]
+        public void PackageReplacedAfterTheLastScreenLoadsThePageAgain()
+        {
+            using var app = new AppHarness();
+            app.Until("url=" + app.Backend.BaseUrl + "hub");
+            for (int i = 0; i < 10 && !app.Run("screen").Contains("activity: (none)"); i++)
+                app.Run("back");
+
+            var screen = app.RunUntil("broadcast android.intent.action.MY_PACKAGE_REPLACED", "url=" + app.Backend.BaseUrl + "hub");
+
+            Assert.Contains("url=" + app.Backend.BaseUrl + "hub", screen);
+        }
     }
 }

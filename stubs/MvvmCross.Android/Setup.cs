@@ -172,6 +172,7 @@ namespace MvvmCross.Platforms.Android.Core
         {
             lock (_lock) _instance = null;
             Mvx.ResetIoC();
+            global::MvvmCross.Platforms.Android.Views.MvxAndroidViewExtensions.ForgetCache();
         }
     }
 

@@ -64,6 +64,21 @@ namespace MvvmCross.Platforms.Android.Views
             return null;
         }
 
+        static IMvxSingleViewModelCache _cache;
+
+        /// <summary>The view-model cache, taken from the container once per process.</summary>
+        static IMvxSingleViewModelCache Cache
+        {
+            get
+            {
+                if (_cache == null)
+                    Mvx.IoCProvider.TryResolve(out _cache);
+                return _cache;
+            }
+        }
+
+        internal static void ForgetCache() => _cache = null;
+
         public static void EnsureSetup(Context context) => MvxAndroidSetupSingleton.EnsureSingletonAvailable(context).EnsureInitialized();
 
         /// <summary>The view model handed over by navigation, else the cached one, else a new one with the saved state.</summary>
@@ -71,8 +86,8 @@ namespace MvvmCross.Platforms.Android.Views
         {
             var presenter = Mvx.IoCProvider.Resolve<IMvxViewPresenter>() as Presenters.MvxAndroidViewPresenter;
             var viewModel = presenter?.TakePending(intent?.GetStringExtra(ViewModelRequestKey));
-            if (viewModel == null && savedState != null && Mvx.IoCProvider.TryResolve<IMvxSingleViewModelCache>(out var cache))
-                viewModel = cache.GetAndClear(savedState);
+            if (viewModel == null && savedState != null && Cache != null)
+                viewModel = Cache.GetAndClear(savedState);
             if (viewModel == null)
             {
                 MvxBundle state = null;
@@ -91,11 +106,10 @@ namespace MvvmCross.Platforms.Android.Views
             var state = new MvxBundle();
             viewModel.SaveState(state);
             outState.PutString(SavedStateKey, Newtonsoft.Json.JsonConvert.SerializeObject(state.Data));
-            if (Mvx.IoCProvider.TryResolve<IMvxSingleViewModelCache>(out var cache))
-                cache.Cache(viewModel, outState);
+            Cache?.Cache(viewModel, outState);
         }
 
-        /// <summary>The app start runs once, from the first activity that comes up.</summary>
+        /// <summary>The app start runs once, from the first activity that comes up, and again after the last one finished.</summary>
         public static void EnsureAppStarted()
         {
             if (Mvx.IoCProvider.TryResolve<IMvxAppStart>(out var appStart) && !appStart.IsStarted)
@@ -177,7 +191,10 @@ namespace MvvmCross.Platforms.Android.Views.AppCompat
         protected override void OnDestroy()
         {
             ViewModel?.ViewDestroy(IsFinishing);
-            (Mvx.IoCProvider.Resolve<IMvxAndroidCurrentTopActivity>() as MvxAndroidCurrentTopActivity)?.OnDestroyed(this);
+            var activities = Mvx.IoCProvider.Resolve<IMvxAndroidCurrentTopActivity>();
+            (activities as MvxAndroidCurrentTopActivity)?.OnDestroyed(this);
+            if (IsFinishing && activities.Activity == null && Mvx.IoCProvider.TryResolve<IMvxAppStart>(out var appStart))
+                appStart.ResetStart();
             BindingContext?.ClearAllBindings();
             base.OnDestroy();
         }

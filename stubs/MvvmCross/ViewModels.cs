@@ -190,6 +190,7 @@ namespace MvvmCross.ViewModels
     {
         Task StartAsync(object hint = null);
         bool IsStarted { get; }
+        void ResetStart();
     }
 
     public abstract class MvxAppStart : IMvxAppStart
@@ -211,6 +212,8 @@ namespace MvvmCross.ViewModels
             IsStarted = true;
             await NavigateToFirstViewModel(hint);
         }
+
+        public void ResetStart() => IsStarted = false;
 
         protected abstract Task NavigateToFirstViewModel(object hint = null);
     }
