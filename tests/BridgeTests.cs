@@ -22,6 +22,33 @@ namespace BrariFen.Mobile.Client.Tests
         }
 
         [Fact]
+        public void RotationKeepsTheScreenAndRefitsTheFullScreenVideo()
+        {
+            using var app = AppHarness.SignedIn();
+            var session = AppSession.Data;
+            app.RunUntil("tap toolbar_menu", "nav_expandableListView");
+            Assert.Contains("full screen, Portrait, system ui 0x500", app.Run("fullscreen") + app.Run("screen"));
+
+            var rotated = app.Run("rotate") + app.Run("screen");
+
+            Assert.Contains("full screen, Landscape, system ui 0xf06", rotated);
+            Assert.Contains("nav_expandableListView", rotated);
+            Assert.Contains("label TextView \"My account\"", rotated);
+            Assert.Same(session, AppSession.Data);
+            Assert.DoesNotContain("full screen", app.Run("exitfullscreen") + app.Run("screen"));
+        }
+
+        [Fact]
+        public void SoftKeyboardEventsReachThePage()
+        {
+            using var app = new AppHarness();
+            app.Until("header_player_icon");
+
+            Assert.Contains("softKeyboardShown', { detail: { height:700 } }", app.Run("keyboard 700"));
+            Assert.Contains("softKeyboardHidden', { detail: { height:0 } }", app.Run("keyboard 0"));
+        }
+
+        [Fact]
         public void NotificationSubscriptionsAnswerThePage()
         {
             using var app = AppHarness.SignedIn();

@@ -41,18 +41,5 @@ namespace BrariFen.Mobile.Client.Tests
             Assert.False(AppSession.IsAuthenticated);
             Assert.Null(AppSession.Data.Token);
         }
-
-        [Fact]
-        public void RotationRestoresTheSessionFromTheBundle()
-        {
-            using var app = AppHarness.SignedIn("alice", "alice-pass1");
-            var before = AppSession.Data;
-
-            app.Run("rotate");
-
-            Assert.NotSame(before, AppSession.Data);
-            Assert.Equal("Alice", AppSession.Data.NickName);
-            Assert.Contains("activity: MainContainerActivity", app.Until("My account"));
-        }
     }
 }

@@ -158,7 +158,11 @@ public class View : Java.Lang.Object
     public virtual void Invalidate() { }
     public virtual void RefreshDrawableState() { }
     public void GetHitRect(Rect outRect) => outRect.Set(Left, Top, Right, Bottom);
-    public void GetWindowVisibleDisplayFrame(Rect outRect) { var m = Context.Resources.DisplayMetrics; outRect.Set(0, 0, m.WidthPixels, m.HeightPixels); }
+    // The screen, less the soft keyboard while it is open.
+    public void GetWindowVisibleDisplayFrame(Rect outRect) { var m = Context.Resources.DisplayMetrics; outRect.Set(0, 0, m.WidthPixels, m.HeightPixels - Window.SoftInputHeight); }
+    // One observer for a view tree, kept by its root.
+    public ViewTreeObserver ViewTreeObserver { get { var root = RootView; return root._observer ??= new ViewTreeObserver(); } }
+    ViewTreeObserver _observer;
 
     public View FindViewById(int id) => id == NoId ? null : FindViewTraversal(id);
     public T FindViewById<T>(int id) where T : View => (T)FindViewById(id);
@@ -365,6 +369,16 @@ public class Window : Java.Lang.Object
     public void SetLayout(int width, int height) { }
     public void SetBackgroundDrawable(Drawable drawable) => BackgroundDrawable = drawable;
     public void SetNavigationBarColor(Color color) => NavigationBarColor = color;
+    // The soft keyboard's height in pixels, 0 while it is closed; the host opens and closes it.
+    public static int SoftInputHeight { get; set; }
+}
+
+// Tells a view tree's listeners that its layout changed; the host dispatches it.
+public sealed class ViewTreeObserver : Java.Lang.Object
+{
+    internal ViewTreeObserver() { }
+    public event EventHandler GlobalLayout;
+    public void DispatchOnGlobalLayout() => GlobalLayout?.Invoke(this, EventArgs.Empty);
 }
 
 public interface IWindowManager

@@ -179,6 +179,30 @@ public class WebView : ViewGroup
     public static void SetWebContentsDebuggingEnabled(bool enabled) => WebContentsDebuggingEnabled = enabled;
     public void SetWebViewClient(WebViewClient client) => WebViewClient = client;
     public void SetWebChromeClient(WebChromeClient client) => WebChromeClient = client;
+
+    // The view that shows the page's element in full screen (a video), from EnterFullScreen until the app calls the callback's OnCustomViewHidden.
+    public View FullScreenView { get; private set; }
+
+    // The page's video goes full screen: the chrome client is handed the view that shows it.
+    public void EnterFullScreen()
+    {
+        var view = new Android.Widget.FrameLayout(Context);
+        FullScreenView = view;
+        WebChromeClient?.OnShowCustomView(view, new CustomViewCallback(() => { if (FullScreenView == view) FullScreenView = null; }));
+    }
+
+    // The page leaves full screen.
+    public void ExitFullScreen()
+    {
+        if (FullScreenView != null) WebChromeClient?.OnHideCustomView();
+    }
+
+    sealed class CustomViewCallback : Java.Lang.Object, WebChromeClient.ICustomViewCallback
+    {
+        readonly Action _hidden;
+        internal CustomViewCallback(Action hidden) { _hidden = hidden; }
+        public void OnCustomViewHidden() => _hidden();
+    }
     public void SetInitialScale(int scaleInPercent) => InitialScale = scaleInPercent;
     public void AddJavascriptInterface(Java.Lang.Object obj, string interfaceName) { lock (JavascriptInterfaces) JavascriptInterfaces[interfaceName] = obj; }
     public void RemoveJavascriptInterface(string name) { lock (JavascriptInterfaces) JavascriptInterfaces.Remove(name); }

@@ -12,6 +12,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
+using Android.Content.Res;
 using Android.OS;
 using Android.Runtime;
 using Android.Views;
@@ -35,6 +36,9 @@ namespace AndroidHost
         public Host(Assembly app)
         {
             _app = app;
+            // A phone that is held upright, with its keyboard closed.
+            Application.Context.Resources.Configuration.Orientation = Orientation.Portrait;
+            Window.SoftInputHeight = 0;
         }
 
         public MainLoop Loop => _loop;
@@ -172,10 +176,19 @@ namespace AndroidHost
             }
         }
 
-        /// <summary>A turn of the phone: the top activity is made again with its saved state.</summary>
+        /// <summary>A turn of the phone: the orientation flips. The top activity gets the new configuration when it
+        /// declares orientation changes, else it is made again with its saved state.</summary>
         void Rotate()
         {
+            var config = Application.Context.Resources.Configuration;
+            config.Orientation = config.Orientation == Orientation.Landscape ? Orientation.Portrait : Orientation.Landscape;
             var old = _stack.Last();
+            if (old.GetType().GetCustomAttribute<ActivityAttribute>()?.ConfigurationChanges.HasFlag(Android.Content.PM.ConfigChanges.Orientation) == true)
+            {
+                old.OnConfigurationChanged(new Configuration(config));
+                old.Window.DecorView.ViewTreeObserver.DispatchOnGlobalLayout();
+                return;
+            }
             var state = new Bundle();
             old.PerformPause();
             old.PerformSaveInstanceState(state);
@@ -249,6 +262,9 @@ namespace AndroidHost
                 case "ime": return OnView(arg, view => ((TextView)view).OnEditorAction(Android.Views.InputMethods.ImeAction.Done));
                 case "back": return Act(() => { var dialog = Dialog.OpenDialogs.LastOrDefault(); if (dialog != null) dialog.OnBackPressed(); else _stack.Last().OnBackPressed(); });
                 case "rotate": return Act(Rotate);
+                case "fullscreen": return Act(() => WebViews().Last().EnterFullScreen());
+                case "exitfullscreen": return Act(() => WebViews().Last().ExitFullScreen());
+                case "keyboard": return Act(() => { Window.SoftInputHeight = int.Parse(arg); _stack.Last().Window.DecorView.ViewTreeObserver.DispatchOnGlobalLayout(); });
                 case "js": return Js(arg, rest);
                 case "link": return Act(() => WebViews().Last().FollowLink(arg));
                 case "push": return Push(arg + (rest != null ? " " + rest : ""));
@@ -313,6 +329,7 @@ namespace AndroidHost
         {
             var text = new StringBuilder();
             var dialogs = Dialog.OpenDialogs;
+            var fullScreen = WebViews().Select(w => w.FullScreenView).Where(v => v != null).ToList();
             foreach (var root in Roots())
             {
                 var dialog = dialogs.FirstOrDefault(d => d.Window.DecorView == root);
@@ -329,6 +346,8 @@ namespace AndroidHost
                         line.Append(" url=" + web.Url);
                     if (view is ProgressBar progress)
                         line.Append($" progress={progress.Progress}");
+                    if (fullScreen.Contains(view))
+                        line.Append($" full screen, {Application.Context.Resources.Configuration.Orientation}, system ui 0x{(int)root.SystemUiVisibility:x}");
                     if (id != null || line.Length > 0)
                         text.AppendLine($"  {id ?? "-"} {view.GetType().Name}{line}");
                 }

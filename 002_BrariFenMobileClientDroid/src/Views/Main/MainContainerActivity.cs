@@ -30,12 +30,13 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
     /// The main screen: the page (MainFragment) between the menu drawer and the user panel, under
     /// the toolbar. A notification's tap brings it up with the extra "tn".
     /// </summary>
-    [Activity(MainLauncher = true, LaunchMode = LaunchMode.SingleTop, Theme = "@style/DaldarexTheme")]
+    [Activity(MainLauncher = true, LaunchMode = LaunchMode.SingleTop, Theme = "@style/DaldarexTheme", ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize)]
     public class MainContainerActivity : BaseActivity<MainContainerViewModel>, IDrawerActivity
     {
         private const int FileChooserRequest = 112;
         private IDisposable _sdialogToken, _rightDrawerToken, _subscribeToken, _menuButtonsToken, _propertyToken;
         private MvxSubscriptionToken _errorMessageToken, _backgroundToken, _newVersionToken, _accountVisibilityToken;
+        private bool _keyboardShown;
 
         protected override int ActivityLayoutId => Resource.Layout.MainContainerLayout;
 
@@ -72,10 +73,37 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
             _newVersionToken = messenger.SubscribeOnMainThread<NewVersionMessage>(OnNewVersion);
             _accountVisibilityToken = messenger.SubscribeOnMainThread<ToggleAccountVisibilityMessage>(m => RefreshMenuButtons());
 
+            Window.DecorView.ViewTreeObserver.GlobalLayout += OnGlobalLayout;
+
             CreateNotificationChannel();
             ReadNotification(Intent);
             ViewModel.ShowMenuCommand.Execute();
             ViewModel.ShowUserPanel.Execute();
+        }
+
+        /// <summary>
+        /// The activity stays across a rotation; the page refits a full-screen video.
+        /// </summary>
+        public override void OnConfigurationChanged(Android.Content.Res.Configuration newConfig)
+        {
+            base.OnConfigurationChanged(newConfig);
+            Mvx.IoCProvider.Resolve<IMvxMessenger>().Publish(new OrientationChangedMessage(newConfig.Orientation == Android.Content.Res.Orientation.Landscape, this));
+        }
+
+        /// <summary>
+        /// The soft keyboard covers the part of the screen below the window's visible frame; its
+        /// opening and closing go to the page.
+        /// </summary>
+        private void OnGlobalLayout(object sender, EventArgs e)
+        {
+            var visible = new Android.Graphics.Rect();
+            Window.DecorView.GetWindowVisibleDisplayFrame(visible);
+            var height = Resources.DisplayMetrics.HeightPixels - visible.Bottom;
+            var shown = height > Resources.DisplayMetrics.HeightPixels * 0.15;
+            if (shown == _keyboardShown)
+                return;
+            _keyboardShown = shown;
+            Mvx.IoCProvider.Resolve<IMvxMessenger>().Publish(new SoftKeyboardMessage(shown ? height : 0, shown ? SoftKeyboardState.Show : SoftKeyboardState.Hide, this));
         }
 
         protected override void OnNewIntent(Intent intent)
