@@ -71,6 +71,9 @@ namespace MvvmCross.Platforms.Android.Core
             InitializePrimary();
             InitializeSecondary();
             InitializeLastChance();
+            // The view-model cache is taken once and kept for the process.
+            if (Mvx.IoCProvider.TryResolve<IMvxSingleViewModelCache>(out var cache))
+                Mvx.IoCProvider.RegisterSingleton(cache);
         }
 
         protected abstract IMvxApplication CreateApp();
@@ -172,7 +175,6 @@ namespace MvvmCross.Platforms.Android.Core
         {
             lock (_lock) _instance = null;
             Mvx.ResetIoC();
-            global::MvvmCross.Platforms.Android.Views.MvxAndroidViewExtensions.ForgetCache();
         }
     }
 

@@ -64,21 +64,6 @@ namespace MvvmCross.Platforms.Android.Views
             return null;
         }
 
-        static IMvxSingleViewModelCache _cache;
-
-        /// <summary>The view-model cache, taken from the container once per process.</summary>
-        static IMvxSingleViewModelCache Cache
-        {
-            get
-            {
-                if (_cache == null)
-                    Mvx.IoCProvider.TryResolve(out _cache);
-                return _cache;
-            }
-        }
-
-        internal static void ForgetCache() => _cache = null;
-
         public static void EnsureSetup(Context context) => MvxAndroidSetupSingleton.EnsureSingletonAvailable(context).EnsureInitialized();
 
         /// <summary>The view model handed over by navigation, else the cached one, else a new one with the saved state.</summary>
@@ -86,8 +71,8 @@ namespace MvvmCross.Platforms.Android.Views
         {
             var presenter = Mvx.IoCProvider.Resolve<IMvxViewPresenter>() as Presenters.MvxAndroidViewPresenter;
             var viewModel = presenter?.TakePending(intent?.GetStringExtra(ViewModelRequestKey));
-            if (viewModel == null && savedState != null && Cache != null)
-                viewModel = Cache.GetAndClear(savedState);
+            if (viewModel == null && savedState != null && Mvx.IoCProvider.TryResolve<IMvxSingleViewModelCache>(out var cache))
+                viewModel = cache.GetAndClear(savedState);
             if (viewModel == null)
             {
                 MvxBundle state = null;
@@ -106,7 +91,8 @@ namespace MvvmCross.Platforms.Android.Views
             var state = new MvxBundle();
             viewModel.SaveState(state);
             outState.PutString(SavedStateKey, Newtonsoft.Json.JsonConvert.SerializeObject(state.Data));
-            Cache?.Cache(viewModel, outState);
+            if (Mvx.IoCProvider.TryResolve<IMvxSingleViewModelCache>(out var cache))
+                cache.Cache(viewModel, outState);
         }
 
         /// <summary>The app start runs once, from the first activity that comes up, and again after the last one finished.</summary>

@@ -98,8 +98,9 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
         {
             var visible = new Android.Graphics.Rect();
             Window.DecorView.GetWindowVisibleDisplayFrame(visible);
-            var height = Resources.DisplayMetrics.HeightPixels - visible.Bottom;
-            var shown = height > Resources.DisplayMetrics.HeightPixels * 0.15;
+            var screenHeight = Resources.DisplayMetrics.HeightPixels;
+            var height = screenHeight - visible.Bottom;
+            var shown = height > screenHeight * 0.15;
             if (shown == _keyboardShown)
                 return;
             _keyboardShown = shown;
