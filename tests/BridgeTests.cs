@@ -22,6 +22,19 @@ namespace BrariFen.Mobile.Client.Tests
         }
 
         [Fact]
+        public void AnotherPlayerReportedWhileTheServerIsDownShowsTheOfflineLayout()
+        {
+            using var app = AppHarness.SignedIn();
+            app.Backend.Stop();
+
+            app.Run("js setPlayerData {\"playerData\":{\"secureId\":\"10002\",\"nickname\":\"Bob\"}}");
+
+            var screen = app.Until("offlineLayout");
+            Assert.Contains("offlineLayout", screen);
+            Assert.DoesNotContain("Ooops", screen);
+        }
+
+        [Fact]
         public void RotationKeepsTheScreenAndRefitsTheFullScreenVideo()
         {
             using var app = AppHarness.SignedIn();

@@ -49,6 +49,15 @@ namespace BrariFen.Mobile.Client.Tests
         }
 
         [Fact]
+        public void PaymentOpensTheWithdrawPage()
+        {
+            using var app = AppHarness.SignedIn();
+            app.RunUntil("tap toolbar_menu", "menu_payment");
+
+            Assert.Contains("url=" + app.Backend.BaseUrl + "wallet/withdraw", app.RunUntil("tap menu_payment", "wallet/"));
+        }
+
+        [Fact]
         public void UserPanelMenuOpensSettings()
         {
             using var app = AppHarness.SignedIn();

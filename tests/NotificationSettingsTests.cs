@@ -1,4 +1,5 @@
 using BrariFen.Mobile.Client.Core.Service;
+using Cheesebaron.MvxPlugins.Settings;
 using Firebase.Messaging;
 using Xunit;
 
@@ -28,6 +29,18 @@ namespace BrariFen.Mobile.Client.Tests
 
             app.Run("tap settings_item_switch");
             Assert.DoesNotContain("wins", FirebaseMessaging.Topics);
+        }
+
+        [Fact]
+        public void UnreadableStoredProfileStillListsAndAnswers()
+        {
+            using var app = AppHarness.SignedIn();
+            app.Resolve<ISettings>().AddOrUpdateValue("_10001_", "{broken");
+
+            Assert.Contains("getNotificationsResponse', p);", app.Run("js getNotifications {\"ctx\":\"c1\",\"key1\":\"sport\"}"));
+            app.RunUntil("tap header_player_icon", "user_nav_view");
+            app.RunUntil("tap Notification settings", "activity: SettingsActivity");
+            Assert.Contains("\"Results\"", app.Until("Results"));
         }
 
         [Fact]

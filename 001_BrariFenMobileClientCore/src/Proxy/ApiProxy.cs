@@ -28,7 +28,7 @@ namespace BrariFen.Mobile.Client.Core.Proxy
         }
         public async Task<AppStartResult> Start(string appver, string token, string lang, System.Threading.CancellationToken cancellationToken = default)
         {
-            return await CallAsync<AppStartResult>(new { appver, token, lang });
+            return await CallAsync<AppStartResult>(new { appver, token, lang }, cancellationToken);
         }
 
         public async Task<SignInResult> SignIn(string username, string password, LoginMethod method)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 
@@ -18,9 +19,9 @@ namespace BrariFen.Mobile.Client.Core.Proxy
     {
         /// <summary>
         /// Cache keyed by the exact URL string. Nothing here removes entries, so each distinct URL
-        /// keeps its client.
+        /// keeps its client; callers racing on a new URL all get the first client stored.
         /// </summary>
-        protected static Dictionary<string, RestClient> _clientDb = new Dictionary<string, RestClient>();
+        protected static ConcurrentDictionary<string, RestClient> _clientDb = new ConcurrentDictionary<string, RestClient>();
 
         public static RestClient GetRestClient(string url)
         {
@@ -46,7 +47,7 @@ namespace BrariFen.Mobile.Client.Core.Proxy
                 // Browser-style user agent with the device platform, OS version, manufacturer and
                 // model filled in when the client is created.
                 restClient.UserAgent = $"Mozilla/5.0 ({DeviceInfo.Platform} {DeviceInfo.VersionString}; {DeviceInfo.Manufacturer} {DeviceInfo.Model}) AppleWebKit/537.36 (KHTML, like Gecko) BrariFen.Mobile.Client Chrome/92.0.4515.166 Mobile Safari/537.36";
-                _clientDb.Add(url, restClient);
+                restClient = _clientDb.GetOrAdd(url, restClient);
             }
             return restClient;
         }

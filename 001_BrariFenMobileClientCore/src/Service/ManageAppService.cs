@@ -59,15 +59,15 @@ namespace BrariFen.Mobile.Client.Core.Service
 
             // The wrap order matters. Fallback is outermost, so the network check runs once per
             // call and not after each attempt.
-            return await fallbackPolicy.WrapAsync(retryPolicy).ExecuteAsync(DoAppStart);
+            return await fallbackPolicy.WrapAsync(retryPolicy).ExecuteAsync(DoAppStart, cancellationToken);
 
         }
         /// <summary>
-        /// Throws when the start response is not OK. A configured language name that CultureInfo
-        /// does not recognise also throws, and so does a duplicate entry, because Dictionary.Add
-        /// rejects repeated keys.
+        /// A start response that is not OK is returned as is, for the retry and the fallback. A
+        /// configured language name that CultureInfo does not recognise throws, and so does a
+        /// duplicate entry, because Dictionary.Add rejects repeated keys.
         /// </summary>
-        private async Task<AppStartResult> DoAppStart()
+        private async Task<AppStartResult> DoAppStart(CancellationToken cancellationToken)
         {
             // A stored token under this login method is never reused across app starts. The player
             // is signed out locally before the start call, so the token sent to the server below
@@ -133,7 +133,7 @@ namespace BrariFen.Mobile.Client.Core.Service
             var appVersion = _propertyReader.GetAppVersion();
             var token = AppSession.Data.Token;
             var lang2 = AppSession.Data.Language;
-            var res = await _apiProxy.Start(appVersion, token, lang2, default(CancellationToken));
+            var res = await _apiProxy.Start(appVersion, token, lang2, cancellationToken);
 
             if (res.IsOK())
             {
@@ -179,11 +179,9 @@ namespace BrariFen.Mobile.Client.Core.Service
 
                 AppSession.Save(_settings);
             }
-            else
-            {
-                throw new Exception(res.Message);
-            }
 
+            // A result that is not OK goes back to the retry and the fallback, which map it to an
+            // OfflineException.
             return res;
 
         }
@@ -358,8 +356,8 @@ namespace BrariFen.Mobile.Client.Core.Service
             //subscribe on backend
             var subs = await _userProfileService.EnsureSubscribed(topics, secureid);
 
-            // With no stored profile, the backend subscription still happens, but nothing is
-            // recorded locally.
+            // Without a profile, the backend subscription still happens, but nothing is recorded
+            // locally.
             if (up != null)
             {
                 up.Subscriptions = subs;
@@ -577,7 +575,7 @@ namespace BrariFen.Mobile.Client.Core.Service
         /// <summary>
         /// The audit must run before the assignment, because it compares against the previous
         /// method. Being async void, it performs that comparison synchronously before its first
-        /// await, so the order holds.
+        /// await, so the order holds. A failed audit is only logged.
         /// </summary>
         public void SetLoginMethod(LoginMethod loginMethod)
         {
@@ -594,13 +592,20 @@ namespace BrariFen.Mobile.Client.Core.Service
             // change is not audited.
             if ((AppSession.Data.LoginMethod != loginMethod) && !(string.IsNullOrEmpty(AppSession.Data.Token)))
             {
-                if(AppSession.Data.LoginMethod == LoginMethod.Biometriclogin)
+                try
                 {
-                    await _apiProxy.PlayerAudit(AppSession.Data.Token, AuditCode.DisableBiometrics, null);
+                    if(AppSession.Data.LoginMethod == LoginMethod.Biometriclogin)
+                    {
+                        await _apiProxy.PlayerAudit(AppSession.Data.Token, AuditCode.DisableBiometrics, null);
+                    }
+                    else if (loginMethod == LoginMethod.Biometriclogin)
+                    {
+                        await _apiProxy.PlayerAudit(AppSession.Data.Token, AuditCode.EnableBiometrics, null);
+                    }
                 }
-                else if (loginMethod == LoginMethod.Biometriclogin)
+                catch (Exception ex)
                 {
-                    await _apiProxy.PlayerAudit(AppSession.Data.Token, AuditCode.EnableBiometrics, null);
+                    _log.Error(ex);
                 }
             }
         }

@@ -86,8 +86,7 @@ namespace BrariFen.Mobile.Client.Core.Service
 
 
             _mvxlog.Info("Subscribe Loaded {0}", topic);
-            // Load returns null when the stored JSON cannot be read. A fresh profile then replaces
-            // it.
+            // Without a profile, a fresh one is used.
             if (up == null)
             {
                 up = new UserProfile(secureId);
@@ -268,8 +267,8 @@ namespace BrariFen.Mobile.Client.Core.Service
         }
 
         /// <summary>
-        /// Returns a new profile when nothing is stored yet or the stored JSON deserialises to null.
-        /// Returns null after logging when reading fails.
+        /// Returns a new profile when nothing is stored yet, the stored JSON deserialises to null,
+        /// or reading it fails (which is logged).
         /// </summary>
         public UserProfile Load(string userid)
         {
@@ -284,7 +283,7 @@ namespace BrariFen.Mobile.Client.Core.Service
             catch (Exception ex)
             {
                 Log.Error(ex);
-                return null;
+                return new UserProfile(userid);
             }
         }
     }

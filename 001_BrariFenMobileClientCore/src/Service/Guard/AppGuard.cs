@@ -94,6 +94,7 @@ namespace BrariFen.Mobile.Client.Core.Service.Guard
                     ctx.SecureId = AppSession.Data?.SecureId;
                     ctx.Token = AppSession.Data?.Token;
                     ctx.Interval = interval;
+                    ctx.Cancellation = token;
 
                     await strategy.Check(ctx);
                     // Cancelling during this wait throws TaskCanceledException, which ends the

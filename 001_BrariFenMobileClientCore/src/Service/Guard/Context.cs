@@ -8,5 +8,9 @@ namespace BrariFen.Mobile.Client.Core.Service.Guard
         public string SecureId { get; set; }
         public string Token { get; set; }
         public int Interval { get; set; }
+        /// <summary>
+        /// Cancelled when the check is scheduled again.
+        /// </summary>
+        public System.Threading.CancellationToken Cancellation { get; set; }
     }
 }

@@ -43,10 +43,12 @@ namespace BrariFen.Mobile.Client.Core.Service.Guard
                     {
                         if (res.RemainingTimeLogin > 0)
                         {
-                            // The guard loop stays blocked for this whole wait. Task.Delay reads
-                            // the int as milliseconds, so 60000 means one minute.
-                            await Task.Delay(res.RemainingTimeLogin);
-                            Messenger.Publish(new UserSignOutRequestedMessage(this, TextSource.GetText("Msg_AutoSingOut")));
+                            // The guard loop stays blocked for this whole wait, unless the check is
+                            // scheduled again. Task.Delay reads the int as milliseconds, so 60000
+                            // means one minute. Sign-out is asked only while the same session lasts.
+                            await Task.Delay(res.RemainingTimeLogin, context.Cancellation);
+                            if (AppSession.IsAuthenticated && context.Token == AppSession.Data?.Token)
+                                Messenger.Publish(new UserSignOutRequestedMessage(this, TextSource.GetText("Msg_AutoSingOut")));
                         }
                     }
                 }

@@ -54,12 +54,12 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
         {
             try
             {
-                // Adds to the existing dictionary, so running the command twice throws on the
-                // duplicate key; that exception is logged and the interaction is still raised.
+                // Sets each entry of the existing dictionary, so running the command again refreshes
+                // the flags; an exception is logged and the interaction is still raised.
                 foreach (var lang in AppSession.Data.AvailableLanguages)
                 {
                     // The value marks the currently selected language; only one key matches it.
-                    AvailableLanguages.Add(lang.Key, lang.Key == AppSession.Data.Language);
+                    AvailableLanguages[lang.Key] = lang.Key == AppSession.Data.Language;
                 }
             }
             catch (Exception ex)

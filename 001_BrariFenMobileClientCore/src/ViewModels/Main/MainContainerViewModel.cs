@@ -282,9 +282,9 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
                         AppSession.Data.CopyToSession(UP);
                     }
 
-                    // ConfigureAwait(false) means the finally block may run off the UI thread,
-                    // while it raises property changes.
-                    await StartApi().ConfigureAwait(false);
+                    // Resumes on the UI thread, where the finally block raises property changes
+                    // and view interactions.
+                    await StartApi();
                 }
                 catch (OfflineException offe)
                 {

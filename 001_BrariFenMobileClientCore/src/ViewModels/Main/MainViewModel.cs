@@ -67,10 +67,15 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
         private MvxInteraction _orientationChanged = new MvxInteraction();
         private System.Timers.Timer _timer;
         /// <summary>
-        /// Volatile because the timer callback runs on a thread-pool thread while the manual reload
-        /// reads it from the UI side.
+        /// Set while a timer or manual reload runs. Volatile because the timer callback runs on a
+        /// thread-pool thread while the manual reload uses it from the UI side.
         /// </summary>
         private volatile bool _timerIsRunning = false;
+        /// <summary>
+        /// Guards _timer, which the network status handler and the reloads create and clear on
+        /// different threads.
+        /// </summary>
+        private readonly object _timerLock = new object();
 
         public MainViewModel(IMvxMessenger messenger, IManageAppService manageAppService, IMvxLog log, ISettings settings, IUserProfileService userSettingsService,ILogService logService,ICookieHelper ch)
         {
@@ -236,9 +241,9 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
                 if (!AppSession.Data.SecureId.Equals(secureid, StringComparison.InvariantCultureIgnoreCase))
                 {
                     WebViewAdapter?.Clear();
-                    // Blocks the calling thread until the re-sign-in completes, and failures come
-                    // out wrapped in an AggregateException, which lands in the generic handler.
-                    var signInResult = ManageAppService.ReSignIn(AppSession.Data.Token).Result;
+                    // Blocks the calling thread (the page's bridge thread) until the re-sign-in
+                    // completes; failures come out unwrapped, for the offline and outage handlers.
+                    var signInResult = ManageAppService.ReSignIn(AppSession.Data.Token).GetAwaiter().GetResult();
 
                     if (signInResult.IsSuccesfull)
                     {
@@ -457,13 +462,16 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
 
             // Only one retry timer exists at a time; it is cleared in OnReload once the app is
             // back online.
-            if(Offline && _timer == null)
+            lock (_timerLock)
             {
-                _timer = new System.Timers.Timer();
-                _timer.Interval = 3000;
-                _timer.Elapsed += _timer_Elapsed;
-                _timer.Enabled = true;
-                _timer.Start();
+                if(Offline && _timer == null)
+                {
+                    _timer = new System.Timers.Timer();
+                    _timer.Interval = 3000;
+                    _timer.Elapsed += _timer_Elapsed;
+                    _timer.Enabled = true;
+                    _timer.Start();
+                }
             }
             
         }
@@ -495,11 +503,19 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
 
         private async Task OnReload()
         {
-            // A manual reload is skipped while a timer retry is running, which avoids two app
-            // starts at once.
+            // A manual reload is skipped while a timer retry is running, and the timer skips its
+            // ticks while this one runs, which avoids two app starts at once.
             if (!_timerIsRunning)
             {
-                await OnReload(false);
+                try
+                {
+                    _timerIsRunning = true;
+                    await OnReload(false);
+                }
+                finally
+                {
+                    _timerIsRunning = false;
+                }
             }
         }
 
@@ -592,10 +608,13 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
             // it running.
             if (!Offline)
             {
-                if(_timer != null)
+                lock (_timerLock)
                 {
-                    _timer.Stop();
-                    _timer = null;
+                    if(_timer != null)
+                    {
+                        _timer.Stop();
+                        _timer = null;
+                    }
                 }
             }
         }

@@ -542,14 +542,13 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Menu
 
         private void OnPayment()
         {
-            // Only shown when a Withdraw URL exists, but the page opened is the Transfer URL,
-            // which may itself be null.
+            // Only shown when a Withdraw URL exists, and that is the page opened.
             if (AppSession.Data.Urls?.Withdraw != null)
             {
                 _closeDrawer.Raise();
                 _navigationService.Navigate<MainViewModel, MainViewModelNavParam>(new MainViewModelNavParam()
                 {
-                    Url = AppSession.Data.Urls?.Transfer
+                    Url = AppSession.Data.Urls?.Withdraw
                 });
             }
         }
