@@ -1,5 +1,10 @@
+using System;
+using Android.Webkit;
+using BrariFen.Mobile.Client.Core.Proxy;
 using BrariFen.Mobile.Client.Core.Service;
+using BrariFen.Mobile.Client.Droid.Platform;
 using Firebase.Messaging;
+using RestSharp;
 using Xunit;
 
 namespace BrariFen.Mobile.Client.Tests
@@ -32,6 +37,25 @@ namespace BrariFen.Mobile.Client.Tests
             var screen = app.Until("offlineLayout");
             Assert.Contains("offlineLayout", screen);
             Assert.DoesNotContain("Ooops", screen);
+        }
+
+        [Fact]
+        public void CookiesPassBetweenThePageAndTheHttpClient()
+        {
+            using var app = new AppHarness();
+            app.Until("header_player_icon");
+            var helper = new CookieHelper();
+            Assert.Equal("example.com", helper.GetDomain("https://www.example.com:8443/hub"));
+
+            CookieManager.Instance.SetCookie(app.Backend.BaseUrl, "ProbeId=YWJj==");
+            helper.Sync2Http(app.Backend.BaseUrl, "ProbeId");
+            Assert.Equal("YWJj==", app.Resolve<IRestClientFactory>().GetCookieContainer().GetCookies(new Uri(app.Backend.BaseUrl))["ProbeId"]?.Value);
+
+            var response = new RestResponse { ResponseUri = new Uri(app.Backend.BaseUrl) };
+            response.Headers.Add(new Parameter("Set-Cookie", "Seen=1; Expires=Wed, 21 Oct 2037 07:28:00 GMT; Path=/", ParameterType.HttpHeader));
+            new CopyCookieCallFilter().AfterRequest(response, null).Wait();
+            Assert.Contains("Seen=1", CookieManager.Instance.GetCookie(app.Backend.BaseUrl));
+            Assert.DoesNotContain("GMT", CookieManager.Instance.GetCookie(app.Backend.BaseUrl));
         }
 
         [Fact]
@@ -87,7 +111,7 @@ namespace BrariFen.Mobile.Client.Tests
             Assert.Contains("act=android.intent.action.DIAL dat=tel:+420123", app.Run("link tel:+420123"));
             Assert.Contains("android.intent.extra.EMAIL=john@example.com", app.Run("link mailto:john@example.com"));
             Assert.Contains("dat=smsto:123", app.Run("link sms:123?body=hi"));
-            Assert.Contains("url=" + app.Backend.BaseUrl + "pdfviewer?url=" + app.Backend.BaseUrl + "docs/terms.pdf", app.Run("link " + app.Backend.BaseUrl + "docs/terms.pdf") + app.Run("screen"));
+            Assert.Contains("url=" + app.Backend.BaseUrl + "pdfviewer?url=" + Uri.EscapeDataString(app.Backend.BaseUrl + "docs/terms.pdf"), app.Run("link " + app.Backend.BaseUrl + "docs/terms.pdf") + app.Run("screen"));
             Assert.Contains("url=" + app.Backend.BaseUrl + "casino", app.Run("link " + app.Backend.BaseUrl + "casino") + app.Run("screen"));
         }
     }

@@ -86,7 +86,11 @@ namespace BrariFen.Mobile.Client.Tests
             app.Until("header_player_icon");
             AppSession.SaveCredentialsSecure("alice", "alice-pass1");
             AppSession.Data.LoginMethod = LoginMethod.Biometriclogin;
-            app.RunUntil("tap header_player_icon", "imgFingerPrintSignIn");
+            Plugin.Fingerprint.DeviceFingerprint.Available = false;
+            var noSensor = app.RunUntil("tap header_player_icon", "btnFingerprint");
+            Plugin.Fingerprint.DeviceFingerprint.Available = true;
+            Assert.Contains("editPassword EditText", noSensor);
+            app.RunUntil("tap btnFingerprint", "imgFingerPrintSignIn");
 
             var failed = app.Run("finger fail") + app.Run("screen");
             Assert.Contains("editPassword EditText", failed);

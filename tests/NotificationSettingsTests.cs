@@ -18,6 +18,8 @@ namespace BrariFen.Mobile.Client.Tests
         public void SwitchingAnItemSubscribesItsTopic()
         {
             using var app = SettingsScreen();
+            // Choosing the settings is not also "next time".
+            Assert.False(AppSession.SubscribeLater);
 
             var screen = app.Run("tap Results") + app.Run("screen");
             Assert.Contains("settings_item_title TextView \"My wins\"", screen);

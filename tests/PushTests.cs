@@ -8,10 +8,10 @@ namespace BrariFen.Mobile.Client.Tests
 {
     public class PushTests
     {
-        const string Message = "{\"Subject\":\"Casino night\",\"Body\":\"Tonight only\",\"MessageUrl\":\"{0}casino\",\"MessengerRequestId\":\"{1}\",\"MessageType\":\"{2}\"}";
+        const string Message = "{\"Subject\":\"Casino night\",\"Body\":\"Tonight only\",\"MessageUrl\":\"{0}{3}\",\"MessengerRequestId\":\"{1}\",\"MessageType\":\"{2}\"}";
 
-        static string Push(AppHarness app, string requestId, string type = "info") =>
-            app.Run("push " + Message.Replace("{0}", app.Backend.BaseUrl).Replace("{1}", requestId).Replace("{2}", type));
+        static string Push(AppHarness app, string requestId, string type = "info", string page = "casino") =>
+            app.Run("push " + Message.Replace("{0}", app.Backend.BaseUrl).Replace("{1}", requestId).Replace("{2}", type).Replace("{3}", page));
 
         [Fact]
         public void MessageIsShownReportedAndOpened()
@@ -19,6 +19,8 @@ namespace BrariFen.Mobile.Client.Tests
             using var app = AppHarness.SignedIn();
             Assert.Contains("player-10001", FirebaseMessaging.Topics);
 
+            // The newer of two notifications opens its own message.
+            Push(app, "req-6", page: "sport");
             Push(app, "req-7");
 
             var shown = NotificationManager.Notifications.Last();

@@ -175,7 +175,7 @@ namespace BrariFen.Mobile.Client.Droid
 
         /// <summary>
         /// Links ending in .pdf are rewritten through the configured viewer format, where {0} takes
-        /// the original url. Example: a format of v?u={0} and a.pdf give v?u=a.pdf.
+        /// the original url escaped for a query. Example: a format of v?u={0} and a.pdf give v?u=a.pdf.
         /// </summary>
         public bool ModifyUrl(string url, out string newUrl)
         {
@@ -185,7 +185,7 @@ namespace BrariFen.Mobile.Client.Droid
                 !string.IsNullOrEmpty(PdfViewer) &&
                 newUrl.ToLower().EndsWith(".pdf"))
             {
-                newUrl = string.Format(PdfViewer, url);
+                newUrl = string.Format(PdfViewer, Uri.EscapeDataString(url));
                 ret = true;
             }
             return ret;

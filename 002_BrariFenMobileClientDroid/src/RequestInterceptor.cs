@@ -34,9 +34,9 @@ namespace BrariFen.Mobile.Client.Droid
             {
                 return ShouldInterceptResult.Contiue();
             }            
-            // Keeps only scheme, host and path, so the query is dropped before the PDF, tel and
-            // mailto checks.
-            var currenturl = new Uri(requesturl).GetComponents(UriComponents.Scheme | UriComponents.Host | UriComponents.Path, UriFormat.Unescaped);
+            // Keeps only scheme, user info, host and path, so the query is dropped before the PDF,
+            // tel and mailto checks, and a mail address keeps its local part.
+            var currenturl = new Uri(requesturl).GetComponents(UriComponents.Scheme | UriComponents.UserInfo | UriComponents.Host | UriComponents.Path, UriFormat.Unescaped);
 
             if (currenturl.ToLower().EndsWith(".pdf"))
             {
@@ -55,7 +55,7 @@ namespace BrariFen.Mobile.Client.Droid
             {
                 // The selector limits the chooser to apps that handle send-to.
                 Intent selectorIntent = new Intent(Intent.ActionSendto);
-                selectorIntent.SetData(Android.Net.Uri.Parse("url"));
+                selectorIntent.SetData(Android.Net.Uri.Parse("mailto:"));
 
                 Intent emailIntent = new Intent(Intent.ActionSend);
                 emailIntent.PutExtra(Intent.ExtraEmail, new string[] { requesturl.Substring("mailto:".Length).Split('?')[0] });
@@ -124,7 +124,7 @@ namespace BrariFen.Mobile.Client.Droid
         /// </summary>
         private ShouldInterceptResult HandlePdf(string url)
         {
-            return ShouldInterceptResult.NavigateTo($"https://drive.google.com/viewerng/viewer?embedded=true&url={url}");
+            return ShouldInterceptResult.NavigateTo($"https://drive.google.com/viewerng/viewer?embedded=true&url={Uri.EscapeDataString(url)}");
         }
 
 

@@ -218,25 +218,57 @@ public enum PendingIntentFlags
     Mutable = 0x2000000, Immutable = 0x4000000, UpdateCurrent = 0x8000000, CancelCurrent = 0x10000000, NoCreate = 0x20000000, OneShot = 0x40000000,
 }
 
-// Keeps the intent it will start; Send() starts it as the system would.
+// Keeps the intent it will start; Send() starts it as the system would. As on Android, asking
+// again for an equal one (same request code and flags, an intent equal but for its extras) gives
+// the one the system holds, with its first extras, unless UpdateCurrent or CancelCurrent says
+// otherwise; a one-shot one is let go once sent.
 public sealed class PendingIntent : Java.Lang.Object
 {
+    static readonly List<PendingIntent> Held = new List<PendingIntent>();
+    const PendingIntentFlags How = PendingIntentFlags.UpdateCurrent | PendingIntentFlags.CancelCurrent | PendingIntentFlags.NoCreate;
     readonly Context _context;
     bool _sent;
     PendingIntent(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
     {
         _context = context; RequestCode = requestCode; Intent = new Intent(intent); Flags = flags;
     }
-    public Intent Intent { get; }
+    public Intent Intent { get; private set; }
     public int RequestCode { get; }
     public PendingIntentFlags Flags { get; }
 
-    public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(context, requestCode, intent, flags);
+    public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
+    {
+        lock (Held)
+        {
+            var held = Held.FirstOrDefault(p => p.RequestCode == requestCode && (p.Flags & ~How) == (flags & ~How) && p.Intent.FilterEquals(intent));
+            if (held != null && flags.HasFlag(PendingIntentFlags.CancelCurrent))
+            {
+                Held.Remove(held);
+                held = null;
+            }
+            if (held != null)
+            {
+                if (flags.HasFlag(PendingIntentFlags.UpdateCurrent))
+                    held.Intent = new Intent(intent);
+                return held;
+            }
+            if (flags.HasFlag(PendingIntentFlags.NoCreate))
+                return null;
+            var created = new PendingIntent(context, requestCode, intent, flags);
+            Held.Add(created);
+            return created;
+        }
+    }
+
+    // Host hook: a new phone holds none.
+    public static void CancelAll() { lock (Held) Held.Clear(); }
 
     public void Send()
     {
         if (_sent && Flags.HasFlag(PendingIntentFlags.OneShot)) throw new InvalidOperationException("PendingIntent (one shot) already sent");
         _sent = true;
+        if (Flags.HasFlag(PendingIntentFlags.OneShot))
+            lock (Held) Held.Remove(this);
         (_context ?? Application.Context).StartActivity(Intent);
     }
 }

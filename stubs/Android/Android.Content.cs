@@ -154,6 +154,11 @@ namespace Android.Content
         public int GetIntExtra(string name, int defaultValue) => _extras?.GetInt(name, defaultValue) ?? defaultValue;
         public bool GetBooleanExtra(string name, bool defaultValue) => _extras?.GetBoolean(name, defaultValue) ?? defaultValue;
 
+        // As Android compares intents for pending intents: all but the extras and flags.
+        public bool FilterEquals(Intent other) =>
+            other != null && Action == other.Action && Data?.ToString() == other.Data?.ToString() && Type == other.Type && Package == other.Package
+            && ComponentType == other.ComponentType && _categories.ToHashSet().SetEquals(other._categories);
+
         // The stand-in device has an app for every action: explicit intents resolve to their component.
         public ComponentName ResolveActivity(PackageManager pm) =>
             Component ?? (Action != null ? new ComponentName("device", Action) : null);

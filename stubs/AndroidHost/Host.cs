@@ -36,9 +36,10 @@ namespace AndroidHost
         public Host(Assembly app)
         {
             _app = app;
-            // A phone that is held upright, with its keyboard closed.
+            // A phone that is held upright, with its keyboard closed and no pending intents.
             Application.Context.Resources.Configuration.Orientation = Orientation.Portrait;
             Window.SoftInputHeight = 0;
+            PendingIntent.CancelAll();
         }
 
         public MainLoop Loop => _loop;
@@ -257,7 +258,7 @@ namespace AndroidHost
                 case "screen": return _loop.Invoke(Screen);
                 case "tap": return OnView(Join(arg, rest), view => { for (var v = view; v != null && !v.PerformClick(); v = v.Parent as View) { } });
                 case "longtap": return OnView(Join(arg, rest), view => { for (var v = view; v != null && !v.PerformLongClick(); v = v.Parent as View) { } });
-                case "tapoutside": return OnView(arg, view => { foreach (var action in new[] { MotionEventActions.Down, MotionEventActions.PointerUp, MotionEventActions.Up }) view.DispatchTouchEvent(MotionEvent.Obtain(0, 0, action, -1, -1, 0)); });
+                case "tapoutside": return OnView(arg, view => { foreach (var action in new[] { MotionEventActions.Down, MotionEventActions.Up }) view.DispatchTouchEvent(MotionEvent.Obtain(0, 0, action, -1, -1, 0)); });
                 case "type": return OnView(arg, view => ((TextView)view).Text = rest ?? "");
                 case "ime": return OnView(arg, view => ((TextView)view).OnEditorAction(Android.Views.InputMethods.ImeAction.Done));
                 case "back": return Act(() => { var dialog = Dialog.OpenDialogs.LastOrDefault(); if (dialog != null) dialog.OnBackPressed(); else _stack.Last().OnBackPressed(); });

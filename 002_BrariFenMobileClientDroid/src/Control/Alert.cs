@@ -13,6 +13,10 @@ namespace BrariFen.Mobile.Client.Droid.Control
     [Register("BrariFen.Mobile.Client.Droid.Control.Alert")]
     public class Alert : AndroidX.Fragment.App.DialogFragment
     {
+        /// <summary>
+        /// Set by the OK button, so OnDetach runs Cancel only when OK was not chosen.
+        /// </summary>
+        private volatile bool _clicked = false;
 
         private AlertViewModel _vm = new AlertViewModel();
 
@@ -74,12 +78,12 @@ namespace BrariFen.Mobile.Client.Droid.Control
         }
 
         /// <summary>
-        /// Cancel runs on every detach when set, including after OK was tapped.
+        /// Cancel runs on every detach when set, except after OK was tapped.
         /// </summary>
         public override void OnDetach()
         {
             base.OnDetach();
-            if (VM.Cancel != null)
+            if (VM.Cancel != null && !_clicked)
             {
                 VM.Cancel.Execute();
             }
@@ -147,6 +151,7 @@ namespace BrariFen.Mobile.Client.Droid.Control
         /// </summary>
         private void OKButtonClick(object sender, EventArgs e)
         {
+            _clicked = true;
             VM.Ok.Execute();
             Dismiss();
         }
@@ -167,8 +172,11 @@ namespace BrariFen.Mobile.Client.Droid.Control
 
             if (disposing)
             {
-                _okbutton.Click -= OKButtonClick;
-                _cancelbutton.Click -= CancelButtonClick;
+                // The buttons exist only once the view was created.
+                if (_okbutton != null)
+                    _okbutton.Click -= OKButtonClick;
+                if (_cancelbutton != null)
+                    _cancelbutton.Click -= CancelButtonClick;
                 VM.Ok = null;
                 VM.Dissmissed = true;
             }

@@ -167,7 +167,7 @@ namespace BrariFen.Mobile.Client.Droid.Control
         private void CancelButtonClick(object sender, EventArgs e)
         {
             _clicked = true;
-            VM.Cancel.Execute();
+            VM.Cancel?.Execute();
             Dismiss();
         }
 
@@ -182,8 +182,11 @@ namespace BrariFen.Mobile.Client.Droid.Control
 
             if (disposing)
             {
-                _okbutton.Click -= OKButtonClick;
-                _cancelbutton.Click -= CancelButtonClick;
+                // The buttons exist only once the view was created.
+                if (_okbutton != null)
+                    _okbutton.Click -= OKButtonClick;
+                if (_cancelbutton != null)
+                    _cancelbutton.Click -= CancelButtonClick;
                 VM.Ok = null;
                 VM.Dissmissed = true;
             }

@@ -66,6 +66,8 @@ namespace BrariFen.Mobile.Client.Droid.Control
             if (mCustomView != null)
             {
                 OnHideCustomView();
+                // The new view is not shown, so its callback is told it is hidden.
+                paramCustomViewCallback.OnCustomViewHidden();
                 return;
             }
 
@@ -167,6 +169,10 @@ namespace BrariFen.Mobile.Client.Droid.Control
         }
 
     }
+    /// <summary>
+    /// Pads the full-screen view by the stable insets; insets come again on each layout pass or
+    /// rotation, so the padding is set to them rather than added.
+    /// </summary>
     public class ViewInsetListener : Java.Lang.Object, View.IOnApplyWindowInsetsListener
     {
         public WindowInsets OnApplyWindowInsets(View v, WindowInsets insets)
@@ -175,8 +181,7 @@ namespace BrariFen.Mobile.Client.Droid.Control
             int pt = insets.StableInsetTop;
             int pr = insets.StableInsetRight;
             int pb = insets.StableInsetBottom;
-            v.SetPadding(v.PaddingLeft + pl, v.PaddingTop + pt, v.PaddingRight + pr,
-                                       v.PaddingBottom + pb);
+            v.SetPadding(pl, pt, pr, pb);
             return insets;
         }
     }

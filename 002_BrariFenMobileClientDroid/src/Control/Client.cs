@@ -119,7 +119,7 @@ namespace BrariFen.Mobile.Client.Droid.Control
             base.OnReceivedHttpError(view, request, errorResponse);
 
             var isGet = "GET".Equals(request.Method, StringComparison.OrdinalIgnoreCase);
-            if (errorResponse.StatusCode > 400 && request.IsForMainFrame && isGet && IsMainRequest(request))
+            if (errorResponse.StatusCode >= 400 && request.IsForMainFrame && isGet && IsMainRequest(request))
             {
 
 

@@ -98,7 +98,9 @@ namespace BrariFen.Mobile.Client.Droid.Control
 
             if (disposing)
             {
-                _cancelbutton.Click -= CancelButtonClick;
+                // The button exists only once the view was created.
+                if (_cancelbutton != null)
+                    _cancelbutton.Click -= CancelButtonClick;
                 _cancel = null;
             }
         }

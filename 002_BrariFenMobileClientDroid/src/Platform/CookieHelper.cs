@@ -34,7 +34,7 @@ namespace BrariFen.Mobile.Client.Droid.Platform
 
         public string GetDomain(string url)
         {
-            var hosgroup = new Uri(url).GetLeftPart(UriPartial.Authority);
+            var hosgroup = new Uri(url).Host;
             var slices = hosgroup.Split('.');
             if (slices.Length > 2)
             {
@@ -64,9 +64,9 @@ namespace BrariFen.Mobile.Client.Droid.Platform
                 // matches.
                 if (item.Contains(cookiename, StringComparison.OrdinalIgnoreCase))
                 {
-                    var colonParts = item.Split("=", StringSplitOptions.None);
-                    // A value containing "=" splits into more than two parts and ends the search
-                    // without copying anything.
+                    // Split at the first "=" only, so a value holding "=" (base64 padding) stays
+                    // whole; an item without "=" ends the search without copying anything.
+                    var colonParts = item.Split("=", 2, StringSplitOptions.None);
                     if (colonParts.Length != 2) break;
                     var colonname = colonParts[0]?.Trim();
                     var colonval = colonParts[1]?.Trim();

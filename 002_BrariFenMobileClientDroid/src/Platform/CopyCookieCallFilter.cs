@@ -8,6 +8,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Net;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 
 namespace BrariFen.Mobile.Client.Droid.Platform
@@ -56,9 +57,9 @@ namespace BrariFen.Mobile.Client.Droid.Platform
                 {
                     if (parm.Name.ToLower() == "set-cookie")
                     {
-                        // A header value holding several cookies is split on commas; an Expires
-                        // date also contains a comma and would be split as well.
-                        foreach (var cc in parm.Value.ToString().Split(",", StringSplitOptions.None))
+                        // A header value holding several cookies is split on the commas that start
+                        // a next cookie (name=), not on the comma inside an Expires date.
+                        foreach (var cc in Regex.Split(parm.Value.ToString(), @",(?=\s*[^;,=\s]+=)"))
                         {
                             _cookieManager.SetCookie(host, cc);
                         }
@@ -100,6 +101,8 @@ namespace BrariFen.Mobile.Client.Droid.Platform
 
             return policy.Execute<IList<Cookie>>(() =>
             {
+                // A retried pass starts over, so no cookie is listed twice.
+                cookies2.Clear();
                 foreach (DictionaryEntry domainEntry in domains)
                 {
                     var pathList = (SortedList)domainEntry.Value.GetType()

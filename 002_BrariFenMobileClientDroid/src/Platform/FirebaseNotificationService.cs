@@ -199,8 +199,9 @@ namespace BrariFen.Mobile.Client.Droid.Platform
             notificationIntent.AddFlags(ActivityFlags.SingleTop);
             notificationIntent.PutExtra("tn", notification);
 			
-            // With OneShot, this pending intent can be sent only once.
-            PendingIntent contentIntent = PendingIntent.GetActivity(this, 0, notificationIntent, PendingIntentFlags.OneShot);
+            // With OneShot, this pending intent can be sent only once. The notification's id as
+            // request code keeps each notification's own pending intent and extras.
+            PendingIntent contentIntent = PendingIntent.GetActivity(this, nid, notificationIntent, PendingIntentFlags.OneShot);
             return contentIntent;
         }
 

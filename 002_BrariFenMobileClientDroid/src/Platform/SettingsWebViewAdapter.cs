@@ -80,7 +80,7 @@ window.easitmappIsInjected = true;
 var event = new Event('easitmapp.xamarin.ready');
 window.dispatchEvent(event);";
 
-        public SettingsWebViewAdapter(HybridWebView view)
+        public SettingsWebViewAdapter(HybridWebView view, Action close)
         {
             webview = view;
             this.close = close;

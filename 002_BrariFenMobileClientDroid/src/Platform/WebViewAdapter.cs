@@ -175,7 +175,8 @@ window.dispatchEvent(event);";
                 {
                 }
 
-                eventhandler(evd);
+                // Read once more: the listener may have been removed on the UI thread meanwhile.
+                eventhandler?.Invoke(evd);
             }
         }
 

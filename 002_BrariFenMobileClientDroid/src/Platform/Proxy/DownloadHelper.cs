@@ -75,11 +75,14 @@ namespace BrariFen.Mobile.Client.Droid.Platform.Proxy
                 }
             };
 
-            _queuedRequests.Enqueue(task);
-            // This check and the enqueue above run outside the lock.
-            if (_currentRequests.Count < _maxConcurrentDownloads)
+            // The enqueue and the check run under the lock, as the finished handlers do.
+            lock (thisLock)
             {
-                StartNextQueuedItem();
+                _queuedRequests.Enqueue(task);
+                if (_currentRequests.Count < _maxConcurrentDownloads)
+                {
+                    StartNextQueuedItem();
+                }
             }
         }
 
@@ -88,7 +91,9 @@ namespace BrariFen.Mobile.Client.Droid.Platform.Proxy
             // A running task is cancelled through its WebClient and its slot is released at once.
             // The completed handler then runs OnRequestFinished again, and removing an already
             // removed task has no effect.
-            var task = _currentRequests.FirstOrDefault(x => x.Id == id);
+            DownloadTask task;
+            lock (thisLock)
+                task = _currentRequests.FirstOrDefault(x => x.Id == id);
             if (task != null)
             {
                 task.Client.CancelAsync();

@@ -91,7 +91,7 @@ namespace BrariFen.Mobile.Client.Droid.Platform.Proxy
             try
             {
                 // Makes a separate blocking request only to read Content-Length for progress.
-                // filesize becomes -1 when the header cannot be converted.
+                // filesize becomes -1 when the header is missing or cannot be converted.
                 GetFileSize(Url);
 
                 // The download's own end, failed or cancelled too, is reported by DownloadFileCompleted alone.
@@ -118,7 +118,7 @@ namespace BrariFen.Mobile.Client.Droid.Platform.Proxy
 
                 try
                 {
-                    this.filesize = Convert.ToInt32(resp.Headers.Get("Content-Length"));
+                    this.filesize = int.Parse(resp.Headers.Get("Content-Length"));
                 }
                 catch (Exception)
                 {

@@ -239,7 +239,8 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
                 imgFingerPrintSignIn.Visibility = ViewStates.Visible;
 
                 // The true argument allows fallback to a device credential. If no sensor or
-                // enrolment is found, the fields stay hidden and no prompt appears.
+                // enrolment is found, no prompt appears and the fields come back as after a failed
+                // scan.
                 var fingerprintAvailable = await CrossFingerprint.Current.IsAvailableAsync(true);
                 if (fingerprintAvailable == true)
                 {
@@ -257,22 +258,21 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
                         ViewModel.Password = AppSession.GetPasswordSecure();
 
                         ViewModel.LoginClickedCommand.Execute();
-                    }
-                    else
-                    {
-                        btnFingerprint.Visibility = ViewStates.Visible;
-
-                        editUsernameLayout.Visibility = ViewStates.Visible;
-                        textUsername.Visibility = ViewStates.Visible;
-                        editUsername.Visibility = ViewStates.Visible;
-
-                        editPasswordLayout.Visibility = ViewStates.Visible;
-                        textPassword.Visibility = ViewStates.Visible;
-                        editPassword.Visibility = ViewStates.Visible;
-
-                        imgFingerPrintSignIn.Visibility = ViewStates.Gone;
+                        return;
                     }
                 }
+
+                btnFingerprint.Visibility = ViewStates.Visible;
+
+                editUsernameLayout.Visibility = ViewStates.Visible;
+                textUsername.Visibility = ViewStates.Visible;
+                editUsername.Visibility = ViewStates.Visible;
+
+                editPasswordLayout.Visibility = ViewStates.Visible;
+                textPassword.Visibility = ViewStates.Visible;
+                editPassword.Visibility = ViewStates.Visible;
+
+                imgFingerPrintSignIn.Visibility = ViewStates.Gone;
             }
         }
 
@@ -323,15 +323,14 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
 
 
                         // BeginDelayedTransition must run before the visibility changes it
-                        // animates; the Gone change on the code layout is already made at this
-                        // point.
+                        // animates, the code layout's Gone change included.
                         transition = new Slide((int)GravityFlags.Right);
                         transition.SetDuration(600);
                         transition.AddTarget(Resource.Id.secondFactorLayout);
 
-                        twoFactorLayout.Visibility = ViewStates.Gone;
                         transition.AddTarget(Resource.Id.loginLayout);
                         TransitionManager.BeginDelayedTransition(container, transition);
+                        twoFactorLayout.Visibility = ViewStates.Gone;
                         loginLayout.Visibility = ViewStates.Visible;
 
                     }
@@ -362,9 +361,9 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
                         transition.SetDuration(600);
                         transition.AddTarget(Resource.Id.loginLayout);
 
-                        loginLayout.Visibility = ViewStates.Gone;
                         transition.AddTarget(Resource.Id.secondFactorLayout);
                         TransitionManager.BeginDelayedTransition(container, transition);
+                        loginLayout.Visibility = ViewStates.Gone;
                         twoFactorLayout.Visibility = ViewStates.Visible;
                     }
                     break;

@@ -372,7 +372,7 @@ namespace BrariFen.Mobile.Client.Droid.Views.Menu {
         /// consumed, so child views still get them.
         /// </summary>
         public bool OnTouch(View v, MotionEvent evnt) {
-            if (evnt.ActionMasked == MotionEventActions.PointerUp && ViewModel.IsFragmentVisible) {
+            if (evnt.ActionMasked == MotionEventActions.Up && ViewModel.IsFragmentVisible) {
                 Android.Graphics.Rect myRect = new Android.Graphics.Rect(0, 0, 0, 0);
                 _navigationView.GetHitRect(myRect);
                 var valueStateX = (int)evnt.GetX();

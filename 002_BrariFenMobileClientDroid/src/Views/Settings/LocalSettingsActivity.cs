@@ -25,7 +25,11 @@ namespace BrariFen.Mobile.Client.Droid.Views.Settings
             base.OnCreate(bundle);
             FindViewById<View>(Resource.Id.settingsBack).Click += (s, e) => ViewModel.BackCommand.Execute();
             _webView = FindViewById<HybridWebView>(Resource.Id.settingsWebView);
-            _webViewAdapter = new SettingsWebViewAdapter(_webView);
+            _webViewAdapter = new SettingsWebViewAdapter(_webView, () =>
+            {
+                _webView = null;
+                _webViewAdapter = null;
+            });
             ViewModel.WebViewAdapter = _webViewAdapter;
             _webViewAdapter.AttachEventListener(n => ViewModel.GetNotificationCommand.Execute(n), n => ViewModel.SetNotificationCommand.Execute(n));
             _webView.AddJavascriptInterface(new NativeBridge(_webViewAdapter), "JSInterface");
@@ -36,7 +40,7 @@ namespace BrariFen.Mobile.Client.Droid.Views.Settings
 
         protected override void OnDestroy()
         {
-            _webViewAdapter.RemoveEventListener();
+            _webViewAdapter?.RemoveEventListener();
             base.OnDestroy();
         }
     }

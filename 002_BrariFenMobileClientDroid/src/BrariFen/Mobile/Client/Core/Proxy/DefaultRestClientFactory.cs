@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Security;
@@ -25,9 +26,9 @@ namespace BrariFen.Mobile.Client.Core.Proxy
 
         /// <summary>
         /// Keyed by the exact URL string, so two spellings of one host give separate clients that
-        /// still share the cookie jar.
+        /// still share the cookie jar. Concurrent, because the first lookup runs outside the lock.
         /// </summary>
-        private readonly Dictionary<string, RestClient> _clientDb = new Dictionary<string, RestClient>();
+        private readonly ConcurrentDictionary<string, RestClient> _clientDb = new ConcurrentDictionary<string, RestClient>();
 
         private readonly IMvxLog _log;
 
@@ -52,8 +53,7 @@ namespace BrariFen.Mobile.Client.Core.Proxy
             {
                 lock (_clientDb)
                 {
-                    // Checked again under the lock so a client added meanwhile is reused;
-                    // Dictionary.Add throws on a duplicate key.
+                    // Checked again under the lock so a client added meanwhile is reused.
                     if (!_clientDb.TryGetValue(url, out value))
                     {
                         value = new RestClient(url);
@@ -85,7 +85,7 @@ namespace BrariFen.Mobile.Client.Core.Proxy
                             Value = Environment.MachineName
                         });
                         value.UserAgent = $"Mozilla/5.0 ({DeviceInfo.Platform} {DeviceInfo.VersionString}; {DeviceInfo.Manufacturer} {DeviceInfo.Model}) AppleWebKit/537.36 (KHTML, like Gecko) BrariFen.Mobile.Client/{_propertyReader.GetAppVersion()} Chrome/92.0.4515.166 Mobile Safari/537.36";
-                        _clientDb.Add(url, value);
+                        _clientDb.TryAdd(url, value);
                     }
                 }
             }
