@@ -5,7 +5,7 @@ namespace BrariFen.Mobile.Client.Core.Configuration
   /// </summary>
   public interface IPropertyReader
   {
-    string GetProperty(string strVal);
+    string GetProperty(string name);
 
     string GetAppId();
 

@@ -33,26 +33,22 @@ namespace BrariFen.Mobile.Client.Core.Proxy
 
         public async Task<SignInResult> SignIn(string username, string password, LoginMethod method)
         {
-            var res = await CallAsync<SignInResult>(new { username, password, method });
-            return res;
+            return await CallAsync<SignInResult>(new { username, password, method });
         }
 
         public async Task<SignInResult> Verify(string username, string password)
         {
-            var res = await CallAsync<SignInResult>(new { username, password });
-            return res;
+            return await CallAsync<SignInResult>(new { username, password });
         }
 
         public async Task<SignInResult> SendAuthenticateCode(string code)
         {
-            var res = await CallAsync<SignInResult>(new { code });
-            return res;
+            return await CallAsync<SignInResult>(new { code });
         }
 
         public async Task<ResendTwoFactorCodeResult> ResendTwoFactorCode(string username, string password)
         {
-            var res = await CallAsync<ResendTwoFactorCodeResult>(new { username, password });
-            return res;
+            return await CallAsync<ResendTwoFactorCodeResult>(new { username, password });
         }
 
         public async Task<PlayerAuditResult> PlayerAudit(string token, AuditCode code, string message = null)
@@ -60,27 +56,23 @@ namespace BrariFen.Mobile.Client.Core.Proxy
             // Sends the platform, OS version, maker and model as one string for the audit record.
             string deviceInfo = $"{DeviceInfo.Platform} {DeviceInfo.VersionString}, {DeviceInfo.Manufacturer} {DeviceInfo.Model}";
         
-            var res = await CallAsync<PlayerAuditResult>(new PlayerAuditRequest { PlayerToken = token, Code = code, Message = message, DeviceInfo = deviceInfo});
-            return res;
+            return await CallAsync<PlayerAuditResult>(new PlayerAuditRequest { PlayerToken = token, Code = code, Message = message, DeviceInfo = deviceInfo});
         }
 
         public async Task<GetFeedResult> GetFeed()
         {
             // Sends no request body.
-            var res = await CallAsync<GetFeedResult>();
-            return res;
+            return await CallAsync<GetFeedResult>();
         }
 
         public async Task<SignOutResult> SignOut(string token)
         {
-            var res = await CallAsync<SignOutResult>(new SignOutRequest { PlayerToken = token });
-            return res;
+            return await CallAsync<SignOutResult>(new SignOutRequest { PlayerToken = token });
         }
 
         public async Task<SignInResult> ReSignIn(string token)
         {
-            var res = await CallAsync<SignInResult>(new { token });
-            return res;
+            return await CallAsync<SignInResult>(new { token });
         }
     }
 }

@@ -68,7 +68,7 @@ namespace BrariFen.Mobile.Client.Core.Proxy
             if (action == null) throw new ArgumentException("action");
 
             cancellationToken.ThrowIfCancellationRequested();
-            var restRequest = default(RestRequest);
+            RestRequest restRequest;
             if (string.IsNullOrEmpty(action))
             {
                 restRequest = new RestRequest(_controller, post ? Method.POST : Method.GET);
@@ -97,10 +97,10 @@ namespace BrariFen.Mobile.Client.Core.Proxy
                     await _callFilter.BeforeRequest(restRequest);
                     // Each attempt gets its own token that cancels after 20 s. The caller's
                     // cancellationToken is only checked once, before the request is built.
-                    using (var ct = new CancellationTokenSource())
+                    using (var timeoutSource = new CancellationTokenSource())
                     {
-                        ct.CancelAfter(20000);
-                        response = await _restClient.ExecuteAsync<T>(restRequest, ct.Token);
+                        timeoutSource.CancelAfter(20000);
+                        response = await _restClient.ExecuteAsync<T>(restRequest, timeoutSource.Token);
                         await _callFilter.AfterRequest(response, restRequest);
                         counter++;
                         if (!response.IsSuccessful)

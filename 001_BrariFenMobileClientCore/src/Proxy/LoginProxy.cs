@@ -17,8 +17,7 @@ namespace BrariFen.Mobile.Client.Core.Proxy
         /// </summary>
         public bool Login(string username, string password)
         {
-            var result = Call<bool>(new { Username = username, Password = password });
-            return result;
+            return Call<bool>(new { Username = username, Password = password });
         }
     }
 }

@@ -49,8 +49,7 @@ namespace BrariFen.Mobile.Client.Core.Proxy
                 // itself has no resource or body.
                 var client = new RestClient(requestUrl);
                 var request = new RestRequest();
-                var res= await client.PostAsync<object>(request, cancellationToken);
-                return res;
+                return await client.PostAsync<object>(request, cancellationToken);
             }
             catch (Exception ex)
             {
@@ -98,8 +97,7 @@ namespace BrariFen.Mobile.Client.Core.Proxy
                 var requestUrl = $"{_baseUrl}/messenger/api/track/mobilepushread/{requestId}/{AppSession.SecureId ?? "null"}/{(anonymous ? "true" : "false")}";
                 var client = new RestClient(requestUrl);
                 var request = new RestRequest();
-                var res = await client.PostAsync<object>(request, cancellationToken);
-                return res;
+                return await client.PostAsync<object>(request, cancellationToken);
             }
             catch (Exception ex)
             {

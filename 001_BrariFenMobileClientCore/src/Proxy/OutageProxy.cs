@@ -22,8 +22,7 @@ namespace BrariFen.Mobile.Client.Core.Proxy
         {
             // "" is passed explicitly so CallerMemberName does not append "Check". The request is
             // a GET with no body.
-            var result = await CallAsync<OutageResult>(null, cancellationToken, false, "");
-            return result;
+            return await CallAsync<OutageResult>(null, cancellationToken, false, "");
         }
     }
 }

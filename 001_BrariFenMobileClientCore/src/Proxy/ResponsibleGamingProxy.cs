@@ -31,8 +31,7 @@ namespace BrariFen.Mobile.Client.Core.Proxy
                 CustomerId = secureid,
                 SecureToken = token
             };
-            var result = await CallAsync<ResponsibleGamingResult>(req, cancellationToken, true);
-            return result;
+            return await CallAsync<ResponsibleGamingResult>(req, cancellationToken, true);
         }
     }
 }

@@ -58,8 +58,7 @@ namespace BrariFen.Mobile.Client.Core.Proxy
         /// </summary>
         public static RestRequest CreateAjaxPostRequest(string action)
         {
-            RestRequest request;
-            request = new RestRequest(action, Method.POST);
+            var request = new RestRequest(action, Method.POST);
             request.AddHeader("X-Requested-With", "XMLHttpRequest");
             request.AddHeader("os", Environment.OSVersion.Platform.ToString());
             request.AddHeader("platform", "Win");
@@ -71,8 +70,7 @@ namespace BrariFen.Mobile.Client.Core.Proxy
 
         public static RestRequest CreatePostRequest(string action)
         {
-            RestRequest request;
-            request = new RestRequest(action, Method.POST);
+            var request = new RestRequest(action, Method.POST);
             request.AddHeader("os", Environment.OSVersion.Platform.ToString());
             request.AddHeader("platform", "Win");
             request.AddHeader("uid", Environment.MachineName);

@@ -28,14 +28,14 @@ namespace BrariFen.Mobile.Client.Core.Service
         private AppGuard _appGuard;
 
         public ManageAppService(ApiProxy apiProxy, IMvxMessenger messenger, IPropertyReader propertyReader, ISettings settings,
-            ILogService log,IUserProfileService up, INotificationService notification, INetworkService networkService, AppGuard appGuard)
+            ILogService log,IUserProfileService userProfileService, INotificationService notification, INetworkService networkService, AppGuard appGuard)
         {
             _apiProxy = apiProxy;
             _messenger = messenger;
             _propertyReader = propertyReader;
             _settings = settings;
             _log = log;
-            _userProfileService = up;
+            _userProfileService = userProfileService;
             _notificationService = notification;
             _networkService = networkService;
             _appGuard = appGuard;
@@ -79,11 +79,11 @@ namespace BrariFen.Mobile.Client.Core.Service
                     _apiProxy.Reset();
                     // The profile is loaded and updated before the session fields are cleared, so
                     // it receives the current session values rather than the emptied ones.
-                    var updto = _userProfileService.Load(AppSession.Data.SecureId);
-                    if (updto != null)
+                    var profile = _userProfileService.Load(AppSession.Data.SecureId);
+                    if (profile != null)
                     {
-                        AppSession.Data.CopyToUserProfile(updto);
-                        _userProfileService.Save(updto, updto.SecureId);
+                        AppSession.Data.CopyToUserProfile(profile);
+                        _userProfileService.Save(profile, profile.SecureId);
                     }
                     
                     AppSession.IsAuthenticated = false;
@@ -110,9 +110,9 @@ namespace BrariFen.Mobile.Client.Core.Service
             var availablelanguages = new Dictionary <string, CultureInfo>();
             // Each comma-separated entry must be a culture name. An empty entry, or a missing
             // property, is not filtered here.
-            var prop = _propertyReader.GetProperty("app-availablelanguages").Split(',');
+            var languageNames = _propertyReader.GetProperty("app-availablelanguages").Split(',');
 
-            foreach (var lang in prop)
+            foreach (var lang in languageNames)
             {
                 availablelanguages.Add(lang, new CultureInfo(lang));
             }
@@ -132,8 +132,8 @@ namespace BrariFen.Mobile.Client.Core.Service
 
             var appVersion = _propertyReader.GetAppVersion();
             var token = AppSession.Data.Token;
-            var lang2 = AppSession.Data.Language;
-            var res = await _apiProxy.Start(appVersion, token, lang2, cancellationToken);
+            var language = AppSession.Data.Language;
+            var res = await _apiProxy.Start(appVersion, token, language, cancellationToken);
 
             if (res.IsOK())
             {
@@ -166,7 +166,7 @@ namespace BrariFen.Mobile.Client.Core.Service
                 // ClearSession runs after the token and authentication flag are set, and before
                 // the server definitions are copied in. Moving it after the assignments below
                 // would drop them.
-                BrariFen.Mobile.Client.Core.Service.AppSession.Data.ClearSession();
+                AppSession.Data.ClearSession();
                 AppSession.Data.HubUrl = res.Urls.Hub;
                 AppSession.Data.MenuDefinition = res.MenuDefinition;
                 AppSession.Data.PlayerMenuDefinition = res.PlayerMenuDefinition;
@@ -276,8 +276,7 @@ namespace BrariFen.Mobile.Client.Core.Service
 
         async public Task<ResendTwoFactorCodeResult> DoResendTwoFactorCode(string username, string password)
         {
-            var res = await _apiProxy.ResendTwoFactorCode(username, password);
-            return res;
+            return await _apiProxy.ResendTwoFactorCode(username, password);
         }
 
         /// <summary>
@@ -346,10 +345,10 @@ namespace BrariFen.Mobile.Client.Core.Service
             var topics = new List<string>();
             foreach (var notifGroup in resNotifications)
             {
-                foreach (var nitem in notifGroup.Items)
+                foreach (var item in notifGroup.Items)
                 {
-                    if (nitem.IsInternal)
-                        topics.Add(nitem.Topic);
+                    if (item.IsInternal)
+                        topics.Add(item.Topic);
                 }
             }
 
@@ -399,7 +398,7 @@ namespace BrariFen.Mobile.Client.Core.Service
         {
             var res = await _apiProxy.ReSignIn(token);
 
-            BrariFen.Mobile.Client.Core.Service.AppSession.Data.ClearSession();
+            AppSession.Data.ClearSession();
 
             if (res.IsSuccesfull)
             {
@@ -461,11 +460,11 @@ namespace BrariFen.Mobile.Client.Core.Service
                 _apiProxy.Reset();
                 // The profile is updated before SecureId is cleared, because the load depends on
                 // it.
-                var updto = _userProfileService.Load(AppSession.Data.SecureId);
-                if (updto != null)
+                var profile = _userProfileService.Load(AppSession.Data.SecureId);
+                if (profile != null)
                 {
-                    AppSession.Data.CopyToUserProfile(updto);
-                    _userProfileService.Save(updto, updto.SecureId);
+                    AppSession.Data.CopyToUserProfile(profile);
+                    _userProfileService.Save(profile, profile.SecureId);
                 }
                
                 AppSession.IsAuthenticated = false;

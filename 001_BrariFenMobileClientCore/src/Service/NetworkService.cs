@@ -35,10 +35,10 @@ namespace BrariFen.Mobile.Client.Core.Service
                     {
                         try
                         {
-                            var oures = await OutageProxy.Check();
+                            var outageResult = await OutageProxy.Check();
                             // The state match ignores case, so "Running" and "RUNNING" also count
                             // as online. Any other state, including null, is treated as an outage.
-                            if ("running".Equals(oures.State, StringComparison.InvariantCultureIgnoreCase))
+                            if ("running".Equals(outageResult.State, StringComparison.InvariantCultureIgnoreCase))
                             {
                                 return Ok();
                             }
@@ -46,7 +46,7 @@ namespace BrariFen.Mobile.Client.Core.Service
                             {
                                 // StateUrl comes from the outage response so the UI can point the
                                 // user to a status page.
-                                return Outage(oures.StateUrl);
+                                return Outage(outageResult.StateUrl);
                             }
                         }
                         catch (Exception ex)
@@ -69,14 +69,14 @@ namespace BrariFen.Mobile.Client.Core.Service
         {
             try
             {
-                var oures = await OutageProxy.Check();
-                if ("running".Equals(oures.State, StringComparison.InvariantCultureIgnoreCase))
+                var outageResult = await OutageProxy.Check();
+                if ("running".Equals(outageResult.State, StringComparison.InvariantCultureIgnoreCase))
                 {
                     return Ok();
                 }
                 else
                 {
-                    return Outage(oures.StateUrl);
+                    return Outage(outageResult.StateUrl);
                 }
             }
             catch (Exception ex)

@@ -38,12 +38,12 @@ namespace BrariFen.Mobile.Client.Core.Service
         /// </summary>
         public IList<SettingsItemViewModel> GetUserNotificationSettings(string secureid)
         {
-            var nfa = AppSession.Data.Notifications;
+            var notificationGroups = AppSession.Data.Notifications;
             var res = new List<SettingsItemViewModel>();
 
-            UserProfile subs = Load(secureid);
+            UserProfile profile = Load(secureid);
 
-            foreach (var item in nfa)
+            foreach (var item in notificationGroups)
             {
                 var group = new SettingsItemViewModel();
                 group.Title = item.Name;
@@ -55,11 +55,11 @@ namespace BrariFen.Mobile.Client.Core.Service
                     {
                         continue;
                     }
-                    var si = SettingsItemViewModel.Create(child.Title, child.Description, child.Icon, child.Topic, child.Url);
+                    var settingsItem = SettingsItemViewModel.Create(child.Title, child.Description, child.Icon, child.Topic, child.Url);
                     // Topics match ignoring case, the same rule Subscribe uses for duplicates.
-                    if (subs.HasSubscription && subs.Subscriptions.Any(x => x.Topic.Equals(si.Topic, StringComparison.InvariantCultureIgnoreCase)))
-                        si.SetChecked();
-                    group.Childs.Add(si);
+                    if (profile.HasSubscription && profile.Subscriptions.Any(x => x.Topic.Equals(settingsItem.Topic, StringComparison.InvariantCultureIgnoreCase)))
+                        settingsItem.SetChecked();
+                    group.Childs.Add(settingsItem);
                 }
             }
             // Groups whose children were all internal are dropped, so no empty header is shown.
@@ -175,13 +175,13 @@ namespace BrariFen.Mobile.Client.Core.Service
         /// </summary>
         public async Task EnsureSubscribed(string secureid)
         {
-            var subs = this.Load(secureid);
-            if (subs !=null && subs.HasSubscription)
+            var profile = this.Load(secureid);
+            if (profile !=null && profile.HasSubscription)
             {
-                foreach (var topic in subs.Subscriptions.SelectMany(x=>x.GetTopics())){
+                foreach (var topic in profile.Subscriptions.SelectMany(x=>x.GetTopics())){
                     await Notification.Subscribe(topic);
                 }
-                Notification.SubscribeHub(subs.Subscriptions.SelectMany(x => x.GetTopics()).ToList());
+                Notification.SubscribeHub(profile.Subscriptions.SelectMany(x => x.GetTopics()).ToList());
             }
         }
 

@@ -37,8 +37,7 @@ namespace BrariFen.Mobile.Client.Core.ViewModels
         protected async Task OnGoBack()
         {
             // The navigation service is resolved at call time, not injected.
-            IMvxNavigationService nav = Mvx.IoCProvider.Resolve<IMvxNavigationService>();
-            await nav.Close(this);
+            await Mvx.IoCProvider.Resolve<IMvxNavigationService>().Close(this);
 
         }
 

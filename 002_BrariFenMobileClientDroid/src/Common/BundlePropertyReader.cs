@@ -45,12 +45,12 @@ namespace BrariFen.Mobile.Client.Droid.Common
 
 
 
-        public string GetProperty(string strVal)
+        public string GetProperty(string name)
         {
 
-            if (Meta.ContainsKey(strVal))
+            if (Meta.ContainsKey(name))
             {
-                return Meta.Get(strVal).ToString();
+                return Meta.Get(name).ToString();
             }
 
             return null;

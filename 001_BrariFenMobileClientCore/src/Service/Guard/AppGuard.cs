@@ -25,10 +25,10 @@ namespace BrariFen.Mobile.Client.Core.Service.Guard
         static Task _schedule;
         static CancellationTokenSource _cancelationToken;
 
-        public AppGuard(IMvxLog log, IPropertyReader pr)
+        public AppGuard(IMvxLog log, IPropertyReader propertyReader)
         {
             _log = log;
-            PropertyReader = pr;
+            PropertyReader = propertyReader;
         }
 
         /// <summary>
@@ -52,8 +52,7 @@ namespace BrariFen.Mobile.Client.Core.Service.Guard
                     strategyName = typeof(NoGuardStrategy).FullName;
 
                 var type = Type.GetType(strategyName);
-                var strategy = (IGuardStrategy)Activator.CreateInstance(type);
-                _strategy = strategy;
+                _strategy = (IGuardStrategy)Activator.CreateInstance(type);
             }
 
             return _strategy;

@@ -232,9 +232,9 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
         {
             // The registration link is found by its header icon name, compared without regard to
             // case; if no entry matches, nothing happens.
-            var url = AppSession.Data?.HeaderDefinition.FirstOrDefault(x => "header_register_icon".Equals(x.Icon, StringComparison.InvariantCultureIgnoreCase));
-            if (url != null)
-                await _navigationService.Navigate<MainViewModel, MainViewModelNavParam>(new MainViewModelNavParam { Url = url.Action });
+            var registerItem = AppSession.Data?.HeaderDefinition.FirstOrDefault(x => "header_register_icon".Equals(x.Icon, StringComparison.InvariantCultureIgnoreCase));
+            if (registerItem != null)
+                await _navigationService.Navigate<MainViewModel, MainViewModelNavParam>(new MainViewModelNavParam { Url = registerItem.Action });
         }
 
         public override void ViewAppeared()

@@ -41,7 +41,7 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
         private INotificationService _notificationService;
         private ILogService _logservice;
         private MessengerProxy _messengerProxy;
-        private MvxSubscriptionToken _singoutRequested;
+        private MvxSubscriptionToken _signOutRequestedToken;
         /// <summary>
         /// Static so a notification URL set in Prepare survives until ViewAppeared, which consumes
         /// it once and resets both fields.
@@ -67,8 +67,8 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
             IMvxMessenger messenger,
             IMvxLog log,
             ISettings settings,
-            IUserProfileService up,
-            INotificationService ns,
+            IUserProfileService userProfileService,
+            INotificationService notificationService,
             ILogService logService,
             IPropertyReader reader,
             MessengerProxy messengerProxy
@@ -90,13 +90,13 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
             _apistarttoken = messenger.Subscribe<AppStartedMessage>(OnAppStarted);
             _onupdatetoken = messenger.Subscribe<UserInfoUpdatedMessage>(OnUpdate);
             _userAccountToken = messenger.Subscribe<UserAccountUpdatedMessage>(OnAccountUpdate);
-            _singoutRequested = messenger.Subscribe<UserSignOutRequestedMessage>(OnSignOutRequested);
-            SignOutCommand = new MvxAsyncCommand(SingOutAsync);
+            _signOutRequestedToken = messenger.Subscribe<UserSignOutRequestedMessage>(OnSignOutRequested);
+            SignOutCommand = new MvxAsyncCommand(SignOutAsync);
             _onsignout = messenger.Subscribe<UserSignOutMessage>(OnSignOut);
             _onsignin = messenger.Subscribe<UserSignInMessage>(OnSignIn);
             _notificationCountToken = messenger.Subscribe<NotificationCountChangedMessage>(OnNotificationCountChange);
-            _userProfileService = up;
-            _notificationService = ns;
+            _userProfileService = userProfileService;
+            _notificationService = notificationService;
             _logservice = logService;
             _messengerProxy = messengerProxy;
         }
@@ -105,7 +105,7 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
         /// Sign-out is fire-and-forget on the service; navigation home happens later in OnSignOut
         /// when the UserSignOutMessage arrives.
         /// </summary>
-        private async Task SingOutAsync(CancellationToken arg)
+        private async Task SignOutAsync(CancellationToken arg)
         {
             _manageAppService.SignOut();
         }
@@ -214,7 +214,7 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
             }
         }
 
-        public UserProfile UP { get; set; }
+        public UserProfile UserProfile { get; set; }
         private ICommand _userCommand;
 
         public ICommand UserCommand
@@ -253,8 +253,8 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
                 {
                     _messenger.Publish(new BackgroundActivityMessage(this) { IsActive = true });
                     // A missing or unparsable flag leaves the stored value unchanged.
-                    if (Boolean.TryParse(_reader.GetProperty("app-enablelanguages"), out bool val))
-                        AppSession.Data.EnableLanguages = val;
+                    if (Boolean.TryParse(_reader.GetProperty("app-enablelanguages"), out bool enableLanguages))
+                        AppSession.Data.EnableLanguages = enableLanguages;
                     Dictionary<String, System.Globalization.CultureInfo> availableLanguages = null;
 
                     if (!String.IsNullOrEmpty(_reader.GetProperty("app-availablelanguages")))
@@ -273,13 +273,13 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
                     // call has to precede the profile load.
                     AppSession.Load(_settings, _reader.GetProperty("app-defaultlanguage"), availableLanguages);
 
-                    if (Boolean.TryParse(_reader.GetProperty("app-enablebiometrics"), out bool valb))
-                        AppSession.Data.EnableBiometrics = valb;
+                    if (Boolean.TryParse(_reader.GetProperty("app-enablebiometrics"), out bool enableBiometrics))
+                        AppSession.Data.EnableBiometrics = enableBiometrics;
 
                     if (!String.IsNullOrEmpty(AppSession.Data.SecureId))
                     {
-                        UP = _userProfileService.Load(AppSession.Data.SecureId);
-                        AppSession.Data.CopyToSession(UP);
+                        UserProfile = _userProfileService.Load(AppSession.Data.SecureId);
+                        AppSession.Data.CopyToSession(UserProfile);
                     }
 
                     // Resumes on the UI thread, where the finally block raises property changes
@@ -313,7 +313,7 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
                     {
                         RefreshMenu();
                         _menuButtons.Raise();
-                        RaisePropertyChanged((() => IsPlayerInfoVisible));
+                        RaisePropertyChanged(() => IsPlayerInfoVisible);
                         HubUrl = AppSession.Data?.HubUrl;
                     }
                 }
@@ -322,7 +322,7 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
             {
                 RefreshMenu();
                 _menuButtons.Raise();
-                RaisePropertyChanged((() => IsPlayerInfoVisible));
+                RaisePropertyChanged(() => IsPlayerInfoVisible);
                 HubUrl = AppSession.Data?.HubUrl;
             }
         }
@@ -334,13 +334,13 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
             // picked up before deciding on the prompt.
             if (!String.IsNullOrEmpty(AppSession.Data.SecureId))
             {
-                UP = _userProfileService.Load(AppSession.Data.SecureId);
-                AppSession.Data.CopyToSession(UP);
+                UserProfile = _userProfileService.Load(AppSession.Data.SecureId);
+                AppSession.Data.CopyToSession(UserProfile);
             }
 
             // Prompt only signed-in users who did not choose to subscribe later and whose profile
             // is not yet subscribed.
-            if (AppSession.IsAuthenticated && !AppSession.SubscribeLater && UP != null && !UP.IsSubscribed)
+            if (AppSession.IsAuthenticated && !AppSession.SubscribeLater && UserProfile != null && !UserProfile.IsSubscribed)
                 _subscribeInteract.Raise();
 
             _menuButtons.Raise();
@@ -463,7 +463,7 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
 
             _menuButtons.Raise();
 
-            RaisePropertyChanged((() => IsPlayerInfoVisible));
+            RaisePropertyChanged(() => IsPlayerInfoVisible);
             _messenger.Publish(new UserInfoUpdatedMessage(this));
             // Urls must be non-null in a successful start result or this throws inside the
             // messenger callback.
@@ -476,14 +476,14 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
             try
             {
                 RaisePropertyChanged(() => UserButton);
-                RaisePropertyChanged((() => IsPlayerInfoVisible));
-                RaisePropertyChanged((() => NotificationCount));
-                RaisePropertyChanged((() => IsNotificationAvailable));
+                RaisePropertyChanged(() => IsPlayerInfoVisible);
+                RaisePropertyChanged(() => NotificationCount);
+                RaisePropertyChanged(() => IsNotificationAvailable);
 
                 // Exceptions here are logged only, so a failing property refresh never reaches the
                 // publisher.
                 if (AppSession.IsAuthenticated && !AppSession.SubscribeLater &&
-                    UP != null && !UP.IsSubscribed)
+                    UserProfile != null && !UserProfile.IsSubscribed)
                     _subscribeInteract.Raise();
             }
             catch (Exception e)
@@ -518,8 +518,8 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
         {
             if (!String.IsNullOrEmpty(AppSession.Data.SecureId))
             {
-                UP = _userProfileService.Load(AppSession.Data.SecureId);
-                AppSession.Data.CopyToSession(UP);
+                UserProfile = _userProfileService.Load(AppSession.Data.SecureId);
+                AppSession.Data.CopyToSession(UserProfile);
             }
 
             // Push subscription is ensured in the background so sign-in handling returns
@@ -541,23 +541,23 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
 
         private void RefreshMenu()
         {
-            IList<NavigationMenuItemDto> hm = _manageAppService.GetHeaderMenu();
+            IList<NavigationMenuItemDto> headerMenu = _manageAppService.GetHeaderMenu();
             // A null menu keeps the previous header menu; a non-null one replaces it entirely.
-            if (hm != null)
+            if (headerMenu != null)
             {
                 // The setter raises change before items are added, so views bound to it rely on
                 // the list itself reflecting later additions.
                 HeaderMenu = new List<MenuItemViewModel>();
 
-                foreach (NavigationMenuItemDto x in hm)
+                foreach (NavigationMenuItemDto definition in headerMenu)
                 {
                     try
                     {
                         // Items that fail or yield null are skipped so one bad entry does not drop
                         // the whole menu.
-                        var mi = MenuItemViewModel.Create(x);
-                        if (mi != null)
-                            HeaderMenu.Add(mi);
+                        var item = MenuItemViewModel.Create(definition);
+                        if (item != null)
+                            HeaderMenu.Add(item);
                     }
                     catch (Exception e)
                     {

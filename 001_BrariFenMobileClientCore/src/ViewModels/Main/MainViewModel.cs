@@ -61,7 +61,7 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
 
         public IMvxInteraction MessageInteraction => _messageInteraction;
         private MvxInteraction _messageInteraction = new MvxInteraction();
-        private string _offmessage = string.Empty;
+        private string _offlineMessage = string.Empty;
         private string _url = null;
 
         private MvxInteraction _orientationChanged = new MvxInteraction();
@@ -77,10 +77,10 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
         /// </summary>
         private readonly object _timerLock = new object();
 
-        public MainViewModel(IMvxMessenger messenger, IManageAppService manageAppService, IMvxLog log, ISettings settings, IUserProfileService userSettingsService,ILogService logService,ICookieHelper ch)
+        public MainViewModel(IMvxMessenger messenger, IManageAppService manageAppService, IMvxLog log, ISettings settings, IUserProfileService userSettingsService,ILogService logService,ICookieHelper cookieHelper)
         {
             ManageAppService = manageAppService;
-            CookieHelper = ch;
+            CookieHelper = cookieHelper;
             Messenger = messenger;
             _log = log;
             _logservice = logService;
@@ -108,8 +108,8 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
 
         public string OfflineMessage
         {
-            get { return _offmessage; }
-            set { _offmessage = value; RaisePropertyChanged(() => OfflineMessage); }
+            get { return _offlineMessage; }
+            set { _offlineMessage = value; RaisePropertyChanged(() => OfflineMessage); }
         }
 
 
@@ -266,7 +266,7 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
                             // ReSignIn(null), which relies on that session rather than a token.
                             CookieHelper.Sync2Http(Url, "SessionId");
 
-                            SignInResult sres = ManageAppService.ReSignIn(null).GetAwaiter().GetResult();
+                            SignInResult signInResult = ManageAppService.ReSignIn(null).GetAwaiter().GetResult();
                             GetFeedResult res = ManageAppService.GetFeed().GetAwaiter().GetResult();
                             // Marked authenticated even when sign-in was not successful, as long
                             // as no exception was thrown; the sign-in message is sent only on
@@ -274,8 +274,8 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
                             AppSession.IsAuthenticated = true;
                             ManageAppService.UpdatePlayerInfo(info);
 
-                            if(sres.IsSuccesfull)
-                                Messenger.Publish(new UserSignInMessage(this, sres.PlayerInfo.Token));
+                            if(signInResult.IsSuccesfull)
+                                Messenger.Publish(new UserSignInMessage(this, signInResult.PlayerInfo.Token));
                         }
                         catch (OfflineException ex)
                         {
@@ -317,31 +317,29 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
 
             // An empty Key2 on the request matches every stored Key2 under the same Key1, both
             // compared without regard to case.
-            var fs = all.Where(x => arg.Key1.Equals(x.Key1, StringComparison.InvariantCultureIgnoreCase)
+            var matches = all.Where(x => arg.Key1.Equals(x.Key1, StringComparison.InvariantCultureIgnoreCase)
             && (string.IsNullOrEmpty(arg.Key2) || arg.Key2.Equals(x.Key2, StringComparison.InvariantCultureIgnoreCase)));
 
-            var res = LiveGetNotificationResponse.Ok(ctx); ;
+            var res = LiveGetNotificationResponse.Ok(ctx);
 
-            foreach (var fsi in fs)
+            foreach (var subscription in matches)
             {
-                LiveNotificationItem lni = new LiveNotificationItem();
-                lni.Tag = fsi.Topic;
-                lni.Data = fsi.Data;
+                LiveNotificationItem item = new LiveNotificationItem();
+                item.Tag = subscription.Topic;
+                item.Data = subscription.Data;
 
-                res.Notifications.Items.Add(lni);
+                res.Notifications.Items.Add(item);
             }
 
-            var resevent = new Event<LiveGetNotificationResponse>(res);
-
-            var ser = JsonConvert.SerializeObject(resevent);
+            var json = JsonConvert.SerializeObject(new Event<LiveGetNotificationResponse>(res));
             // The context from the request is returned inside the event, so the page can pair each
             // reply with its call.
-            var skript = "var p = " + ser + "; var event = new CustomEvent('nortaria.xamarin.getNotificationsResponse', p);  window.dispatchEvent(event);";
+            var script = "var p = " + json + "; var event = new CustomEvent('nortaria.xamarin.getNotificationsResponse', p);  window.dispatchEvent(event);";
 
             var dispatcher = MvvmCross.Mvx.IoCProvider.Resolve<MvvmCross.Base.IMvxMainThreadAsyncDispatcher>();
             await dispatcher.ExecuteOnMainThreadAsync(() =>
             {
-                WebViewAdapter?.CallJavaScript(skript);
+                WebViewAdapter?.CallJavaScript(script);
             });
         }
  
@@ -358,13 +356,12 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
                     else
                         await _settingService.Unsubscribe(arg.TagValue, AppSession.SecureId);
 
-                    var resobj = new Event<LiveSetNotificationResponse>(LiveSetNotificationResponse.Ok(ctx));
-                    var ser = JsonConvert.SerializeObject(resobj);
-                    var skript = "var event = new CustomEvent('nortaria.xamarin.setNotificationResponse', " + ser + "); window.dispatchEvent(event);";
+                    var json = JsonConvert.SerializeObject(new Event<LiveSetNotificationResponse>(LiveSetNotificationResponse.Ok(ctx)));
+                    var script = "var event = new CustomEvent('nortaria.xamarin.setNotificationResponse', " + json + "); window.dispatchEvent(event);";
                     var dispatcher = MvvmCross.Mvx.IoCProvider.Resolve<MvvmCross.Base.IMvxMainThreadAsyncDispatcher>();
                     // Unlike the other calls, this one does not check WebViewAdapter for null; if
                     // it is missing, the exception becomes the generic error message.
-                    await dispatcher.ExecuteOnMainThreadAsync(() => WebViewAdapter.CallJavaScript(skript));
+                    await dispatcher.ExecuteOnMainThreadAsync(() => WebViewAdapter.CallJavaScript(script));
 
                 }
                 catch (Exception)
@@ -443,12 +440,12 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
             {
                 // Before any page was loaded there is no current page: the view moves to the
                 // reported address.
-                Uri p = string.IsNullOrEmpty(Url) ? null : new Uri(Url);
-                Uri t = string.IsNullOrEmpty(obj.Url) ? null : new Uri(obj.Url);
+                Uri currentUri = string.IsNullOrEmpty(Url) ? null : new Uri(Url);
+                Uri outageUri = string.IsNullOrEmpty(obj.Url) ? null : new Uri(obj.Url);
 
                 // If the outage concerns the page being shown, or no address was given, the reload
                 // screen appears; otherwise the view moves to the reported address.
-                if (string.IsNullOrEmpty(obj.Url) || UriHelper.CompareUriWithPath(p,t))
+                if (string.IsNullOrEmpty(obj.Url) || UriHelper.CompareUriWithPath(currentUri,outageUri))
                 {
                     Offline = true;
                     OfflineMessage = TextSource.GetText("Msg_Offline");

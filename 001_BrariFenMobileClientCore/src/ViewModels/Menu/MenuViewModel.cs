@@ -31,7 +31,7 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Menu
         private readonly MvxSubscriptionToken _userSignInToken;
         private readonly MvxSubscriptionToken _appStartedToken;
         private readonly MvxSubscriptionToken _signoutToken;
-        private Timer _updatetime;
+        private Timer _updateTimer;
         private IPhoneApi _phoneApi;
         private IMailApi _mailApi;
         private ILogService _logservice;
@@ -82,10 +82,10 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Menu
             _userSignInToken = messenger.Subscribe<UserSignInMessage>(OnUserLogin);
             _appStartedToken = messenger.Subscribe<AppStartedMessage>(OnAppStarted);
             _signoutToken = messenger.Subscribe<UserSignOutMessage>(OnSignOut);
-            _updatetime = new System.Timers.Timer();
-            _updatetime.Interval = 1000;
-            _updatetime.Elapsed += Tictoc_Elapsed;
-            _updatetime.Start();
+            _updateTimer = new System.Timers.Timer();
+            _updateTimer.Interval = 1000;
+            _updateTimer.Elapsed += UpdateTimer_Elapsed;
+            _updateTimer.Start();
             _phoneApi = phoneApi;
             _mailApi = mailApi;
         }
@@ -94,7 +94,7 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Menu
         /// Runs on a timer thread once a second, only to refresh the session-time text; nothing
         /// else in the view model is recomputed here.
         /// </summary>
-        private void Tictoc_Elapsed(object sender, ElapsedEventArgs e)
+        private void UpdateTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
             RaisePropertyChanged(() => SignOnTimeFormat);
         }
@@ -173,7 +173,7 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Menu
             get
             {
                 if(AppSession.Data.PrimaryAccount != null)
-                    return (decimal)AppSession.Data.PrimaryAccount.Value;
+                    return AppSession.Data.PrimaryAccount.Value;
                 return 0;
             }
         }
@@ -224,9 +224,9 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Menu
                 // Elapsed time is shown as hours, minutes and seconds of the difference; days are
                 // dropped, so a session of 25 h 3 min 4 s reads "01:03:04". Without a sign-on time
                 // the text is "0:0:0" rather than the padded form.
-                if (AppSession.Data.SignOnTime is DateTime sot)
+                if (AppSession.Data.SignOnTime is DateTime signOnTime)
                 {
-                    var time = DateTime.Now - sot;
+                    var time = DateTime.Now - signOnTime;
                     return string.Format("{0:00}:{1:00}:{2:00}", time.Hours, time.Minutes, time.Seconds);
                 }
                 return "0:0:0";
@@ -587,8 +587,7 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Menu
             var menu = _manageUserService.GetAppMenu();
             if (menu != null)
             {
-                var m = MenuHelper.CreateMenu(menu, _log);
-                Menu = m;
+                Menu = MenuHelper.CreateMenu(menu, _log);
             }
         }
 
@@ -599,24 +598,24 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Menu
         /// </summary>
         private void RefreshAccount()
         {
-            var acc = AppSession.Data.Accounts;
+            var accountGroups = AppSession.Data.Accounts;
             // Created lazily here, so Accounts stays null until the first account update or
             // sign-out.
             if (Accounts == null)
             {
                Accounts = new MvxObservableCollection<AccountViewModel>();
             }
-            if (acc != null)
+            if (accountGroups != null)
             {
-                MvxObservableCollection<AccountViewModel> mu = new MvxObservableCollection<AccountViewModel>();
-                foreach (var a in acc)
+                MvxObservableCollection<AccountViewModel> updated = new MvxObservableCollection<AccountViewModel>();
+                foreach (var accountGroup in accountGroups)
                 {
                     // One account that fails to build is logged and skipped, so the rest of the
                     // list still shows.
                     try
                     {
-                        var group = AccountViewModel.Create(a);
-                        mu.Add(group);
+                        var account = AccountViewModel.Create(accountGroup);
+                        updated.Add(account);
                     }
                     catch (Exception ex)
                     {
@@ -625,29 +624,29 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Menu
                     }
 
                 }
-                DoMerge(Accounts, mu);
+                DoMerge(Accounts, updated);
             }
         }
 
-        private void DoMerge(MvxObservableCollection<AccountViewModel> accounts, MvxObservableCollection<AccountViewModel> mu)
+        private void DoMerge(MvxObservableCollection<AccountViewModel> accounts, MvxObservableCollection<AccountViewModel> updated)
         {
             // Carries each account's expanded/collapsed state over by matching Title, so a refresh
             // does not collapse rows the user opened. Accounts whose title is new start in their
             // default state; titles that disappear are dropped.
-            foreach (var m in mu.ToArray())
+            foreach (var account in updated.ToArray())
             {
                 // Title is compared by value with Equals, so an account whose Title is null in the
                 // old list makes this throw; the caller of RefreshAccount in OnAccountUpdate
                 // catches and logs it.
-                var match = accounts.FirstOrDefault(x => x.Title.Equals(m.Title));
+                var match = accounts.FirstOrDefault(x => x.Title.Equals(account.Title));
                 if (match != null)
                 {
-                    m.Expanded = match.Expanded;
+                    account.Expanded = match.Expanded;
                 }
             }
             // SwitchTo replaces the whole contents of the bound collection in one step, so the
             // list view sees a single reset instead of item-by-item changes.
-            accounts.SwitchTo(mu);	
+            accounts.SwitchTo(updated);	
         }
 
         public void ToggleAcountVisibility()

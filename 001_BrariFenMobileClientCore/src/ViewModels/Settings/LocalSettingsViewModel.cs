@@ -68,21 +68,20 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Settings
             var ctx = arg.Context;
             var all = _settingService.GetAll(AppSession.SecureId);
             // An empty Key2 acts as a wildcard. A null arg.Key1 throws here.
-            var fs = all.Where(x => (arg.Key1.Equals(x.Key1, StringComparison.InvariantCultureIgnoreCase) && (string.IsNullOrEmpty(arg.Key2) || arg.Key2.Equals(x.Key2, StringComparison.InvariantCultureIgnoreCase))));
+            var matches = all.Where(x => (arg.Key1.Equals(x.Key1, StringComparison.InvariantCultureIgnoreCase) && (string.IsNullOrEmpty(arg.Key2) || arg.Key2.Equals(x.Key2, StringComparison.InvariantCultureIgnoreCase))));
             var res = LiveGetNotificationResponse.Ok(ctx);
-            foreach (var fsi in fs)
+            foreach (var subscription in matches)
             {
-                var lni = new Dto.LiveNotificationItem();
-                lni.Tag = fsi.Topic;
-                lni.Data = fsi.Data;
-                res.Notifications.Items.Add(lni);
+                var item = new Dto.LiveNotificationItem();
+                item.Tag = subscription.Topic;
+                item.Data = subscription.Data;
+                res.Notifications.Items.Add(item);
             }
-            Event<LiveGetNotificationResponse> resevent = new Event<LiveGetNotificationResponse>(res);
-            var ser = Newtonsoft.Json.JsonConvert.SerializeObject(resevent);
+            var json = Newtonsoft.Json.JsonConvert.SerializeObject(new Event<LiveGetNotificationResponse>(res));
             // The serialized object is placed straight into the script and becomes the CustomEvent
             // init object.
-            var skript = "var p = " + ser + "; var event = new CustomEvent('easitmapp.xamarin.getNotificationsResponse', p);  window.dispatchEvent(event);";
-            WebViewAdapter.CallJavaScript(skript);
+            var script = "var p = " + json + "; var event = new CustomEvent('easitmapp.xamarin.getNotificationsResponse', p);  window.dispatchEvent(event);";
+            WebViewAdapter.CallJavaScript(script);
         }
 
         /// <summary>
@@ -99,10 +98,9 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Settings
                     // The tag, data and TTL values are passed only when subscribing.
                     if (arg.Selected) await _settingService.Subscribe(arg.TagValue, AppSession.SecureId, arg.Key1, arg.Key2, arg.Data, arg.TTL);
                     else await _settingService.Unsubscribe(arg.TagValue, AppSession.SecureId);
-                    Event<LiveSetNotificationResponse> resobj = new Event<LiveSetNotificationResponse>(LiveSetNotificationResponse.Ok(ctx));
-                    var ser = Newtonsoft.Json.JsonConvert.SerializeObject(resobj);
-                    var skript = "var event = new CustomEvent('easitmapp.xamarin.setNotificationResponse', " + ser + "); window.dispatchEvent(event);";
-                    WebViewAdapter.CallJavaScript(skript);
+                    var json = Newtonsoft.Json.JsonConvert.SerializeObject(new Event<LiveSetNotificationResponse>(LiveSetNotificationResponse.Ok(ctx)));
+                    var script = "var event = new CustomEvent('easitmapp.xamarin.setNotificationResponse', " + json + "); window.dispatchEvent(event);";
+                    WebViewAdapter.CallJavaScript(script);
                 }
                 catch (Exception)
                 {
