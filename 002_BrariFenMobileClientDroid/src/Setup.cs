@@ -121,9 +121,9 @@ namespace BrariFen.Mobile.Client.Droid
             Mvx.IoCProvider.Resolve<IMvxNavigationService>().AfterNavigate += Nav_AfterNavigate;
             // A missing or unparseable value leaves the session default unchanged. The same holds
             // for app-enablebiometrics.
-            if (bool.TryParse(bp.GetProperty("app-enablelanguages"), out var res))
+            if (bool.TryParse(bp.GetProperty("app-enablelanguages"), out var enableLanguages))
             {
-                AppSession.Data.EnableLanguages = res;
+                AppSession.Data.EnableLanguages = enableLanguages;
             }
             string lang = bp.GetProperty("app-defaultlanguage");
             Dictionary<string, CultureInfo> availableLanguages = null;
@@ -139,9 +139,9 @@ namespace BrariFen.Mobile.Client.Droid
                     availableLanguages.Add(item, new CultureInfo(item));
                 }
             }
-            if (bool.TryParse(bp.GetProperty("app-enablebiometrics"), out bool bias))
+            if (bool.TryParse(bp.GetProperty("app-enablebiometrics"), out bool enableBiometrics))
             {
-                AppSession.Data.EnableBiometrics = bias;
+                AppSession.Data.EnableBiometrics = enableBiometrics;
             }
             // The session is loaded from settings only while the API has not started.
             if (!AppSession.ApiStarted)
@@ -150,17 +150,16 @@ namespace BrariFen.Mobile.Client.Droid
             }
             // A language stored in the session wins over the configured default. If neither is
             // set, the UI culture is left unchanged.
-            string lang2 = AppSession.Data.Language ?? lang;
-            if (!string.IsNullOrEmpty(lang2))
+            string language = AppSession.Data.Language ?? lang;
+            if (!string.IsNullOrEmpty(language))
             {
                 // This sets the UI culture of the current thread only.
-                Thread.CurrentThread.CurrentUICulture = new CultureInfo(lang2);
+                Thread.CurrentThread.CurrentUICulture = new CultureInfo(language);
             }
             _ = bp.GetProperty("ResourceManager");
-            ResourceManager rm = Texts.ResourceManager;
             // Texts are looked up in the Texts resources, so they follow the UI culture chosen
             // above.
-            Mvx.IoCProvider.RegisterSingleton((IMvxTextProvider)new MvvmResxTextProvider(rm));
+            Mvx.IoCProvider.RegisterSingleton((IMvxTextProvider)new MvvmResxTextProvider(Texts.ResourceManager));
             Android.Util.Log.Info("Setup", "InitializeLastChance end");
         }
 

@@ -65,7 +65,6 @@ namespace Java.Lang
         public override string ToString() => _value;
         public override bool Equals(object obj) => obj is String s && s._value == _value;
         public override int GetHashCode() => _value.GetHashCode();
-        public static explicit operator String(string value) => value == null ? null : new String(value);
     }
 
     public class Throwable : System.Exception

@@ -72,7 +72,7 @@ namespace BrariFen.Mobile.Client.Droid.Control
         private void SetTextAndSize()
         {
             var maxChar = 9999;
-            var maxCharWtihCurrency = 999999;
+            var maxCharWithCurrency = 999999;
             if (_value != null && !_hideValue)
             {
                 var fullValue = _value.Value;
@@ -82,13 +82,13 @@ namespace BrariFen.Mobile.Client.Droid.Control
                 {
                     _label.SetTextSize(ComplexUnitType.Dip, 9);
                 }
-                else if (_value < maxCharWtihCurrency)
+                else if (_value < maxCharWithCurrency)
                 {
                     fullValue = Math.Truncate(fullValue);
                     _label.SetTextSize(ComplexUnitType.Dip, 8);
                 }
 
-                if (_value > maxCharWtihCurrency)
+                if (_value > maxCharWithCurrency)
                 {
                     _label.Text = _text;
                     _label.SetTextSize(ComplexUnitType.Dip, 9);

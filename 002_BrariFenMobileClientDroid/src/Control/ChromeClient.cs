@@ -20,7 +20,7 @@ namespace BrariFen.Mobile.Client.Droid.Control
         Android.Views.StatusBarVisibility mOriginalSystemUiVisibility;
         ScreenOrientation mOriginalOrientation;
         ICustomViewCallback mCustomViewCallback;
-        ViewInsetListener m_inlist;
+        ViewInsetListener mInsetListener;
         public event EventHandler<EventArgs> CustomViewHidden;
         public bool KeepFullScreenOnUrlChange { get; set; }
 
@@ -61,24 +61,24 @@ namespace BrariFen.Mobile.Client.Droid.Control
             CustomViewHidden?.Invoke(this, new EventArgs());
         }
 
-        public override void OnShowCustomView(View paramView, ICustomViewCallback paramCustomViewCallback)
+        public override void OnShowCustomView(View view, ICustomViewCallback callback)
         {
             if (mCustomView != null)
             {
                 OnHideCustomView();
                 // The new view is not shown, so its callback is told it is hidden.
-                paramCustomViewCallback.OnCustomViewHidden();
+                callback.OnCustomViewHidden();
                 return;
             }
 
-            m_inlist = new ViewInsetListener();
-            paramView.SetOnApplyWindowInsetsListener(m_inlist);
+            mInsetListener = new ViewInsetListener();
+            view.SetOnApplyWindowInsetsListener(mInsetListener);
 
 
 
-            paramView.Tag = (Java.Lang.String)"CustomView";
-            mCustomView = paramView;
-            mCustomViewCallback = paramCustomViewCallback;
+            view.Tag = "CustomView";
+            mCustomView = view;
+            mCustomViewCallback = callback;
             mOriginalSystemUiVisibility = Helper.CurrentActivity.Window.DecorView.SystemUiVisibility;
             mOriginalOrientation = Helper.CurrentActivity.RequestedOrientation;
             FitFullScreenView();
@@ -177,11 +177,7 @@ namespace BrariFen.Mobile.Client.Droid.Control
     {
         public WindowInsets OnApplyWindowInsets(View v, WindowInsets insets)
         {
-            int pl = insets.StableInsetLeft;
-            int pt = insets.StableInsetTop;
-            int pr = insets.StableInsetRight;
-            int pb = insets.StableInsetBottom;
-            v.SetPadding(pl, pt, pr, pb);
+            v.SetPadding(insets.StableInsetLeft, insets.StableInsetTop, insets.StableInsetRight, insets.StableInsetBottom);
             return insets;
         }
     }

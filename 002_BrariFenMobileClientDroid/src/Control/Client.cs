@@ -58,9 +58,9 @@ namespace BrariFen.Mobile.Client.Droid.Control
                 {
                     if (!String.IsNullOrEmpty(hybrid.BaseUrl) && !url.Contains("javascript", StringComparison.InvariantCultureIgnoreCase))
                     {
-                        var firstUr = new Uri(hybrid.BaseUrl);
+                        var firstUrl = new Uri(hybrid.BaseUrl);
                     var secondUrl = new Uri(url);
-                        if (Uri.Compare(firstUr, secondUrl, UriComponents.Host | UriComponents.Path, UriFormat.SafeUnescaped, StringComparison.OrdinalIgnoreCase) != 0 && !hybrid.ChromeClient.KeepFullScreenOnUrlChange)
+                        if (Uri.Compare(firstUrl, secondUrl, UriComponents.Host | UriComponents.Path, UriFormat.SafeUnescaped, StringComparison.OrdinalIgnoreCase) != 0 && !hybrid.ChromeClient.KeepFullScreenOnUrlChange)
                         {
                             hybrid.ChromeClient.OnHideCustomView();
                         }
@@ -209,9 +209,9 @@ namespace BrariFen.Mobile.Client.Droid.Control
             URLConnection urlConnection = null;
             try
             {
-                var url1 = new Java.Net.URL(url);
+                var javaUrl = new Java.Net.URL(url);
 
-                urlConnection = url1.OpenConnection();
+                urlConnection = javaUrl.OpenConnection();
                 if (!urlConnection.HeaderFields.ContainsKey("Set-Cookie"))
                 {
                     return null;
@@ -220,9 +220,9 @@ namespace BrariFen.Mobile.Client.Droid.Control
                 if (headerFields != null && WebHybrid != null && WebHybrid.TryGetTarget(out var hybrid))
                 {
                     var cookies = new System.Net.CookieCollection();
-                    foreach (var ch in headerFields)
+                    foreach (var setCookieHeader in headerFields)
                     {
-                        cookies.Add(ch.ToCookie());
+                        cookies.Add(setCookieHeader.ToCookie());
                     }
 
                     hybrid.Cookie.Add(cookies);
@@ -249,9 +249,9 @@ namespace BrariFen.Mobile.Client.Droid.Control
             var isMain = true;
             if (WebHybrid != null && WebHybrid.TryGetTarget(out var hybrid) && !String.IsNullOrEmpty(hybrid.BaseUrl))
             {
-                var firstUr = new Uri(hybrid.BaseUrl);
+                var firstUrl = new Uri(hybrid.BaseUrl);
                 var secondUrl = new Uri(request.Url.ToString());
-                if (Uri.Compare(firstUr, secondUrl, UriComponents.Host | UriComponents.Path, UriFormat.SafeUnescaped, StringComparison.OrdinalIgnoreCase) != 0)
+                if (Uri.Compare(firstUrl, secondUrl, UriComponents.Host | UriComponents.Path, UriFormat.SafeUnescaped, StringComparison.OrdinalIgnoreCase) != 0)
                 {
                     isMain = false;
                 }

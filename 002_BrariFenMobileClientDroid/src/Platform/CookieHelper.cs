@@ -34,8 +34,8 @@ namespace BrariFen.Mobile.Client.Droid.Platform
 
         public string GetDomain(string url)
         {
-            var hosgroup = new Uri(url).Host;
-            var slices = hosgroup.Split('.');
+            var host = new Uri(url).Host;
+            var slices = host.Split('.');
             if (slices.Length > 2)
             {
                 return slices[slices.Length - 2] + "." + slices[slices.Length - 1];
@@ -66,15 +66,15 @@ namespace BrariFen.Mobile.Client.Droid.Platform
                 {
                     // Split at the first "=" only, so a value holding "=" (base64 padding) stays
                     // whole; an item without "=" ends the search without copying anything.
-                    var colonParts = item.Split("=", 2, StringSplitOptions.None);
-                    if (colonParts.Length != 2) break;
-                    var colonname = colonParts[0]?.Trim();
-                    var colonval = colonParts[1]?.Trim();
+                    var nameValue = item.Split("=", 2, StringSplitOptions.None);
+                    if (nameValue.Length != 2) break;
+                    var name = nameValue[0]?.Trim();
+                    var value = nameValue[1]?.Trim();
                     var domain = GetDomain(url);
                     // A domain cookie needs a dotted domain; a single-label host gets a host cookie.
-                    var scookie_domain = domain.Contains(".") ? "." + domain : domain;
-                    if (string.IsNullOrWhiteSpace(colonname)) break;
-                    httpCookieContainer.Add(new Cookie(colonname, colonval, null, scookie_domain));
+                    var cookieDomain = domain.Contains(".") ? "." + domain : domain;
+                    if (string.IsNullOrWhiteSpace(name)) break;
+                    httpCookieContainer.Add(new Cookie(name, value, null, cookieDomain));
                     return;
                 }
             }

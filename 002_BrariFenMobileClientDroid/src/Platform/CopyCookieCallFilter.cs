@@ -53,15 +53,15 @@ namespace BrariFen.Mobile.Client.Droid.Platform
                     host = hostgroup[hostgroup.Length - 2] + "." + hostgroup[hostgroup.Length - 1];
                 }
 
-                foreach (var parm in result.Headers)
+                foreach (var header in result.Headers)
                 {
-                    if (parm.Name.ToLower() == "set-cookie")
+                    if (header.Name.ToLower() == "set-cookie")
                     {
                         // A header value holding several cookies is split on the commas that start
                         // a next cookie (name=), not on the comma inside an Expires date.
-                        foreach (var cc in Regex.Split(parm.Value.ToString(), @",(?=\s*[^;,=\s]+=)"))
+                        foreach (var cookie in Regex.Split(header.Value.ToString(), @",(?=\s*[^;,=\s]+=)"))
                         {
-                            _cookieManager.SetCookie(host, cc);
+                            _cookieManager.SetCookie(host, cookie);
                         }
                     }
                 }
@@ -87,7 +87,7 @@ namespace BrariFen.Mobile.Client.Droid.Platform
             var domains = (Hashtable)cookieContainer.GetType()
                 .GetField("m_domainTable", BindingFlags.NonPublic | BindingFlags.Instance)
                 .GetValue(cookieContainer);
-            IList<Cookie> cookies2 = new List<Cookie>();
+            IList<Cookie> allCookies = new List<Cookie>();
 
             // Enumeration throws InvalidOperationException if the container changes meanwhile; the
             // pass is retried three times, one second apart.
@@ -102,7 +102,7 @@ namespace BrariFen.Mobile.Client.Droid.Platform
             return policy.Execute<IList<Cookie>>(() =>
             {
                 // A retried pass starts over, so no cookie is listed twice.
-                cookies2.Clear();
+                allCookies.Clear();
                 foreach (DictionaryEntry domainEntry in domains)
                 {
                     var pathList = (SortedList)domainEntry.Value.GetType()
@@ -116,12 +116,12 @@ namespace BrariFen.Mobile.Client.Droid.Platform
 
                         foreach (Cookie cookie in cookies)
                         {
-                            cookies2.Add(cookie);
+                            allCookies.Add(cookie);
                         }
                     }
                 }
 
-                return cookies2;
+                return allCookies;
             });
         }
 

@@ -31,7 +31,7 @@ namespace BrariFen.Mobile.Client.Droid.Platform
         const string TAG = "BrariFen.NotificationService";
         // Each posted notification takes the next id, so a new one never replaces an earlier one.
         // The counter is static and starts again at 0 when the process restarts.
-        static int nid = 0;
+        static int notificationId = 0;
         // Messages with a notification payload are shown as they are, with no consent check and no
         // analytics. Data-only messages are parsed, filtered by marketing consent and logged. Any
         // exception is written to logcat and swallowed, so one bad message cannot crash the
@@ -156,8 +156,8 @@ namespace BrariFen.Mobile.Client.Droid.Platform
                     .SetShowWhen(false);
 
             // The id is used before it is incremented, so the first notification uses 0.
-            NotificationManagerCompat.From(context).Notify(nid, notificationBuilder.Build());
-            nid++;
+            NotificationManagerCompat.From(context).Notify(notificationId, notificationBuilder.Build());
+            notificationId++;
             // If the proxy does not resolve, TryResolve leaves it null and the call throws. Any
             // delivery-report failure is only logged, because the notification is already shown.
             try
@@ -201,8 +201,7 @@ namespace BrariFen.Mobile.Client.Droid.Platform
 			
             // With OneShot, this pending intent can be sent only once. The notification's id as
             // request code keeps each notification's own pending intent and extras.
-            PendingIntent contentIntent = PendingIntent.GetActivity(this, nid, notificationIntent, PendingIntentFlags.OneShot);
-            return contentIntent;
+            return PendingIntent.GetActivity(this, notificationId, notificationIntent, PendingIntentFlags.OneShot);
         }
 
         // Runs when FCM issues a new token. For a signed-in user it re-ensures the subscription so
@@ -237,11 +236,11 @@ namespace BrariFen.Mobile.Client.Droid.Platform
             return Resource.Mipmap.icon;
         }
 
-        // Matches the icon name case-insensitively. Any other name gets the app icon. sval must
+        // Matches the icon name case-insensitively. Any other name gets the app icon. iconName must
         // not be null.
-        public int EncodeIcon(string sval)
+        public int EncodeIcon(string iconName)
         {
-            switch (sval.ToLowerInvariant())
+            switch (iconName.ToLowerInvariant())
             {
                 case "casino":
                     return Resource.Drawable.ic_stat_casino;

@@ -32,12 +32,12 @@ namespace BrariFen.Mobile.Client.Droid.Platform
                     analytics.LogEvent(eventId, null);
                     return;
                 }
-                Bundle b = new Bundle();
+                Bundle bundle = new Bundle();
                 foreach(var kvp in parameters)
                 {
-                    b.PutString(kvp.Key, kvp.Value);
+                    bundle.PutString(kvp.Key, kvp.Value);
                 }
-                analytics.LogEvent(eventId, b);
+                analytics.LogEvent(eventId, bundle);
 
             } catch (System.Exception ex)
             {
@@ -97,8 +97,7 @@ namespace BrariFen.Mobile.Client.Droid.Platform
         {
             try
             {
-                var t = Throwable.FromException(ex);
-                FirebaseCrashlytics.Instance.RecordException(t);
+                FirebaseCrashlytics.Instance.RecordException(Throwable.FromException(ex));
                 global::Android.Util.Log.Error("TELRAVEX", ex.Message + "\r\n" + ex.StackTrace);
             }
             catch (System.Exception eex)

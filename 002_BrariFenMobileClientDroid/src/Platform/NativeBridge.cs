@@ -25,11 +25,11 @@ namespace BrariFen.Mobile.Client.Droid.Platform
     /// </summary>
     public class NativeBridge : Java.Lang.Object
     {
-        private IWebViewAdapter context;
+        private IWebViewAdapter adapter;
 
-        public NativeBridge(IWebViewAdapter context)
+        public NativeBridge(IWebViewAdapter adapter)
         {
-            this.context = context;
+            this.adapter = adapter;
         }
 
         /// <summary>
@@ -40,7 +40,7 @@ namespace BrariFen.Mobile.Client.Droid.Platform
         [Export("setPlayerData")]
         public void setPlayerData(string msg)
         {
-            context.JsEventFired("setPlayerData", msg);
+            adapter.JsEventFired("setPlayerData", msg);
         }
 
         /// <summary>
@@ -51,28 +51,28 @@ namespace BrariFen.Mobile.Client.Droid.Platform
         [Export("setNotificatios")]
         public void setNotificatios(string msg)
         {
-            context.JsEventFired("setNotificatios", msg);
+            adapter.JsEventFired("setNotificatios", msg);
         }
 
         [JavascriptInterface]
         [Export("setPlayerAccounts")]
         public void setPlayerAccounts(string msg)
         {
-            context.JsEventFired("setPlayerAccounts", msg);
+            adapter.JsEventFired("setPlayerAccounts", msg);
         }
 
         [JavascriptInterface]
         [Export("setPlayerBonuses")]
         public void setPlayerBonuses(string msg)
         {
-            context.JsEventFired("setPlayerBonuses", msg);
+            adapter.JsEventFired("setPlayerBonuses", msg);
         }
 
         [JavascriptInterface]
         [Export("getNotifications")]
         public void getNotifications(string msg)
         {
-            context.JsEventFired("getNotifications", msg);
+            adapter.JsEventFired("getNotifications", msg);
         }
 
         /// <summary>
@@ -83,14 +83,14 @@ namespace BrariFen.Mobile.Client.Droid.Platform
         [Export("setNotifications")]
         public void setNotification(string msg)
         {
-            context.JsEventFired("setNotifications", msg);
+            adapter.JsEventFired("setNotifications", msg);
         }
 
         [JavascriptInterface]
         [Export("fullScreenStart")]
         public void fullScreenStart(string msg)
         {
-            context.JsEventFired("fullScreenStart", msg);
+            adapter.JsEventFired("fullScreenStart", msg);
         }
 
         /// <summary>
@@ -100,7 +100,7 @@ namespace BrariFen.Mobile.Client.Droid.Platform
         [Export("fullScreenStop")]
         public void fullScreenStop()
         {
-            context.JsEventFired("fullScreenStop", null);
+            adapter.JsEventFired("fullScreenStop", null);
         }
 
         /// <summary>

@@ -29,8 +29,8 @@ namespace BrariFen.Mobile.Client.Droid.Platform
     public class SettingsWebViewAdapter : ISettingsWebViewAdapter
     {
         private HybridWebView webview;
-        private Action<LiveNotification> getNoficationHandler;
-        private Action<LiveNotification> setNoficationHandler;
+        private Action<LiveNotification> getNotificationHandler;
+        private Action<LiveNotification> setNotificationHandler;
         private Action close;
         /// <summary>
         /// The window flag makes injection repeatable: a second run on the same page adds no
@@ -88,14 +88,14 @@ window.dispatchEvent(event);";
 
         public void AttachEventListener(Action<LiveNotification> geth, Action<LiveNotification> seth)
         {
-            getNoficationHandler = geth;
-            setNoficationHandler = seth;
+            getNotificationHandler = geth;
+            setNotificationHandler = seth;
         }
 
         public void RemoveEventListener()
         {
-            getNoficationHandler = null;
-            setNoficationHandler = null;
+            getNotificationHandler = null;
+            setNotificationHandler = null;
         }
 
         /// <summary>
@@ -107,13 +107,13 @@ window.dispatchEvent(event);";
             if ("getNotifications".Equals(name, StringComparison.InvariantCultureIgnoreCase))
             {
                 var cmd = Newtonsoft.Json.JsonConvert.DeserializeObject<LiveNotification>(msg);
-                getNoficationHandler?.Invoke(cmd);
+                getNotificationHandler?.Invoke(cmd);
             } 
             else
             if ("setNotifications".Equals(name, StringComparison.InvariantCultureIgnoreCase))
             {
                 var cmd = Newtonsoft.Json.JsonConvert.DeserializeObject<LiveNotification>(msg);
-                setNoficationHandler?.Invoke(cmd);
+                setNotificationHandler?.Invoke(cmd);
             }
             else
             if ("fullScreenStart".Equals(name, StringComparison.InvariantCultureIgnoreCase))
@@ -165,7 +165,7 @@ window.dispatchEvent(event);";
         /// </summary>
         public void CallJavaScript(string script)
         {
-            var ex = Mvx.IoCProvider.Resolve<IMvxMainThreadAsyncDispatcher>().ExecuteOnMainThreadAsync(() =>
+            _ = Mvx.IoCProvider.Resolve<IMvxMainThreadAsyncDispatcher>().ExecuteOnMainThreadAsync(() =>
             {
                 var sb = new StringBuilder();
                 sb.Append("javascript:try{");
@@ -180,7 +180,7 @@ window.dispatchEvent(event);";
         {
             // Base64 keeps quotes and newlines in the script from breaking the javascript: URL,
             // and atob restores them. ASCII encoding turns any non-ASCII character into '?'.
-            var b = Android.Util.Base64.EncodeToString(Encoding.ASCII.GetBytes(jsInjection), Android.Util.Base64Flags.NoWrap);
+            var encodedScript = Android.Util.Base64.EncodeToString(Encoding.ASCII.GetBytes(jsInjection), Android.Util.Base64Flags.NoWrap);
             // Unlike CallJavaScript, this does not switch to the main thread, so the caller must
             // already be on it. The page must already have a head element.
             webview.SilentLoadUrl("javascript:(function() {" +
@@ -188,14 +188,14 @@ window.dispatchEvent(event);";
                               "var script = document.createElement('script');" +
                               "script.type = 'text/javascript';" +
                               // Tell the browser to BASE64-decode the string into your script !!!
-                              "script.innerHTML = window.atob('" + b + "');" +
+                              "script.innerHTML = window.atob('" + encodedScript + "');" +
                               "parent.appendChild(script)" +
                               "})()");
         }
 
         public void Refresh()
         {
-            var ex = Mvx.IoCProvider.Resolve<IMvxMainThreadAsyncDispatcher>().ExecuteOnMainThreadAsync(() =>
+            _ = Mvx.IoCProvider.Resolve<IMvxMainThreadAsyncDispatcher>().ExecuteOnMainThreadAsync(() =>
             {            
                 webview.Reload();
             }, true);
@@ -203,7 +203,7 @@ window.dispatchEvent(event);";
 
         public void Stop()
         {
-            var ex = Mvx.IoCProvider.Resolve<IMvxMainThreadAsyncDispatcher>().ExecuteOnMainThreadAsync(() =>
+            _ = Mvx.IoCProvider.Resolve<IMvxMainThreadAsyncDispatcher>().ExecuteOnMainThreadAsync(() =>
             {
                 webview.OnPause();
             }, true);

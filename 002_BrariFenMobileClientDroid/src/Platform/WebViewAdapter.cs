@@ -31,8 +31,8 @@ namespace BrariFen.Mobile.Client.Droid.Platform
     {
         HybridWebView webview;
         Action<EventData> eventhandler;
-        Action<LiveNotification> getNoficationHandler;
-        Action<LiveNotification> setNoficationHandler;
+        Action<LiveNotification> getNotificationHandler;
+        Action<LiveNotification> setNotificationHandler;
         Action close;
 
         /// <summary>
@@ -116,15 +116,15 @@ window.dispatchEvent(event);";
 
         public void AttachEventListener(Action<LiveNotification> geth, Action<LiveNotification> seth)
         {
-            getNoficationHandler = geth;
-            setNoficationHandler = seth;
+            getNotificationHandler = geth;
+            setNotificationHandler = seth;
         }
 
         public void RemoveEventListener()
         {
             eventhandler = null;
-            getNoficationHandler = null;
-            setNoficationHandler = null;
+            getNotificationHandler = null;
+            setNotificationHandler = null;
         }
 
         /// <summary>
@@ -135,22 +135,22 @@ window.dispatchEvent(event);";
         {
             if ("getNotifications".Equals(name, StringComparison.InvariantCultureIgnoreCase))
             {
-                LiveNotification getnot = JsonConvert.DeserializeObject<LiveNotification>(msg);
-                getNoficationHandler?.Invoke(getnot);
+                LiveNotification notification = JsonConvert.DeserializeObject<LiveNotification>(msg);
+                getNotificationHandler?.Invoke(notification);
                 return;
             }
             if ("setNotifications".Equals(name, StringComparison.InvariantCultureIgnoreCase))
             {
-                LiveNotification not = JsonConvert.DeserializeObject<LiveNotification>(msg);
-                setNoficationHandler?.Invoke(not);
+                LiveNotification notification = JsonConvert.DeserializeObject<LiveNotification>(msg);
+                setNotificationHandler?.Invoke(notification);
                 return;
             }
             if ("fullScreenStart".Equals(name, StringComparison.InvariantCultureIgnoreCase))
             {
-                FullScreenStartMsg fullScrenStart = JsonConvert.DeserializeObject<FullScreenStartMsg>((string)msg);
+                FullScreenStartMsg fullScreenStart = JsonConvert.DeserializeObject<FullScreenStartMsg>(msg);
                 // Full screen is kept across URL changes only when the page sends StopOnUrlChange
                 // as false; a missing or unparsable message counts as not keeping it.
-                var keep = fullScrenStart?.StopOnUrlChange == false;
+                var keep = fullScreenStart?.StopOnUrlChange == false;
                 StartFullScreen(keep);
                 return;
             }
@@ -161,22 +161,22 @@ window.dispatchEvent(event);";
             }
             if (eventhandler != null)
             {
-                EventData evd = new EventData();
-                evd.Name = name;
-                evd.JsonData = msg;
+                EventData eventData = new EventData();
+                eventData.Name = name;
+                eventData.JsonData = msg;
 
                 // The payload need not be a JSON object, so a parse failure leaves Data null and
                 // the raw text stays in JsonData.
                 try
                 {
-                    evd.Data = JObject.Parse(msg);
+                    eventData.Data = JObject.Parse(msg);
                 }
                 catch
                 {
                 }
 
                 // Read once more: the listener may have been removed on the UI thread meanwhile.
-                eventhandler?.Invoke(evd);
+                eventhandler?.Invoke(eventData);
             }
         }
 
@@ -285,7 +285,7 @@ window.dispatchEvent(event);";
         {
             Mvx.IoCProvider.Resolve<IMvxMainThreadAsyncDispatcher>().ExecuteOnMainThreadAsync(() =>
             {
-                webview.Reload(); ;
+                webview.Reload();
             });
         }
 

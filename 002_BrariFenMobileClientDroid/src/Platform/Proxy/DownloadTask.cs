@@ -82,8 +82,7 @@ namespace BrariFen.Mobile.Client.Droid.Platform.Proxy
             DownloadPath = downloadPath;
 
             _rest = Mvx.IoCProvider.Resolve<IRestClientFactory>();
-            WebClientWithCookie client = new WebClientWithCookie(_rest.GetCookieContainer());
-            Client = client;
+            Client = new WebClientWithCookie(_rest.GetCookieContainer());
         }
 
         public async Task Start()

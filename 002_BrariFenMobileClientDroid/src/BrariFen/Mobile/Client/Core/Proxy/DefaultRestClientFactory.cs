@@ -49,47 +49,47 @@ namespace BrariFen.Mobile.Client.Core.Proxy
 
         public IRestClient Get(string url)
         {
-            if (!_clientDb.TryGetValue(url, out var value))
+            if (!_clientDb.TryGetValue(url, out var client))
             {
                 lock (_clientDb)
                 {
                     // Checked again under the lock so a client added meanwhile is reused.
-                    if (!_clientDb.TryGetValue(url, out value))
+                    if (!_clientDb.TryGetValue(url, out client))
                     {
-                        value = new RestClient(url);
+                        client = new RestClient(url);
                         // All three JSON content types are routed to the same JsonDeserializer.
-                        value.RemoveHandler("application/json");
-                        value.AddHandler("application/json", () => new JsonDeserializer());
-                        value.AddHandler("text/json", () => new JsonDeserializer());
-                        value.AddHandler("text/javascript", () => new JsonDeserializer());
+                        client.RemoveHandler("application/json");
+                        client.AddHandler("application/json", () => new JsonDeserializer());
+                        client.AddHandler("text/json", () => new JsonDeserializer());
+                        client.AddHandler("text/javascript", () => new JsonDeserializer());
                         // Accepts a server certificate only when the platform reports no policy
                         // errors.
-                        value.RemoteCertificateValidationCallback = delegate (object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors errors)
+                        client.RemoteCertificateValidationCallback = delegate (object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors errors)
                         {
                             return errors == SslPolicyErrors.None;
                         };
-                        value.CookieContainer = _cookieContainer;
+                        client.CookieContainer = _cookieContainer;
                         // The timeout is held in seconds and RestSharp takes milliseconds, so 5
                         // becomes 5000.
-                        value.Timeout = _timeout * 1000;
+                        client.Timeout = _timeout * 1000;
                         Uri uri = new Uri(url);
                         string uriString = uri.GetComponents(UriComponents.SchemeAndServer, UriFormat.Unescaped);
-                        value.CookieContainer.Add(new Uri(uriString), new Cookie
+                        client.CookieContainer.Add(new Uri(uriString), new Cookie
                         {
                             Name = "app-id",
                             Value = "Fabrikam"
                         });
-                        value.CookieContainer.Add(new Uri(uriString), new Cookie
+                        client.CookieContainer.Add(new Uri(uriString), new Cookie
                         {
                             Name = "uid",
                             Value = Environment.MachineName
                         });
-                        value.UserAgent = $"Mozilla/5.0 ({DeviceInfo.Platform} {DeviceInfo.VersionString}; {DeviceInfo.Manufacturer} {DeviceInfo.Model}) AppleWebKit/537.36 (KHTML, like Gecko) BrariFen.Mobile.Client/{_propertyReader.GetAppVersion()} Chrome/92.0.4515.166 Mobile Safari/537.36";
-                        _clientDb.TryAdd(url, value);
+                        client.UserAgent = $"Mozilla/5.0 ({DeviceInfo.Platform} {DeviceInfo.VersionString}; {DeviceInfo.Manufacturer} {DeviceInfo.Model}) AppleWebKit/537.36 (KHTML, like Gecko) BrariFen.Mobile.Client/{_propertyReader.GetAppVersion()} Chrome/92.0.4515.166 Mobile Safari/537.36";
+                        _clientDb.TryAdd(url, client);
                     }
                 }
             }
-            return value;
+            return client;
         }
 
         /// <summary>
@@ -98,21 +98,21 @@ namespace BrariFen.Mobile.Client.Core.Proxy
         /// </summary>
         public static void CopyToCM()
         {
-            Android.Webkit.CookieManager instance = Android.Webkit.CookieManager.Instance;
+            Android.Webkit.CookieManager cookieManager = Android.Webkit.CookieManager.Instance;
             string host = "contoso.example";
-            foreach (System.Net.Cookie allCooky in GetAllCookies())
+            foreach (System.Net.Cookie cookie in GetAllCookies())
             {
-                string value = allCooky.Value;
-                string domain = allCooky.Domain;
-                string name = allCooky.Name;
+                string value = cookie.Value;
+                string domain = cookie.Domain;
+                string name = cookie.Name;
                 // After the loop, host is the domain of the last cookie enumerated. With no
                 // cookies it stays "contoso.example".
                 host = domain;
-                instance.SetCookie(domain, name + "=" + value);
+                cookieManager.SetCookie(domain, name + "=" + value);
             }
             // The leading dot in Domain makes the channel cookie apply to subdomains of host as
             // well.
-            instance.SetCookie(host, BrariFen.Mobile.Client.Droid.Platform.CookieHelper.ChannelCookieName + "=1;Domain=." + host);
+            cookieManager.SetCookie(host, BrariFen.Mobile.Client.Droid.Platform.CookieHelper.ChannelCookieName + "=1;Domain=." + host);
         }
 
         /// <summary>
@@ -127,9 +127,9 @@ namespace BrariFen.Mobile.Client.Core.Proxy
             foreach (DictionaryEntry pair in table)
             {
                 SortedList cookies = (SortedList)pair.Value.GetType().GetField("m_list", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(pair.Value);
-                foreach (DictionaryEntry pair2 in cookies)
+                foreach (DictionaryEntry pathEntry in cookies)
                 {
-                    CookieCollection cookiesCol = (CookieCollection)pair2.Value;
+                    CookieCollection cookiesCol = (CookieCollection)pathEntry.Value;
                     foreach (System.Net.Cookie c in cookiesCol)
                     {
                         yield return c;
