@@ -20,11 +20,11 @@ namespace BrariFen.Mobile.Client.Droid.Views.Helpers
         /// Matching is case-insensitive because of ToLowerInvariant, so "Casino" and "CASINO" give
         /// the same drawable. Keys added below must be written in lowercase or they never match.
         /// </summary>
-        public static int EncodeIcon(string sval)
+        public static int EncodeIcon(string iconName)
         {
             // Several keys share one drawable; for example "menu_sport_icon" and "sport_live_icon"
             // both give sport_live_icon. Changing one case leaves the others unaffected.
-            switch (sval.ToLowerInvariant())
+            switch (iconName.ToLowerInvariant())
             {
                 // Short keys without a prefix come first; the prefixed "menu_", "header_" and
                 // "feeds_" keys below map the same images for other parts of the screen.

@@ -30,9 +30,8 @@ namespace BrariFen.Mobile.Client.Droid.Views.Helpers
         {
             // A value that is not an IList<MenuItemViewModel> becomes null here, and that null is
             // passed on to MenuHelper.Filter.
-            IList<MenuItemViewModel> result = value as IList<MenuItemViewModel>;
-            var auth = _appService.IsAuthenticated;
-            return MenuHelper.Filter(result, auth);
+            IList<MenuItemViewModel> menu = value as IList<MenuItemViewModel>;
+            return MenuHelper.Filter(menu, _appService.IsAuthenticated);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

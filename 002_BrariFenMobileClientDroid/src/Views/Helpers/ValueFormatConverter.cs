@@ -23,7 +23,7 @@ namespace BrariFen.Mobile.Client.Droid.Views.Helpers
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return value; ;
+            return value;
         }
     }
 }

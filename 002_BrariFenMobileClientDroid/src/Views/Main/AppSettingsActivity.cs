@@ -28,11 +28,11 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
     public class AppSettingsActivity : BaseActivity<AppSettingsViewModel>
     {
         private IDisposable _token;
-        private IDisposable _token2;
+        private IDisposable _loginMethodToken;
 
         private RadioGroup _languageGroup;
         private RadioGroup _loginMethodGroup;
-        private View _biometricsSafeDescripion;
+        private View _biometricsSafeDescription;
 
 
 
@@ -50,7 +50,7 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
 
             base.OnCreate(savedInstanceState);
 
-            _biometricsSafeDescripion = FindViewById(Resource.Id.text_log_biometrics_description);
+            _biometricsSafeDescription = FindViewById(Resource.Id.text_log_biometrics_description);
 
             // The fingerprint plugin needs an activity resolver only when biometrics are offered;
             // the same flag gates the login method section.
@@ -80,21 +80,21 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
 
             });
 
-            _token2 = ViewModel.MessageLoginMethodInteraction.WeakSubscribe((obj, args) =>
+            _loginMethodToken = ViewModel.MessageLoginMethodInteraction.WeakSubscribe((obj, args) =>
             {
                 MainThread.BeginInvokeOnMainThread(() =>
                 {
-                    var transalte = Mvx.IoCProvider.Resolve<IMvxTextProvider>();
+                    var textProvider = Mvx.IoCProvider.Resolve<IMvxTextProvider>();
 
                     // A failed setup rebuilds the group so the checked button goes back to the
                     // stored login method instead of the one the user tapped.
                     if (ViewModel.LoginMethodSetUpResult)
                     {
-                        DisplayAlert(transalte.GetText("Alert_SystemMsg"), transalte.GetText("AppSettings_AuthorizeBiometricsAccept"));
+                        DisplayAlert(textProvider.GetText("Alert_SystemMsg"), textProvider.GetText("AppSettings_AuthorizeBiometricsAccept"));
                     }
                     else
                     {
-                        DisplayAlert(transalte.GetText("Alert_SystemMsg"), transalte.GetText("AppSettings_TurnOnBiometricsError"));
+                        DisplayAlert(textProvider.GetText("Alert_SystemMsg"), textProvider.GetText("AppSettings_TurnOnBiometricsError"));
 
                         AddLoginMethodSettings();
                     }
@@ -120,13 +120,13 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
 
                 foreach (var lang in ViewModel.AvailableLanguages)
                 {
-                    var loginMethodTranlation = Mvx.IoCProvider.Resolve<IMvxTextProvider>();
+                    var textProvider = Mvx.IoCProvider.Resolve<IMvxTextProvider>();
 
                     var rb = new AppCompatRadioButton(this)
                     {
                         LayoutParameters = new ViewGroup.MarginLayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent),
                         Id = View.GenerateViewId(),
-                        Text = loginMethodTranlation.GetText(lang.Key),
+                        Text = textProvider.GetText(lang.Key),
                         Tag = lang.Key,
                         TextSize = (float)16.0
                     };
@@ -151,11 +151,11 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
             {
                 if (Service.AppSession.Data.LoginMethod == LoginMethod.Biometriclogin)
                 {
-                    _biometricsSafeDescripion.Visibility = ViewStates.Visible;
+                    _biometricsSafeDescription.Visibility = ViewStates.Visible;
                 }
                 else
                 {
-                    _biometricsSafeDescripion.Visibility = ViewStates.Gone;
+                    _biometricsSafeDescription.Visibility = ViewStates.Gone;
                 }
 
                 // Without clearing, each refresh would stack another three buttons under the old
@@ -166,12 +166,12 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
                 FindViewById(Resource.Id.layout_login_method).Visibility = ViewStates.Visible;
 
                 //append permanent login
-                var transalte = Mvx.IoCProvider.Resolve<IMvxTextProvider>();
+                var textProvider = Mvx.IoCProvider.Resolve<IMvxTextProvider>();
                 var rb = new AppCompatRadioButton(this)
                 {
                     LayoutParameters = new ViewGroup.MarginLayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent),
                     Id = View.GenerateViewId(),
-                    Text = transalte.GetText(LoginMethod.Permanentlogin.ToString()),
+                    Text = textProvider.GetText(LoginMethod.Permanentlogin.ToString()),
                     Tag = LoginMethod.Permanentlogin.ToString(),
                     TextSize = (float)16.0
                 };
@@ -187,7 +187,7 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
                 {
                     LayoutParameters = new ViewGroup.MarginLayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent),
                     Id = View.GenerateViewId(),
-                    Text = transalte.GetText(LoginMethod.Requirelogin.ToString()),
+                    Text = textProvider.GetText(LoginMethod.Requirelogin.ToString()),
                     Tag = LoginMethod.Requirelogin.ToString(),
                     TextSize = (float)16.0
                 };
@@ -204,7 +204,7 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
                 {
                     LayoutParameters = new ViewGroup.MarginLayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent),
                     Id = View.GenerateViewId(),
-                    Text = transalte.GetText(LoginMethod.Biometriclogin.ToString()),
+                    Text = textProvider.GetText(LoginMethod.Biometriclogin.ToString()),
                     Tag = LoginMethod.Biometriclogin.ToString(),
                     TextSize = (float)16.0
                 };
@@ -278,7 +278,7 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
         }
 
         /// <summary>
-        /// Permanent and RequireLogin go through SetLoginMethodInternal; FingerAndPass first checks
+        /// Permanentlogin and Requirelogin go through SetLoginMethodInternal; Biometriclogin first checks
         /// that the device can scan a fingerprint and that a scan passes, then asks for
         /// credentials.
         /// </summary>
@@ -296,7 +296,7 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
             }
             else if (((AppCompatRadioButton)sender).Tag.ToString() == LoginMethod.Biometriclogin.ToString())
             {
-                _biometricsSafeDescripion.Visibility = ViewStates.Visible;
+                _biometricsSafeDescription.Visibility = ViewStates.Visible;
 
                 //fingerprint
                 var isAvailable = await CrossFingerprint.Current.IsAvailableAsync(true);
@@ -350,7 +350,7 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
         }
 
         /// <summary>
-        /// Leaving FingerAndPass asks for credentials again when the app-verifyloginmethod property
+        /// Leaving Biometriclogin asks for credentials again when the app-verifyloginmethod property
         /// parses as true; a missing or unparsable value counts as false and the change is applied
         /// with no credentials.
         /// </summary>
@@ -360,7 +360,7 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
             bool.TryParse(Mvx.IoCProvider.Resolve<BrariFen.Mobile.Client.Core.Configuration.IPropertyReader>().GetProperty("app-verifyloginmethod"),
                 out verifyLoginMethod);
 
-            _biometricsSafeDescripion.Visibility = ViewStates.Gone;
+            _biometricsSafeDescription.Visibility = ViewStates.Gone;
 
             if (verifyLoginMethod && Service.AppSession.Data.LoginMethod == LoginMethod.Biometriclogin)
             {

@@ -115,7 +115,7 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
 
             btnReload = view.FindViewById<View>(Resource.Id.btn_reload);
 
-            _token = ViewModel.MessageInteraction.WeakSubscribe((object obj, EventArgs args) =>
+            _token = ViewModel.MessageInteraction.WeakSubscribe((object sender, EventArgs args) =>
             {
                 if (ViewModel.ReloadViewInteractType == ReloadViewInteractType.StartReloadProgerss)
                 {
@@ -147,26 +147,26 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
             return _webView.CheckIfCanGoBack();
         }
 
-        private void HandleJsSetNotif(LiveNotification obj)
+        private void HandleJsSetNotif(LiveNotification notification)
         {
-            _ = ViewModel.SetNotificationCommand.ExecuteAsync(obj);
+            _ = ViewModel.SetNotificationCommand.ExecuteAsync(notification);
         }
 
-        private void HandleJsGetNotif(LiveNotification obj)
+        private void HandleJsGetNotif(LiveNotification notification)
         {
-            _ = ViewModel.GetNotificationCommand.ExecuteAsync(obj);
+            _ = ViewModel.GetNotificationCommand.ExecuteAsync(notification);
         }
 
-        private void HandleJsCall(EventData obj)
+        private void HandleJsCall(EventData eventData)
         {
-            if (obj.Data == null)
+            if (eventData.Data == null)
             {
                 return;
             }
-            if ("setPlayerData".Equals(obj.Name, StringComparison.InvariantCultureIgnoreCase))
+            if ("setPlayerData".Equals(eventData.Name, StringComparison.InvariantCultureIgnoreCase))
             {
-                var debugPlayerData = JsonConvert.DeserializeObject<PlayerInfoWrapper>(obj.JsonData);
-                var playerData = ((JToken)obj.Data).ToObject<PlayerInfoWrapper>();
+                var debugPlayerData = JsonConvert.DeserializeObject<PlayerInfoWrapper>(eventData.JsonData);
+                var playerData = ((JToken)eventData.Data).ToObject<PlayerInfoWrapper>();
 
                 System.Diagnostics.Debug.WriteLine($"From debug {debugPlayerData?.playerData?.NickName}");
                 System.Diagnostics.Debug.WriteLine($"From app {playerData?.playerData?.NickName}");
@@ -175,24 +175,24 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
 
                 ViewModel.OnSetPlayerData(playerData?.playerData);
             }
-            else if ("setNotificatios".Equals(obj.Name, StringComparison.InvariantCultureIgnoreCase))
+            else if ("setNotificatios".Equals(eventData.Name, StringComparison.InvariantCultureIgnoreCase))
             {
-                var notificationCount = ((JToken)obj.Data).Value<int>("notificationCount");
-                var isNotificationAvailable = ((JToken)obj.Data).Value<bool>("isNotificationAvailable");
+                var notificationCount = ((JToken)eventData.Data).Value<int>("notificationCount");
+                var isNotificationAvailable = ((JToken)eventData.Data).Value<bool>("isNotificationAvailable");
 
                 ViewModel.OnSetNotification(notificationCount, isNotificationAvailable);
             }
-            else if ("setPlayerAccounts".Equals(obj.Name, StringComparison.InvariantCultureIgnoreCase))
+            else if ("setPlayerAccounts".Equals(eventData.Name, StringComparison.InvariantCultureIgnoreCase))
             {
-                var debugObj = JsonConvert.DeserializeObject<PlayerInfo>(obj.JsonData);
-                var data = ((JToken)obj.Data).ToObject<PlayerInfo>();
+                var debugObj = JsonConvert.DeserializeObject<PlayerInfo>(eventData.JsonData);
+                var data = ((JToken)eventData.Data).ToObject<PlayerInfo>();
                 ViewModel.OnSetAccounts(data?.PrimaryAccount, data?.Accounts);
             }
-            else if ("setPlayerBonuses".Equals(obj.Name, StringComparison.InvariantCultureIgnoreCase))
+            else if ("setPlayerBonuses".Equals(eventData.Name, StringComparison.InvariantCultureIgnoreCase))
             {
 
-                var debugObj = JsonConvert.DeserializeObject<PlayerInfo>(obj.JsonData);
-                var data = ((JToken)obj.Data).ToObject<PlayerInfo>();
+                var debugObj = JsonConvert.DeserializeObject<PlayerInfo>(eventData.JsonData);
+                var data = ((JToken)eventData.Data).ToObject<PlayerInfo>();
                 ViewModel.OnSetBonuses(data?.Bonuses, data?.PlayerId);
             }
         }
@@ -205,11 +205,11 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
 
         }
 
-        private void OnChangeUrl(ChangeUrlMessage obj)
+        private void OnChangeUrl(ChangeUrlMessage message)
         {
             if (string.IsNullOrEmpty(ViewModel.Url))
             {
-                ViewModel.Url = obj.Url;
+                ViewModel.Url = message.Url;
             }
         }
 
@@ -279,7 +279,7 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
         {
             System.Console.WriteLine("OnLoginInteractionRequested");
         }
-        #region Oreintation
+        #region Orientation
 
         private void OnOrientationChanged(object sender, EventArgs eventArgs)
         {
@@ -367,7 +367,7 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
             _webViewAdapter = null;
         }
 
-        private void OnReloadInteraction(object obj, EventArgs args)
+        private void OnReloadInteraction(object sender, EventArgs args)
         {
             if (ViewModel.ReloadViewInteractType == ReloadViewInteractType.StartReloadProgerss)
             {

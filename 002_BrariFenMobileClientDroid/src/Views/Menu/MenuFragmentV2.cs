@@ -38,7 +38,7 @@ namespace BrariFen.Mobile.Client.Droid.Views.Menu
 
         private MvxExpandableListView _expandableLayout;
 
-        private DrawerExpandableListAdapter _draweradapter;
+        private DrawerExpandableListAdapter _drawerAdapter;
 
         private LinearLayout _mvxExpandableMenuLayout;
 
@@ -94,23 +94,22 @@ namespace BrariFen.Mobile.Client.Droid.Views.Menu
             _navigationView = view.FindViewById<NavigationView>(Resource.Id.nav_view);
             _navigationView.SetNavigationItemSelectedListener(this);
 
-            FrameLayout _transitionManager = view.FindViewById<FrameLayout>(Resource.Id.nav_container);
+            FrameLayout navContainer = view.FindViewById<FrameLayout>(Resource.Id.nav_container);
             // A LayoutTransition is attached in code here so that the transition calls below have
             // an instance on nav_container to configure.
-            LayoutTransition transition = new LayoutTransition();
-            _transitionManager.LayoutTransition = transition;
+            navContainer.LayoutTransition = new LayoutTransition();
             _expandableLayout = view.FindViewById<MvxExpandableListView>(Resource.Id.nav_expandableListView);
 
             // The adapter takes the list's own group and item template ids, so rows inflate from
             // the layouts declared on the MvxExpandableListView. It must be set before the
             // ItemsSource binding is applied.
-            _draweradapter = new DrawerExpandableListAdapter(_expandableLayout.Context, BindingContext as IMvxAndroidBindingContext)
+            _drawerAdapter = new DrawerExpandableListAdapter(_expandableLayout.Context, BindingContext as IMvxAndroidBindingContext)
             {
                 GroupTemplateId = _expandableLayout.GroupTemplateId,
                 ItemTemplateId = _expandableLayout.ItemTemplateId
             };
 
-            _expandableLayout.SetAdapter(_draweradapter);
+            _expandableLayout.SetAdapter(_drawerAdapter);
 
 
             _mvxExpandableMenuLayout = view.FindViewById<LinearLayout>(Resource.Id.mvxExpandableMenuLayout);
@@ -157,7 +156,7 @@ namespace BrariFen.Mobile.Client.Droid.Views.Menu
             // Build.VERSION.SdkInt 16 is Jelly Bean, the first level with EnableTransitionType and
             // the Changing transition type. Changing animates size and position changes of
             // children, such as when a group expands.
-            if ((int)Build.VERSION.SdkInt >= 16)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.JellyBean)
             {
                 view.FindViewById<FrameLayout>(Resource.Id.nav_container).LayoutTransition.EnableTransitionType(LayoutTransitionType.Changing);
                 view.FindViewById<LinearLayout>(Resource.Id.mvxExpandableMenuLayout).LayoutTransition.EnableTransitionType(LayoutTransitionType.Changing);
@@ -180,7 +179,7 @@ namespace BrariFen.Mobile.Client.Droid.Views.Menu
 
          
 
-            view.FindViewById<TextView>(2131427874).Selected = true;
+            view.FindViewById<TextView>(Resource.Id.menu_support).Selected = true;
 
             return view;
         }
@@ -191,13 +190,12 @@ namespace BrariFen.Mobile.Client.Droid.Views.Menu
         private void _txtVersion_LongClick(object sender, View.LongClickEventArgs e)
         {
             
-            var assemblyVersion = Context.PackageManager.GetPackageInfo(Context.PackageName, Android.Content.PM.PackageInfoFlags.MetaData).LongVersionCode;
+            var versionCode = Context.PackageManager.GetPackageInfo(Context.PackageName, Android.Content.PM.PackageInfoFlags.MetaData).LongVersionCode;
 
             var currentVersion = Assembly.GetExecutingAssembly().GetName().Version;
-            var version = string.Format("{0}.{1}.{2}.{3}", currentVersion.Major, currentVersion.Minor, currentVersion.Build, assemblyVersion);
+            var version = string.Format("{0}.{1}.{2}.{3}", currentVersion.Major, currentVersion.Minor, currentVersion.Build, versionCode);
 
-            Alert error = new Alert("Version", version, true, false);
-            error.Show(FragmentManager, "alert");
+            new Alert("Version", version, true, false).Show(FragmentManager, "alert");
         }
         public override void OnViewCreated(View view, Bundle savedInstanceState)
         {
@@ -258,7 +256,7 @@ namespace BrariFen.Mobile.Client.Droid.Views.Menu
             int flatPos = expandableListView.GetFlatListPosition(
                     ExpandableListView.GetPackedPositionForChild(e.GroupPosition, e.ChildPosition));
 
-            _draweradapter.CheckItem(expandableListView, e.GroupPosition, e.ChildPosition);
+            _drawerAdapter.CheckItem(expandableListView, e.GroupPosition, e.ChildPosition);
 
             (Activity as IDrawerActivity)?.DrawerLayout.CloseDrawers();
         }
@@ -272,13 +270,13 @@ namespace BrariFen.Mobile.Client.Droid.Views.Menu
             MvxExpandableListView listView = (MvxExpandableListView)sender;
 
             (listView.ExpandableListAdapter.GetRawGroup(e.GroupPosition) as MenuItemViewModel).Expanded = true;
-            _draweradapter.OnGroupExpand(listView, e.GroupPosition);
+            _drawerAdapter.OnGroupExpand(listView, e.GroupPosition);
         }
         private void Drawer_GroupCollapse(object sender, ExpandableListView.GroupCollapseEventArgs e)
         {
             MvxExpandableListView listView = (MvxExpandableListView)sender;
             (listView.ExpandableListAdapter.GetRawGroup(e.GroupPosition) as MenuItemViewModel).Expanded = false;
-            _draweradapter.OnGroupCollapse(listView, e.GroupPosition);
+            _drawerAdapter.OnGroupCollapse(listView, e.GroupPosition);
         }
 
         /// <summary>
@@ -417,9 +415,9 @@ namespace BrariFen.Mobile.Client.Droid.Views.Menu
             {
                 var value = (int)animator.AnimatedValue;
                 {
-                    FrameLayout.LayoutParams layoutParamses = (FrameLayout.LayoutParams)_mvxExpandableMenuLayout.LayoutParameters;
-                    layoutParamses.SetMargins(0, value, 0, 0);
-                    _mvxExpandableMenuLayout.LayoutParameters = layoutParamses;
+                    FrameLayout.LayoutParams menuParams = (FrameLayout.LayoutParams)_mvxExpandableMenuLayout.LayoutParameters;
+                    menuParams.SetMargins(0, value, 0, 0);
+                    _mvxExpandableMenuLayout.LayoutParameters = menuParams;
                 }
 
                 LinearLayout.LayoutParams layoutParams = (LinearLayout.LayoutParams)_layout.LayoutParameters;
@@ -428,7 +426,7 @@ namespace BrariFen.Mobile.Client.Droid.Views.Menu
             };
 
             animator.Start();
-            animator.AnimationEnd += (object e, EventArgs o) =>
+            animator.AnimationEnd += (object s, EventArgs arg) =>
             {
                 _layout.SetBackgroundResource(background);
                 _navigationView.Invalidate();
@@ -444,8 +442,7 @@ namespace BrariFen.Mobile.Client.Droid.Views.Menu
             DisplayMetrics metrics = new DisplayMetrics();
             Activity.WindowManager.DefaultDisplay.GetMetrics(metrics);
             float density = metrics.Density;
-            var retValue = (int)Math.Round((dp * density));
-            return retValue;
+            return (int)Math.Round(dp * density);
         }
     }
 }

@@ -34,7 +34,7 @@ namespace BrariFen.Mobile.Client.Droid.Views.Menu {
     /// Shown inside the MainContainerViewModel host; AddToBackStack = false keeps the back button
     /// from returning to the drawer.
     /// </summary>
-    [MvxFragmentPresentation(typeof(MainContainerViewModel), 2131428029, AddToBackStack = false)]
+    [MvxFragmentPresentation(typeof(MainContainerViewModel), Resource.Id.user_frame, AddToBackStack = false)]
     public class UserFragment : BaseFragment<UserViewModel>, NavigationView.IOnNavigationItemSelectedListener, IOnTouchListener, ExpandableListView.IOnGroupClickListener {
 
         protected ImageView ImgDrawerArrow { get; private set; }
@@ -68,8 +68,8 @@ namespace BrariFen.Mobile.Client.Droid.Views.Menu {
         }
 
         void OnCloseDrawerRequested(object sender, EventArgs e) {
-            if (Activity is IDrawerActivity val) {
-                val.CloseDrawers();
+            if (Activity is IDrawerActivity drawerActivity) {
+                drawerActivity.CloseDrawers();
             }
         }
 
@@ -84,8 +84,7 @@ namespace BrariFen.Mobile.Client.Droid.Views.Menu {
 
             _drawerHeaderFrame = view.FindViewById<FrameLayout>(Resource.Id.drawer_header_frame);
 
-            LayoutTransition transition = new LayoutTransition();
-            _drawerHeaderFrame.LayoutTransition = transition;
+            _drawerHeaderFrame.LayoutTransition = new LayoutTransition();
 
             // Account detail expandablelist
             _accountExpandable = view.FindViewById<MvxExpandableListView>(Resource.Id.accountExpandableList);
@@ -201,8 +200,8 @@ namespace BrariFen.Mobile.Client.Droid.Views.Menu {
             int itemPosition = expandableListView.GetFlatListPosition(position);
             _drawerAdapter.CheckItem(expandableListView, e.GroupPosition, e.ChildPosition);
 
-            if (Activity is IDrawerActivity val) {
-                val.CloseDrawers();
+            if (Activity is IDrawerActivity drawerActivity) {
+                drawerActivity.CloseDrawers();
             }
         }
 
@@ -212,20 +211,20 @@ namespace BrariFen.Mobile.Client.Droid.Views.Menu {
         /// </summary>
         void Drawer_GroupExpand(object sender, ExpandableListView.GroupExpandEventArgs e) {
             MvxExpandableListView mvxExpandable = (MvxExpandableListView)sender;
-            ((MenuItemViewModel)((MvxExpandableListAdapter)mvxExpandable.ExpandableListAdapter).GetRawGroup(e.GroupPosition)).Expanded = true;
+            ((MenuItemViewModel)mvxExpandable.ExpandableListAdapter.GetRawGroup(e.GroupPosition)).Expanded = true;
             _drawerAdapter.OnGroupExpand(mvxExpandable, e.GroupPosition);
         }
         void Drawer_GroupCollapse(object sender, ExpandableListView.GroupCollapseEventArgs e) {
             MvxExpandableListView mvxExpandable = (MvxExpandableListView)sender;
-            ((MenuItemViewModel)((MvxExpandableListAdapter)mvxExpandable.ExpandableListAdapter).GetRawGroup(e.GroupPosition)).Expanded = false;
+            ((MenuItemViewModel)mvxExpandable.ExpandableListAdapter.GetRawGroup(e.GroupPosition)).Expanded = false;
             _drawerAdapter.OnGroupCollapse(mvxExpandable, e.GroupPosition);
         }
 
         void Account_GroupExpand(object sender, ExpandableListView.GroupExpandEventArgs e) {
-            ((AccountViewModel)((MvxExpandableListAdapter)((MvxExpandableListView)sender).ExpandableListAdapter).GetRawGroup(e.GroupPosition)).Expanded = true;
+            ((AccountViewModel)((MvxExpandableListView)sender).ExpandableListAdapter.GetRawGroup(e.GroupPosition)).Expanded = true;
         }
         void Account_GroupCollapse(object sender, ExpandableListView.GroupCollapseEventArgs e) {
-            ((AccountViewModel)((MvxExpandableListAdapter)((MvxExpandableListView)sender).ExpandableListAdapter).GetRawGroup(e.GroupPosition)).Expanded = false;
+            ((AccountViewModel)((MvxExpandableListView)sender).ExpandableListAdapter.GetRawGroup(e.GroupPosition)).Expanded = false;
         }
 
         void Drawer_GroupClick(object sender, ExpandableListView.GroupClickEventArgs e) {
@@ -256,8 +255,8 @@ namespace BrariFen.Mobile.Client.Droid.Views.Menu {
                     ViewModel.ShowSettingsCommand.Execute();
                     break;
             }
-            if (Activity is IDrawerActivity val) {
-                val.CloseDrawers();
+            if (Activity is IDrawerActivity drawerActivity) {
+                drawerActivity.CloseDrawers();
             }
             return true;
         }
@@ -343,9 +342,9 @@ namespace BrariFen.Mobile.Client.Droid.Views.Menu {
                 layoutParams.SetMargins(0, value, 0, 0);
                 _mvxExpandableMenuLayout.LayoutParameters = layoutParams;
 
-                LinearLayout.LayoutParams layoutParams1 = (LinearLayout.LayoutParams)_layout.LayoutParameters;
-                layoutParams1.Height = value;
-                _layout.LayoutParameters = layoutParams1;
+                LinearLayout.LayoutParams headerParams = (LinearLayout.LayoutParams)_layout.LayoutParameters;
+                headerParams.Height = value;
+                _layout.LayoutParameters = headerParams;
             };
             animator.Start();
             animator.AnimationEnd += (object s, EventArgs arg) => {
@@ -373,14 +372,14 @@ namespace BrariFen.Mobile.Client.Droid.Views.Menu {
         /// </summary>
         public bool OnTouch(View v, MotionEvent evnt) {
             if (evnt.ActionMasked == MotionEventActions.Up && ViewModel.IsFragmentVisible) {
-                Android.Graphics.Rect myRect = new Android.Graphics.Rect(0, 0, 0, 0);
-                _navigationView.GetHitRect(myRect);
-                var valueStateX = (int)evnt.GetX();
-                var valueStateY = (int)evnt.GetY();
+                Android.Graphics.Rect hitRect = new Android.Graphics.Rect(0, 0, 0, 0);
+                _navigationView.GetHitRect(hitRect);
+                var x = (int)evnt.GetX();
+                var y = (int)evnt.GetY();
                 // The event coordinates are relative to the view that received the touch, which is
                 // the NavigationView, while GetHitRect is in its parent's coordinates. The two
                 // only line up when the drawer sits at the parent's origin.
-                if (!myRect.Contains(valueStateX, valueStateY)) {
+                if (!hitRect.Contains(x, y)) {
                     Log.Debug("ontouch", "pressed outside the listFragment");
                     // Setting this raises IsFragmentVisible, which ViewModelPropertyChanged turns
                     // into Visibility.Gone.
