@@ -36,12 +36,12 @@ namespace BrariFen.Mobile.Client.Core.Converters
         /// </summary>
         protected abstract MvxVisibility Convert(object value, object parameter, CultureInfo culture);
 
-        IMvxNativeVisibility _nativeVisiblity;
+        IMvxNativeVisibility _nativeVisibility;
         /// <summary>
         /// Resolved on first use rather than in the constructor, so the converter can be created
         /// before the IoC container has this service registered.
         /// </summary>
-        IMvxNativeVisibility NativeVisibility => _nativeVisiblity ?? (_nativeVisiblity = Mvx.IoCProvider.Resolve<IMvxNativeVisibility>());
+        IMvxNativeVisibility NativeVisibility => _nativeVisibility ?? (_nativeVisibility = Mvx.IoCProvider.Resolve<IMvxNativeVisibility>());
 
         public sealed override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {

@@ -34,7 +34,7 @@ namespace BrariFen.Mobile.Client.Core.Proxy
         /// Returns the post's response, or a completed Task object when skipped or failed. Errors
         /// from the post and from the save are logged, not rethrown.
         /// </summary>
-        public async Task<object> MobilePushDelivered(string requestId,bool anonymous,bool saveTodatabase, CancellationToken cancellationToken = default)
+        public async Task<object> MobilePushDelivered(string requestId,bool anonymous,bool saveToDatabase, CancellationToken cancellationToken = default)
         {
             if (string.IsNullOrEmpty(requestId))
                 return Task.CompletedTask;
@@ -54,9 +54,9 @@ namespace BrariFen.Mobile.Client.Core.Proxy
             catch (Exception ex)
             {
                 _log.Error(ex);
-                // A failed report is stored only when saveTodatabase is set. It is tagged
+                // A failed report is stored only when saveToDatabase is set. It is tagged
                 // PushDelivered and stamped with local time.
-                if (saveTodatabase)
+                if (saveToDatabase)
                 {
                     // A failure while saving is logged and swallowed, so the caller still gets a
                     // result.
@@ -86,7 +86,7 @@ namespace BrariFen.Mobile.Client.Core.Proxy
         /// Same flow as MobilePushDelivered, but posts to the mobilepushread endpoint and stores
         /// failures as PushRead.
         /// </summary>
-        public async Task<object> MobilePushRead(string requestId, bool anonymous, bool saveTodatabase, CancellationToken cancellationToken = default)
+        public async Task<object> MobilePushRead(string requestId, bool anonymous, bool saveToDatabase, CancellationToken cancellationToken = default)
         {
             if (string.IsNullOrEmpty(requestId))
                 return Task.CompletedTask;
@@ -102,7 +102,7 @@ namespace BrariFen.Mobile.Client.Core.Proxy
             catch (Exception ex)
             {
                 _log.Error(ex);
-                if (saveTodatabase)
+                if (saveToDatabase)
                 {
                     try
                     {

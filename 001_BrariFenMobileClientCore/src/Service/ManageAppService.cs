@@ -209,7 +209,7 @@ namespace BrariFen.Mobile.Client.Core.Service
 
             if (res.IsSuccesfull)
             {
-                await SaveAppSessinDataAfterLogin(res);
+                await SaveAppSessionDataAfterLogin(res);
             }
             return res;
         }
@@ -254,7 +254,7 @@ namespace BrariFen.Mobile.Client.Core.Service
 
             if (res.IsSuccesfull)
             {
-                await SaveAppSessinDataAfterLogin(res);
+                await SaveAppSessionDataAfterLogin(res);
             }
 
             return res;
@@ -284,7 +284,7 @@ namespace BrariFen.Mobile.Client.Core.Service
         /// written before ClearSession, which then resets the rest before the notifications are
         /// stored.
         /// </summary>
-        async private Task SaveAppSessinDataAfterLogin(SignInResult res)
+        async private Task SaveAppSessionDataAfterLogin(SignInResult res)
         {
             AppSession.SecureId = res.PlayerInfo.SecureId;
             AppSession.Data.Token = res.PlayerInfo.Token;
@@ -402,7 +402,7 @@ namespace BrariFen.Mobile.Client.Core.Service
 
             if (res.IsSuccesfull)
             {
-                await SaveAppSessinDataAfterLogin(res);
+                await SaveAppSessionDataAfterLogin(res);
 
             }
             else

@@ -16,10 +16,10 @@ namespace BrariFen.Mobile.Client.Core.Service
         public NetworkService(OutageProxy outageProxy, IMvxReachability reachability)
         {
             OutageProxy = outageProxy;
-            Reachablity = reachability;
+            Reachability = reachability;
         }
 
-        public IMvxReachability Reachablity { get; set; }
+        public IMvxReachability Reachability { get; set; }
 
         public OutageProxy OutageProxy { get; set; }
 

@@ -34,7 +34,7 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
             IMvxNavigationService navigationService, IMvxMessenger mvxMessenger, ILogService logservice)
         {
             LoginClickedCommand = new MvxAsyncCommand(OnLogin);
-            ForgottenPasswordCommand = new MvxAsyncCommand(OnFogottenPassword);
+            ForgottenPasswordCommand = new MvxAsyncCommand(OnForgottenPassword);
             RegistrationCommand = new MvxAsyncCommand(OnRegistration);
             SendTwoFactorCodeClickedCommand = new MvxAsyncCommand(OnSendTwoFactorCode);
             ResendTwoFactorCodeClickedCommand = new MvxAsyncCommand(OnResendTwoFactorCode);
@@ -219,7 +219,7 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
         }
 
 
-        private async Task OnFogottenPassword()
+        private async Task OnForgottenPassword()
         {
             // Only Data is null-checked; when Data is set, Urls is read without a check. With no
             // recovery URL the command does nothing.
