@@ -14,7 +14,7 @@ using Xamarin.Essentials;
 namespace BrariFen.Mobile.Client.Core.ViewModels.Main
 {
     public class AppSettingsViewModel : BaseViewModel {
-        IManageAppService _manageUserService;
+        IManageAppService _manageAppService;
         IMvxNavigationService _navigationService;
         IMvxMessenger _mvxMessenger;
         ILogService _logService;
@@ -36,9 +36,9 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
         public Dictionary<string, bool> AvailableLanguages { get; set; } = new Dictionary<string, bool>();
         public bool LoginMethodSetUpResult { get; set; }
 
-        public AppSettingsViewModel(IManageAppService manageUserService, IMvxTextProvider mvxText, IMvxNavigationService navigationService, IMvxMessenger mvxMessenger, ILogService logservice, IUserProfileService userProfileService)
+        public AppSettingsViewModel(IManageAppService manageAppService, IMvxTextProvider mvxText, IMvxNavigationService navigationService, IMvxMessenger mvxMessenger, ILogService logservice, IUserProfileService userProfileService)
         {
-            _manageUserService = manageUserService;
+            _manageAppService = manageAppService;
             _navigationService = navigationService;
             _mvxMessenger = mvxMessenger;
             _logService = logservice;
@@ -73,7 +73,7 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
         {
             try
             {
-                _manageUserService.SetLanguage(lang);
+                _manageAppService.SetLanguage(lang);
             }
             catch (Exception ex)
             {
@@ -92,7 +92,7 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
                 case LoginMethod.Permanentlogin:
                     if (param.Item4)
                     {
-                        LoginMethodSetUpResult = await _manageUserService.Verify(param.Item2, param.Item3);
+                        LoginMethodSetUpResult = await _manageAppService.Verify(param.Item2, param.Item3);
                     }
                     else
                         LoginMethodSetUpResult = true;
@@ -103,14 +103,14 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
                         // Permanent and required login both drop the saved credentials, since only
                         // biometric login uses them.
                         AppSession.ClearCredentialsSecure();
-                        _manageUserService.SetLoginMethod(LoginMethod.Permanentlogin);
+                        _manageAppService.SetLoginMethod(LoginMethod.Permanentlogin);
                     }
                         
                     break;
                 case LoginMethod.Requirelogin:
                     if (param.Item4)
                     {
-                        LoginMethodSetUpResult = await _manageUserService.Verify(param.Item2, param.Item3);
+                        LoginMethodSetUpResult = await _manageAppService.Verify(param.Item2, param.Item3);
                     }
                     else
                         LoginMethodSetUpResult = true;
@@ -118,20 +118,20 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
                     if (LoginMethodSetUpResult)
                     {
                         AppSession.ClearCredentialsSecure();
-                        _manageUserService.SetLoginMethod(LoginMethod.Requirelogin);
+                        _manageAppService.SetLoginMethod(LoginMethod.Requirelogin);
                     }
                     break;
                 case LoginMethod.Biometriclogin:
                     // Biometric login always verifies, because the credentials are stored and used
                     // later for sign-in without typing.
-                    LoginMethodSetUpResult = await _manageUserService.Verify(param.Item2, param.Item3);
+                    LoginMethodSetUpResult = await _manageAppService.Verify(param.Item2, param.Item3);
                     if(LoginMethodSetUpResult)
                     {
                         // The method is switched only when both verification and the secure save
                         // succeed.
                         LoginMethodSetUpResult = AppSession.SaveCredentialsSecure(param.Item2, param.Item3);
                         if(LoginMethodSetUpResult)
-                        _manageUserService.SetLoginMethod(LoginMethod.Biometriclogin);
+                        _manageAppService.SetLoginMethod(LoginMethod.Biometriclogin);
                     }
                     // Only the biometric path notifies the view; the other methods report only
                     // through LoginMethodSetUpResult.

@@ -18,7 +18,7 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
     {
         private MvxInteraction _messageInteraction = new MvxInteraction();
 
-        private readonly IManageAppService _manageUserService;
+        private readonly IManageAppService _manageAppService;
         private readonly IMvxNavigationService _navigationService;        
         private readonly IMvxMessenger _mvxMessenger;
         private readonly ILogService _logService;
@@ -30,7 +30,7 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
         public bool Error { get; set; } = true;
 
 
-        public LoginModel(IManageAppService manageUserService, IMvxTextProvider mvxText,
+        public LoginModel(IManageAppService manageAppService, IMvxTextProvider mvxText,
             IMvxNavigationService navigationService, IMvxMessenger mvxMessenger, ILogService logservice)
         {
             LoginClickedCommand = new MvxAsyncCommand(OnLogin);
@@ -40,7 +40,7 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
             ResendTwoFactorCodeClickedCommand = new MvxAsyncCommand(OnResendTwoFactorCode);
 
 
-            _manageUserService = manageUserService;
+            _manageAppService = manageAppService;
             _navigationService = navigationService;
             _mvxMessenger = mvxMessenger;
             _logService = logservice;
@@ -83,7 +83,7 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
                 LoginViewInteractType = LoginViewInteractType.StartLoginProgerss;
                 _messageInteraction.Raise();
 
-                var signInResult = await _manageUserService.SignIn(Username, Password);
+                var signInResult = await _manageAppService.SignIn(Username, Password);
 
                 if (signInResult.ResultType == AuthenticatePlayerResultType.TwoFactorAuthenticationRequired)
                 {
@@ -151,7 +151,7 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
                     return;
                 }
 
-                var signInResult = await _manageUserService.SendAuthenticateCode(TwoFactorCode);
+                var signInResult = await _manageAppService.SendAuthenticateCode(TwoFactorCode);
                 if (signInResult.ResultType == AuthenticatePlayerResultType.TwoFactorAuthenticationExpired)
                 {
                     // Two raises in a row: the view first sees TwoFactorCodeExpired, then
@@ -207,7 +207,7 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
         {
             // Unlike sign-in and code sending, there is no try/catch here, so a failing call
             // surfaces to the command instead of being logged or shown.
-            var resendResult = await _manageUserService.ResendTwoFactorCode(null, null);
+            var resendResult = await _manageAppService.ResendTwoFactorCode(null, null);
             if(resendResult.IsSuccess)
                 LoginViewInteractType = LoginViewInteractType.ResendTwoFactorCode;
             else

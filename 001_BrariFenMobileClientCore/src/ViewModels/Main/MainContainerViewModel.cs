@@ -63,7 +63,7 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
 
         public MainContainerViewModel(
             IMvxNavigationService navigationService,
-            IManageAppService manageUserService,
+            IManageAppService manageAppService,
             IMvxMessenger messenger,
             IMvxLog log,
             ISettings settings,
@@ -75,7 +75,7 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
         )
         {
             _navigationService = navigationService;
-            _manageAppService = manageUserService;
+            _manageAppService = manageAppService;
             _messenger = messenger;
             _settings = settings;
             _log = log;

@@ -39,7 +39,7 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
         private MvxSubscriptionToken _signoutToken;
         private MvxSubscriptionToken _offlineToken;
         private MvxSubscriptionToken _orientationChangedToken;
-        private IUserProfileService _settingService;
+        private IUserProfileService _userProfileService;
 
         public MvxAsyncCommand<LiveNotification> SetNotificationCommand { get; private set; }
         public MvxAsyncCommand<LiveNotification> GetNotificationCommand { get; private set; }
@@ -77,7 +77,7 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
         /// </summary>
         private readonly object _timerLock = new object();
 
-        public MainViewModel(IMvxMessenger messenger, IManageAppService manageAppService, IMvxLog log, ISettings settings, IUserProfileService userSettingsService,ILogService logService,ICookieHelper cookieHelper)
+        public MainViewModel(IMvxMessenger messenger, IManageAppService manageAppService, IMvxLog log, ISettings settings, IUserProfileService userProfileService,ILogService logService,ICookieHelper cookieHelper)
         {
             ManageAppService = manageAppService;
             CookieHelper = cookieHelper;
@@ -93,7 +93,7 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
             _signoutToken = messenger.Subscribe<UserSignOutMessage>(OnSignOut);
             _offlineToken = messenger.Subscribe<NetworkStatusMessage>(OnNetworkStatus);
             _orientationChangedToken = messenger.Subscribe<OrientationChangedMessage>(OnOrientationChanged);
-            _settingService = userSettingsService;
+            _userProfileService = userProfileService;
 
             // Concurrent execution is allowed so the page can fire several requests without
             // waiting; each reply is matched back by its own context.
@@ -313,7 +313,7 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
         {
 
             var ctx = arg.Context;
-            var all = _settingService.GetAll(AppSession.SecureId);
+            var all = _userProfileService.GetAll(AppSession.SecureId);
 
             // An empty Key2 on the request matches every stored Key2 under the same Key1, both
             // compared without regard to case.
@@ -352,9 +352,9 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
                     var ctx = arg.Context;
 
                     if (arg.Selected)
-                        await _settingService.Subscribe(arg.TagValue, AppSession.SecureId, arg.Key1, arg.Key2, arg.Data, arg.TTL);
+                        await _userProfileService.Subscribe(arg.TagValue, AppSession.SecureId, arg.Key1, arg.Key2, arg.Data, arg.TTL);
                     else
-                        await _settingService.Unsubscribe(arg.TagValue, AppSession.SecureId);
+                        await _userProfileService.Unsubscribe(arg.TagValue, AppSession.SecureId);
 
                     var json = JsonConvert.SerializeObject(new Event<LiveSetNotificationResponse>(LiveSetNotificationResponse.Ok(ctx)));
                     var script = "var event = new CustomEvent('nortaria.xamarin.setNotificationResponse', " + json + "); window.dispatchEvent(event);";
@@ -539,7 +539,7 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Main
                         // start call carries the saved settings.
                         if (!string.IsNullOrEmpty(AppSession.Data.SecureId))
                         {
-                            UserProfile up = _settingService.Load(AppSession.Data.SecureId);
+                            UserProfile up = _userProfileService.Load(AppSession.Data.SecureId);
                             AppSession.Data.CopyToSession(up);
                         }
 

@@ -22,7 +22,7 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Menu
     public class MenuViewModel : BaseViewModel
     {
         private readonly IMvxNavigationService _navigationService;
-        private readonly IManageAppService _manageUserService;
+        private readonly IManageAppService _manageAppService;
         private IMvxMessenger _messenger;
         private readonly IMvxLog _log;
         private readonly IPropertyReader _propertyReader;
@@ -51,7 +51,7 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Menu
 
         public MenuViewModel(
             IMvxNavigationService navigationService,
-            IManageAppService manageUserService,
+            IManageAppService manageAppService,
             IMvxMessenger messenger,
             IMvxLog log,
             IPropertyReader propertyReader, 
@@ -62,7 +62,7 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Menu
             // Counts every instance created, across all instances, since the field is static.
             ID++;
             _navigationService = navigationService;
-            _manageUserService = manageUserService;
+            _manageAppService = manageAppService;
             ShowHomeCommand = new MvxAsyncCommand(NavigateToHomeAsync);
             ShowSettingsCommand = new MvxAsyncCommand(NavigateToSettingsAsync);
             SelectItemCommand = new MvxAsyncCommand<BasicMenuItemViewModel>(OnMenuSelectItem);
@@ -125,7 +125,7 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Menu
                 // Filtering happens on every read, so raising Menu after sign-in or sign-out is
                 // enough to show the items for the new state; _menu itself always keeps the
                 // unfiltered list.
-                return MenuHelper.Filter(_menu, _manageUserService.IsAuthenticated);
+                return MenuHelper.Filter(_menu, _manageAppService.IsAuthenticated);
             }
             set
             {
@@ -188,13 +188,13 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Menu
             }
         }
 
-        public bool IsPlayerInfoVisible => _manageUserService.IsAuthenticated;
+        public bool IsPlayerInfoVisible => _manageAppService.IsAuthenticated;
         
         public bool IsAuthenticated
         {
             get
             {
-                return _manageUserService.IsAuthenticated;
+                return _manageAppService.IsAuthenticated;
             }
         }
 
@@ -443,7 +443,7 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Menu
                 // The drawer is closed before the menu action runs, so it is already closed when
                 // navigation happens or an error is shown.
                 _closeDrawer.Raise();
-                await MenuHelper.ExecuteMenu(obj, _navigationService, _manageUserService, _messenger, _phoneApi);
+                await MenuHelper.ExecuteMenu(obj, _navigationService, _manageAppService, _messenger, _phoneApi);
             }
             catch(Exception ex)
             {
@@ -457,7 +457,7 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Menu
             try
             {
                 _closeDrawer.Raise();
-                await MenuHelper.ExecuteMenu(obj, _navigationService, _manageUserService, _messenger, _phoneApi);
+                await MenuHelper.ExecuteMenu(obj, _navigationService, _manageAppService, _messenger, _phoneApi);
             }
             catch (Exception ex)
             {
@@ -573,7 +573,7 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Menu
         {
             try
             {
-                await MenuHelper.ExecuteMenu(obj, _navigationService, _manageUserService, _messenger, _phoneApi);
+                await MenuHelper.ExecuteMenu(obj, _navigationService, _manageAppService, _messenger, _phoneApi);
             }
             catch (Exception ex)
             {
@@ -584,7 +584,7 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Menu
 
         private void RefreshMenu()
         {
-            var menu = _manageUserService.GetAppMenu();
+            var menu = _manageAppService.GetAppMenu();
             if (menu != null)
             {
                 Menu = MenuHelper.CreateMenu(menu, _log);

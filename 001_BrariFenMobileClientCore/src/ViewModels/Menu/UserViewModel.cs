@@ -17,11 +17,11 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Menu
         readonly MvxSubscriptionToken _appStartedToken;
         bool _isFragmentVisible;
 
-        public UserViewModel(IMvxNavigationService navigationService, IManageAppService manageUserService, IMvxMessenger messenger, IMvxLog log,
+        public UserViewModel(IMvxNavigationService navigationService, IManageAppService manageAppService, IMvxMessenger messenger, IMvxLog log,
             IPropertyReader propertyReader, IPhoneApi phoneApi, IMailApi mailApi, ILogService logservice)
-            : base(navigationService, manageUserService, messenger, log, propertyReader, phoneApi, mailApi, logservice)
+            : base(navigationService, manageAppService, messenger, log, propertyReader, phoneApi, mailApi, logservice)
         {
-            _manageAppService = manageUserService;
+            _manageAppService = manageAppService;
             _log = log;
             _appStartedToken = messenger.Subscribe<AppStartedMessage>(m => RefreshUserMenu());
         }

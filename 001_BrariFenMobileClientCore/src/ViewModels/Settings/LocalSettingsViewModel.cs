@@ -18,7 +18,7 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Settings
     public class LocalSettingsViewModel : BaseViewModel<LocalSettingsModelNavParam>
     {
 
-        IUserProfileService _settingService;
+        IUserProfileService _userProfileService;
         IMvxNavigationService _navigationService;
         IMvxMessenger _messenger;
         /// <summary>
@@ -26,12 +26,12 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Settings
         /// </summary>
         TaskSynchronizationScope _lock = new TaskSynchronizationScope();
         public LocalSettingsViewModel(IMvxNavigationService navigationService,
-            IUserProfileService userSettingsService, IMvxMessenger messenger)
+            IUserProfileService userProfileService, IMvxMessenger messenger)
         {
             SetNotificationCommand = new MvxAsyncCommand<Dto.LiveNotification>(OnSetNotification);
             GetNotificationCommand = new MvxAsyncCommand<Dto.LiveNotification>(OnGetNotification);
             _messenger = messenger;
-            _settingService = userSettingsService;
+            _userProfileService = userProfileService;
             _navigationService = navigationService;
 
         }
@@ -66,7 +66,7 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Settings
         async Task OnGetNotification(LiveNotification arg)
         {
             var ctx = arg.Context;
-            var all = _settingService.GetAll(AppSession.SecureId);
+            var all = _userProfileService.GetAll(AppSession.SecureId);
             // An empty Key2 acts as a wildcard. A null arg.Key1 throws here.
             var matches = all.Where(x => (arg.Key1.Equals(x.Key1, StringComparison.InvariantCultureIgnoreCase) && (string.IsNullOrEmpty(arg.Key2) || arg.Key2.Equals(x.Key2, StringComparison.InvariantCultureIgnoreCase))));
             var res = LiveGetNotificationResponse.Ok(ctx);
@@ -96,8 +96,8 @@ namespace BrariFen.Mobile.Client.Core.ViewModels.Settings
                 {
                     var ctx = arg.Context;
                     // The tag, data and TTL values are passed only when subscribing.
-                    if (arg.Selected) await _settingService.Subscribe(arg.TagValue, AppSession.SecureId, arg.Key1, arg.Key2, arg.Data, arg.TTL);
-                    else await _settingService.Unsubscribe(arg.TagValue, AppSession.SecureId);
+                    if (arg.Selected) await _userProfileService.Subscribe(arg.TagValue, AppSession.SecureId, arg.Key1, arg.Key2, arg.Data, arg.TTL);
+                    else await _userProfileService.Unsubscribe(arg.TagValue, AppSession.SecureId);
                     var json = Newtonsoft.Json.JsonConvert.SerializeObject(new Event<LiveSetNotificationResponse>(LiveSetNotificationResponse.Ok(ctx)));
                     var script = "var event = new CustomEvent('easitmapp.xamarin.setNotificationResponse', " + json + "); window.dispatchEvent(event);";
                     WebViewAdapter.CallJavaScript(script);
