@@ -79,12 +79,12 @@ namespace BrariFen.Mobile.Client.Droid
         private IMvxMainThreadAsyncDispatcher _dispatcher;
         private ILogService _logservice;
 
-        public DomainFilter(IPropertyReader reader, IMvxAndroidCurrentTopActivity activity, IMvxMessenger messenger, IMvxMainThreadAsyncDispatcher mainthread, ILogService logService)
+        public DomainFilter(IPropertyReader reader, IMvxAndroidCurrentTopActivity activity, IMvxMessenger messenger, IMvxMainThreadAsyncDispatcher dispatcher, ILogService logService)
         {
             _reader = reader;
             _activity = activity;
             _messenger = messenger;
-            _dispatcher = mainthread;
+            _dispatcher = dispatcher;
             _logservice = logService;
         }
 

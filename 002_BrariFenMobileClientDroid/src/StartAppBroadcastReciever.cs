@@ -14,10 +14,10 @@ namespace BrariFen.Mobile.Client.Droid
         // NewTask is required because a receiver's context has no task.
         public override void OnReceive(Context context, Intent intent)
         {
-            Intent LaunchIntent = new Intent();
-            LaunchIntent.SetClass(context, typeof(MainContainerActivity));
-            LaunchIntent.SetFlags(ActivityFlags.NewTask);
-            context.StartActivity(LaunchIntent);
+            Intent launchIntent = new Intent();
+            launchIntent.SetClass(context, typeof(MainContainerActivity));
+            launchIntent.SetFlags(ActivityFlags.NewTask);
+            context.StartActivity(launchIntent);
         }
     }
 }

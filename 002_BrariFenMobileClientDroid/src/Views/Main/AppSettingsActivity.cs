@@ -68,7 +68,7 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
 
             // Both tokens must stay referenced for the activity's life, since WeakSubscribe drops
             // the handler once its token is collected.
-            _token = ViewModel.MessageInteraction.WeakSubscribe((obj, args) =>
+            _token = ViewModel.MessageInteraction.WeakSubscribe((s, e) =>
             {
                 // Messages may arrive off the UI thread, and views can only be touched on the main
                 // thread.
@@ -80,7 +80,7 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
 
             });
 
-            _loginMethodToken = ViewModel.MessageLoginMethodInteraction.WeakSubscribe((obj, args) =>
+            _loginMethodToken = ViewModel.MessageLoginMethodInteraction.WeakSubscribe((s, e) =>
             {
                 MainThread.BeginInvokeOnMainThread(() =>
                 {

@@ -56,7 +56,7 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
 
             // The view model can raise this message from a background thread, so the adapter is
             // swapped on the UI thread. Each message rebuilds the list from ViewModel.Data.
-            _token = this.ViewModel.MessageInteraction.WeakSubscribe((obj, args) =>
+            _token = this.ViewModel.MessageInteraction.WeakSubscribe((s, e) =>
             {
                 Xamarin.Essentials.MainThread.BeginInvokeOnMainThread(() => {
                     // UI interactions go here

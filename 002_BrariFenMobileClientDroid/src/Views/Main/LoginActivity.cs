@@ -95,7 +95,7 @@ namespace BrariFen.Mobile.Client.Droid.Views.Main
 
                 // A single subscription receives every login state; the handler branches on
                 // LoginViewInteractType, which is read when the message arrives.
-                _token = this.ViewModel.MessageInteraction.WeakSubscribe((obj, args) =>
+                _token = this.ViewModel.MessageInteraction.WeakSubscribe((s, e) =>
                 {
                     if (this.ViewModel.LoginViewInteractType == LoginViewInteractType.LoginError)
                     {
