@@ -42,7 +42,7 @@ namespace BrariFen.Mobile.Client.Droid.Platform
             }
 
             // A host without a parent domain (such as localhost) is its own domain.
-            return new Uri(url).Host;
+            return host;
         }
 
         /// <summary>
